@@ -1,0 +1,16 @@
+using MvvmCross.Platforms.Wpf.Presenters.Attributes;
+using MvvmCross.Platforms.Wpf.Views;
+using LannoDor.Core.ViewModels.DailyReports;
+
+#nullable enable
+namespace LannoDor.Views.DailyReports
+{
+  [MvxContentPresentation]
+  public partial class DailyReportAdditionView : MvxWpfView<DailyReportAdditionViewModel>
+  {
+    /// <summary>
+    /// Presented as page content by MvvmCross; no code-behind logic.
+    /// </summary>
+    public DailyReportAdditionView() => this.InitializeComponent();
+  }
+}

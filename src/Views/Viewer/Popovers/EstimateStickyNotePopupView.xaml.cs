@@ -1,0 +1,18 @@
+using System.Windows;
+using MvvmCross.Platforms.Wpf.Views;
+using LannoDor.Core.ViewModels.Viewer;
+
+namespace LannoDor.Views.Viewer.Popovers
+{
+    public partial class EstimateStickyNotePopupView : MvxWpfView<EstimateStickyNotePopupViewModel>, IRelativeBelowOf,
+        IRelativeRightOf
+    {
+        /// <summary>
+        /// Placed below the anchor and to its right, through the marker interfaces.
+        /// </summary>
+        public EstimateStickyNotePopupView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using MvvmCross.Platforms.Wpf.Views;
+using MvvmCross.ViewModels;
+using LannoDor.Core.ViewModels.Viewer.Popovers;
+using LannoDor.Utilities.Popup.Placements;
+
+namespace LannoDor.Views.Viewer.Popovers
+{
+    public partial class SelectPhotoSourceMenuView : MvxWpfView<SelectPhotoSourceMenuViewModel>,
+        IHorizontalCenterPopup,
+        IRelativeAboveOf
+    {
+        /// <summary>
+        /// Opens above its anchor and centred horizontally on it.
+        /// </summary>
+        public SelectPhotoSourceMenuView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
