@@ -37,8 +37,6 @@ using RenderSize = System.Windows.Size;
 using Path = System.Windows.Shapes.Path;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Point = System.Windows.Point;
-using Microsoft.Xaml.Behaviors.Media;
-using Microsoft.Xaml.Behaviors.Layout;
 using DirectShowLib;
 using LannoDor.Logging;
 using LannoDor.Core.Services;
@@ -54,7 +52,6 @@ using LannoDor.Wpf.Utils;
 using System.Windows.Interop;
 using static LannoDor.Platform.Win32.Win32Helpers;
 using LannoDor.Core.Models.Editor.Annotations;
-using Xceed.Wpf.AvalonDock;
 
 namespace LannoDor.PlatformIntegrations.Annotations;
 
