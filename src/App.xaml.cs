@@ -18,14 +18,10 @@ using MvvmCross.Plugin;
 using MvvmCross.ViewModels;
 using LannoDor.Client;
 using LannoDor.Core;
-using LannoDor.Core.Constants;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Helpers;
 using LannoDor.Core.Interfaces;
 using LannoDor.Core.Models;
-using LannoDor.Core.Models.Enums;
-using LannoDor.Core.Models.Messages;
-using LannoDor.Core.Models.Results;
 using LannoDor.Core.PlatformIntegrations;
 using LannoDor.Core.Services;
 using LannoDor.Core.Utilities;
@@ -81,7 +77,7 @@ namespace LannoDor
 			{
 				// One separator character after "features" is skipped, so
 				// "features=stack.developer=true" leaves "stack.developer=true".
-				DeveloperModeQuery = e.Args[0].Substring("features".Length + 1);
+				DeveloperModeQuery = e.Args[0].Substring(Math.Min(e.Args[0].Length, "features".Length + 1));
 			}
 		}
 
@@ -281,7 +277,7 @@ namespace LannoDor
             {
 				// One separator is skipped, so "stack.developer=true" yields "true". Any value
 				// other than true or false, in any case, leaves developer mode unchanged.
-				if (bool.TryParse(query[("stack.developer".Length + 1)..], out var developerModeEnabled))
+				if (bool.TryParse(query[Math.Min(query.Length, "stack.developer".Length + 1)..], out var developerModeEnabled))
 				{
 					if (Mvx.IoCProvider.TryResolve<IFeatureService>(out var svc))
 					{

@@ -13,8 +13,6 @@ using LannoDor.Client;
 using LannoDor.Core;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Interfaces;
-using LannoDor.Core.Models.Enums;
-using LannoDor.Core.Models.Messages;
 using LannoDor.Core.PlatformIntegrations;
 using LannoDor.Core.ViewModels;
 using LannoDor.Services;

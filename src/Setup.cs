@@ -18,7 +18,6 @@ using MvvmCross.ViewModels;
 using Sentry;
 using LannoDor.Client;
 using LannoDor.Client.Api.Http;
-using LannoDor.Client.Handlers;
 using LannoDor.Client.Helpers;
 using LannoDor.Core;
 using LannoDor.Core.Interfaces;
@@ -33,6 +32,8 @@ using LannoDor.PlatformIntegrations.Connectivity;
 using LannoDor.Services;
 using LannoDor.Wpf.PlatformIntegrations;
 using LannoDor.Wpf.Services;
+using ILoggerFactory = Microsoft.Extensions.Logging.ILoggerFactory;
+using ILoggerProvider = Microsoft.Extensions.Logging.ILoggerProvider;
 
 namespace LannoDor
 {
@@ -133,7 +134,7 @@ namespace LannoDor
             });
             iocProvider.LazyConstructAndRegisterSingleton<IPlatformDownloadService, PlatformDownloadService>();
             iocProvider.LazyConstructAndRegisterSingleton<IAnnotationManager, AnnotationManager>();
-            iocProvider.LazyConstructAndRegisterSingleton<IContextMenuService, ContextMenuService>();
+            iocProvider.LazyConstructAndRegisterSingleton<IContextMenuService, PlatformIntegrations.ContextMenuService>();
             iocProvider.LazyConstructAndRegisterSingleton<ISecureStorageService, SecureStorageService>();
             iocProvider.LazyConstructAndRegisterSingleton<IOidcPlatformService, OidcPlatformService>();
             iocProvider.LazyConstructAndRegisterSingleton<IBiometricAuthenticationService, BiometricAuthenticationService>();

@@ -385,7 +385,7 @@ namespace LannoDor
 				var refreshPosY = true;
 				if (popupOrigin.Key is IRelativeAboveOf)
 				{
-					transform.Translate(0, widthDelta - 10);
+					transform.Translate(0, e.NewSize.Height - e.PreviousSize.Height);
 					popupContainer.RenderTransform = new MatrixTransform(transform);
 					refreshPosY = false;
 				}

@@ -66,7 +66,7 @@ namespace LannoDor.Controls
         {
             base.OnApplyTemplate();
 
-            _increaseButton = this.FindChildControl<Button>(IntUpPart).ValidateNotNull(IntDownPart);
+            _increaseButton = this.FindChildControl<Button>(IntUpPart).ValidateNotNull(IntUpPart);
             _decreaseButton = this.FindChildControl<Button>(IntDownPart).ValidateNotNull(IntDownPart);
             _imageRootLayer = this.FindChildControl<TextBlock>(IntValuePart).ValidateNotNull(IntValuePart);
 

@@ -63,11 +63,11 @@ namespace LannoDor.Converters
                         return sorting.SortDirection == IssueSortDirection.Descending ?
                             values[CollectionWithGroupDueDateDescending] : values[CollectionWithGroupDueDateAscending];
 
-                    // In grouped mode, a Descending direction picks index 9 and Ascending picks
-                    // index 5.
+                    // In grouped mode, a Descending direction picks index 5 and Ascending picks
+                    // index 9.
                     case IssueSortMethod.Number:
                         return sorting.SortDirection == IssueSortDirection.Descending ?
-                            values[CollectionWithGroupNumberAscending] : values[CollectionWithGroupNumberDescending];
+                            values[CollectionWithGroupNumberDescending] : values[CollectionWithGroupNumberAscending];
 
                     default:
                         // Unknown sort methods show the grouped collection sorted by number,

@@ -153,6 +153,8 @@ public class PhotoManager : FileManager, IPhotoManager
     /// </summary>
     public virtual Task<TakeOrSelectPhotoResult[]> OpenFiles() => OpenFiles(null);
 
+    public virtual Task<TakeOrSelectPhotoResult[]> ShowSelectFrom(object originatingView) => SelectPhotosFromGallery();
+
     /// <summary>
     /// Bytes from the device picker are passed on as delivered, without the rotation and resizing
     /// used for gallery picks.

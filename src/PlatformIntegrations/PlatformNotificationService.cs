@@ -1,15 +1,9 @@
-using LannoDor.Client.Entities.Notifications;
 using LannoDor.Client.Extensions;
-using LannoDor.Core.Constants;
-using LannoDor.Core.Constants.AppState;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Interfaces;
-using LannoDor.Core.Models.Navigation.ParameterData;
-using LannoDor.Core.Models.Navigation.ParameterEnums;
 using LannoDor.Core.Models.Notifications;
 using LannoDor.Core.PlatformIntegrations;
 using LannoDor.Core.Services;
-using LannoDor.Database.Logic;
 using LannoDor.Logging;
 using System;
 

@@ -42,7 +42,7 @@ namespace LannoDor.PlatformIntegrations
         /// in the queue or in the running bag.
         /// </summary>
         private readonly SemaphoreSlim _runningDownloadTasksLock = new(1);
-        private readonly ConcurrentBag<QueueItem> _runningDownloadTasks = [];
+        private readonly ConcurrentDictionary<QueueItem, byte> _runningDownloadTasks = new();
 
         public Session(IDocumentDownloadService documentDownloadService, IConnectivityService connectivityService, ILoggerFactory loggerFactory)
         {
@@ -117,7 +117,7 @@ namespace LannoDor.PlatformIntegrations
                             _throttler.Release();
                             continue;
                         }
-                        _runningDownloadTasks.Add(item);
+                        _runningDownloadTasks.TryAdd(item, 0);
                         var task = Download(ct, item.Account, item!.Url, item.DocumentId)
                             .Safe(null, ex =>
                             {
@@ -133,7 +133,7 @@ namespace LannoDor.PlatformIntegrations
                                 }
                             }, () =>
                             {
-                                _runningDownloadTasks.TryTake(out _);
+                                _runningDownloadTasks.TryRemove(item, out _);
                                 _throttler.Release();
                             }, true);
                         allTasks.Add(task);
@@ -204,7 +204,7 @@ namespace LannoDor.PlatformIntegrations
                 await _runningDownloadTasksLock.WaitAsync();
                 _downloadTasks
                     .Where(item => documentIds.Contains(item.DocumentId))
-                    .Union(_runningDownloadTasks.Where(item => documentIds.Contains(item.DocumentId)))
+                    .Union(_runningDownloadTasks.Keys.Where(item => documentIds.Contains(item.DocumentId)))
                     .Do(item => item.MarkAsRemoved());
             }
             finally

@@ -153,7 +153,7 @@ namespace LannoDor.Services
         {
             try
             {
-                var helpers = new Helpers();
+                var helpers = new DesktopBridge.Helpers();
                 bool result = helpers.IsRunningAsUwp();
                 _logger.Debug($"Running as Uwp: {result}");
                 return result;
@@ -256,7 +256,7 @@ namespace LannoDor.Services
                 }
                 catch (Exception ex)
                 {
-                    _logger.Error(ex.Message, ex);
+                    _logger.Error(ex, ex.Message);
                     return false;
                 }
             });
@@ -520,7 +520,7 @@ namespace LannoDor.Services
                 }
                 catch (Exception ex)
                 {
-                    _logger.Error(ex.Message, ex);
+                    _logger.Error(ex, ex.Message);
                     _isOutlookInstalled = false;
                     return _isOutlookInstalled.Value;
                 }

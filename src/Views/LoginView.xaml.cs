@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MvvmCross.Platforms.Wpf.Views;
 using LannoDor.Core.ViewModels;
-using LannoDor.Core.Settings;
 
 namespace LannoDor.Views
 {

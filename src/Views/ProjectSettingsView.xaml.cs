@@ -1,6 +1,5 @@
 using System.Windows;
 using MvvmCross.Platforms.Wpf.Views;
-using LannoDor.Core.Enums.Projects;
 using LannoDor.Core.ViewModels;
 
 namespace LannoDor.Views

@@ -2,7 +2,6 @@ using Microsoft.Maui.Networking;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Net.NetworkInformation;
 
 namespace LannoDor.PlatformIntegrations.Connectivity

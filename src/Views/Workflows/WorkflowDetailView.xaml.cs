@@ -11,7 +11,6 @@ using LannoDor.Core.Enums.Workflow;
 using LannoDor.Core.Helpers;
 using LannoDor.Core.ViewModels.Workflows;
 using LannoDor.Core.Extensions;
-using LannoDor.Core.Extensions.Collections;
 using LannoDor.Core.Messages;
 using LannoDor.Core.ViewModels.Workflows.Groups;
 using LannoDor.Client.Entities.Workflow;

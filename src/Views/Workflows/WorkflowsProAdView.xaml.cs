@@ -3,7 +3,6 @@ using MvvmCross.Platforms.Wpf.Views;
 using MvvmCross.Platforms.Wpf.Presenters.Attributes;
 using LannoDor.Core.ViewModels.Workflows;
 using LannoDor.Core.Extensions;
-using LannoDor.Core.Models.Workflow;
 
 namespace LannoDor.Views.Workflows
 {

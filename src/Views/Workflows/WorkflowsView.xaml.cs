@@ -5,13 +5,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using MvvmCross.Platforms.Wpf.Presenters.Attributes;
 using MvvmCross.Platforms.Wpf.Views;
-using LannoDor.Core.Attributes;
 using LannoDor.Core.Enums;
 using LannoDor.Core.Interfaces;
 using LannoDor.Core.ViewModels.Workflows;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Helpers;
-using LannoDor.Core.Helpers.Tutorial;
 
 namespace LannoDor.Views.Workflows
 {

@@ -14,7 +14,6 @@ using MvvmCross.Localization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LannoDor.Client;
-using LannoDor.Client.Entities.CustomForms;
 using LannoDor.Core.Interfaces;
 using LannoDor.Core.Models;
 using LannoDor.Core.PlatformIntegrations;

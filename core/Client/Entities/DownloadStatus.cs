@@ -1,0 +1,11 @@
+namespace LannoDor.Client.Entities
+{
+    public enum DownloadStatus
+    {
+        Unknown,
+        IsDownloadPending,
+        IsDownloadInProgress,
+        IsDownloaded,
+        IsDownloadInError
+    }
+}

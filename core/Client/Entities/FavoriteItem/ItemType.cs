@@ -1,0 +1,11 @@
+namespace LannoDor.Client.Entities.FavoriteItem
+{
+    /// <summary>
+    /// The kind of a favourite.
+    /// </summary>
+    public enum ItemType
+    {
+        Document,
+        Folder
+    }
+}

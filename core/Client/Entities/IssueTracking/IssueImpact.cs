@@ -1,0 +1,10 @@
+namespace LannoDor.Client.Entities.IssueTracking
+{
+    public enum IssueImpact
+    {
+        None,
+        Low,
+        Medium,
+        High
+    }
+}

@@ -1,0 +1,10 @@
+namespace LannoDor.Client.Entities.IssueTracking
+{
+    public enum IssuePriority
+    {
+        None,
+        Low,
+        Medium,
+        High
+    }
+}

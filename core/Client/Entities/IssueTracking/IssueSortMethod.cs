@@ -1,0 +1,8 @@
+namespace LannoDor.Client.Entities.IssueTracking
+{
+    public enum IssueSortMethod
+    {
+        Number,
+        DueDate
+    }
+}

@@ -1,0 +1,9 @@
+namespace LannoDor.Core.Combiner
+{
+    public enum WeatherMeasure
+    {
+        Temperature,
+        WindSpeed,
+        Precipitation
+    }
+}

@@ -1,0 +1,96 @@
+using LannoDor.Database.Entities;
+using Newtonsoft.Json;
+using SQLite;
+
+namespace LannoDor.Database.Repositories
+{
+    /// <summary>
+    /// The local store: entities kept as JSON rows keyed by type and id, so what was synced stays
+    /// readable offline. Calls are serialised on one connection.
+    /// </summary>
+    public class EntityRepository
+    {
+        private readonly SQLiteConnection _connection;
+        private readonly object _lock = new();
+
+        public EntityRepository(ISqliteConnectionFactoryBase connectionFactory)
+        {
+            _connection = connectionFactory.GetConnection();
+            _connection.CreateTable<EntityRow>();
+        }
+
+        public T Get<T>(object id)
+        {
+            lock (_lock)
+            {
+                var row = _connection.Find<EntityRow>(Key<T>(id));
+                return row == null ? default : JsonConvert.DeserializeObject<T>(row.Json);
+            }
+        }
+
+        public List<T> GetAll<T>()
+        {
+            var type = typeof(T).FullName;
+            lock (_lock)
+            {
+                return _connection.Table<EntityRow>().Where(row => row.Type == type).ToList()
+                    .Select(row => JsonConvert.DeserializeObject<T>(row.Json)).ToList();
+            }
+        }
+
+        public void Save<T>(object id, T entity)
+        {
+            lock (_lock)
+            {
+                _connection.InsertOrReplace(new EntityRow { Key = Key<T>(id), Type = typeof(T).FullName, Json = JsonConvert.SerializeObject(entity) });
+            }
+        }
+
+        public void Delete<T>(object id)
+        {
+            lock (_lock)
+            {
+                _connection.Delete<EntityRow>(Key<T>(id));
+            }
+        }
+
+        /// <summary>
+        /// Replaces every stored T with the given items.
+        /// </summary>
+        public void ReplaceAll<T>(IEnumerable<T> items, Func<T, object> id)
+        {
+            RunInTransaction(() =>
+            {
+                _connection.Execute("DELETE FROM Entities WHERE Type = ?", typeof(T).FullName);
+                foreach (var item in items)
+                {
+                    Save(id(item), item);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Runs the action as one transaction; nested calls become save points.
+        /// </summary>
+        public void RunInTransaction(Action action)
+        {
+            lock (_lock)
+            {
+                _connection.RunInTransaction(action);
+            }
+        }
+
+        /// <summary>
+        /// Deletes everything stored.
+        /// </summary>
+        public void Clear()
+        {
+            lock (_lock)
+            {
+                _connection.DeleteAll<EntityRow>();
+            }
+        }
+
+        private static string Key<T>(object id) => $"{typeof(T).FullName}/{id}";
+    }
+}

@@ -1,0 +1,8 @@
+namespace LannoDor.Core.Enums.Workflow
+{
+    public enum WorkflowTabs
+    {
+        Details,
+        History
+    }
+}

@@ -1,0 +1,32 @@
+using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
+using LannoDor.Core.PresentationHints;
+
+namespace LannoDor.Core.Extensions
+{
+    public static class NavigationExtensions
+    {
+        /// <summary>
+        /// Closes every view, then shows the view model alone (the home screen after signing in,
+        /// the sign-in screen after signing out).
+        /// </summary>
+        public static Task<bool> ShowAlone<TViewModel>(this IMvxNavigationService navigationService) where TViewModel : IMvxViewModel =>
+            navigationService.ChangePresentation(new ShowViewModelAndClearTopHint
+            {
+                ViewModelToClearUpTo = typeof(TViewModel),
+                MvxViewModelRequest = new MvxViewModelRequest<TViewModel>()
+            });
+
+        /// <summary>
+        /// Shows the view model as a popover placed next to originatingView (the view that asked).
+        /// </summary>
+        public static Task<bool> ShowPopover<TViewModel>(this IMvxNavigationService navigationService, IMvxViewModel callingViewModel,
+            object originatingView) where TViewModel : IMvxViewModel =>
+            navigationService.ChangePresentation(new ShowPopoverViewModelHint
+            {
+                MvxViewModelRequest = new MvxViewModelRequest<TViewModel>(),
+                CallingViewModel = callingViewModel,
+                OriginatingView = originatingView
+            });
+    }
+}

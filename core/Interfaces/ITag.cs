@@ -1,0 +1,10 @@
+namespace LannoDor.Core.Interfaces
+{
+    /// <summary>
+    /// A tag of a tag input.
+    /// </summary>
+    public interface ITag
+    {
+        string Text { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LannoDor.Logging
+{
+    public interface ILoggerFactory
+    {
+        ILogger GetLogger(string name);
+    }
+}

@@ -1,0 +1,7 @@
+namespace LannoDor.Logging
+{
+    public class LoggerFactory : ILoggerFactory
+    {
+        public ILogger GetLogger(string name) => new Logger(name);
+    }
+}

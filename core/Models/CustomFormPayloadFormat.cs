@@ -1,0 +1,10 @@
+namespace LannoDor.Core.Models
+{
+    /// <summary>
+    /// Format of a submission the forms engine returns.
+    /// </summary>
+    public enum CustomFormPayloadFormat
+    {
+        JsonClientTree
+    }
+}

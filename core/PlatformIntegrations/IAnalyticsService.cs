@@ -1,0 +1,9 @@
+namespace LannoDor.Core.PlatformIntegrations
+{
+    /// <summary>
+    /// Usage analytics.
+    /// </summary>
+    public interface IAnalyticsService
+    {
+    }
+}

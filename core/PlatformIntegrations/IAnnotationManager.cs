@@ -1,0 +1,9 @@
+namespace LannoDor.Core.PlatformIntegrations
+{
+    /// <summary>
+    /// Draws a document's annotations (the viewer's members come with the viewer).
+    /// </summary>
+    public interface IAnnotationManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace LannoDor.Core.PlatformIntegrations
+{
+    /// <summary>
+    /// Biometric authentication of the user.
+    /// </summary>
+    public interface IBiometricAuthenticationService
+    {
+    }
+}

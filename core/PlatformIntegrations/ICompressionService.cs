@@ -1,0 +1,9 @@
+namespace LannoDor.Core.PlatformIntegrations
+{
+    /// <summary>
+    /// Compression of data.
+    /// </summary>
+    public interface ICompressionService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace LannoDor.Core.PlatformIntegrations
+{
+    /// <summary>
+    /// Integrity check of the device.
+    /// </summary>
+    public interface IDeviceIntegrityService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace LannoDor.Core.PlatformIntegrations
+{
+    /// <summary>
+    /// Stack of the screens shown.
+    /// </summary>
+    public interface INavigationStackService
+    {
+    }
+}

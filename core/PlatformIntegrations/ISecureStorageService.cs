@@ -1,0 +1,9 @@
+namespace LannoDor.Core.PlatformIntegrations
+{
+    /// <summary>
+    /// Storage of secrets.
+    /// </summary>
+    public interface ISecureStorageService
+    {
+    }
+}

@@ -1,0 +1,17 @@
+namespace LannoDor.Services
+{
+    /// <summary>
+    /// The app as the services it signs in to know it.
+    /// </summary>
+    public class AppInfo
+    {
+        private AppInfo(string appName)
+        {
+            AppName = appName;
+        }
+
+        public static AppInfo App { get; } = new AppInfo("LannoDor");
+
+        public string AppName { get; }
+    }
+}

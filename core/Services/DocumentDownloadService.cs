@@ -1,0 +1,86 @@
+using System.IO.Compression;
+using LannoDor.Client.Entities;
+using LannoDor.Core.PlatformIntegrations;
+using LannoDor.Database.Entities;
+using LannoDor.Database.Repositories;
+using MvvmCross;
+
+namespace LannoDor.Core.Services
+{
+    /// <summary>
+    /// A document's offline files live in Offline/{accountId}/{documentId} in the data folder; a
+    /// downloaded zip archive is unpacked there. The state of each download is kept as an
+    /// OfflineDocument in the local store.
+    /// </summary>
+    public class DocumentDownloadService : IDocumentDownloadService
+    {
+        private const int MaxRetries = 3;
+
+        private readonly IStorageLocationService _storageLocationService;
+        private readonly IAccountService _accountService;
+        private readonly EntityRepository _repository;
+
+        public DocumentDownloadService(IStorageLocationService storageLocationService, IAccountService accountService, EntityRepository repository)
+        {
+            _storageLocationService = storageLocationService;
+            _accountService = accountService;
+            _repository = repository;
+        }
+
+        public string GetOfflineFolder(Account account, Guid documentId) =>
+            Path.Combine(_storageLocationService.GetPersistentDataPath(), "Offline", account.Id, documentId.ToString());
+
+        public string GetOfflineFilePathFromUrl(Account account, Guid documentId, string url)
+        {
+            var folder = GetOfflineFolder(account, documentId);
+            Directory.CreateDirectory(folder);
+            var fileName = Path.GetFileName(new Uri(url).AbsolutePath);
+            return Path.Combine(folder, string.IsNullOrEmpty(fileName) ? documentId.ToString() : fileName);
+        }
+
+        public Task HandleFileDownloaded(Account account, Guid documentId, string filePath)
+        {
+            if (IsZipArchive(filePath))
+            {
+                ZipFile.ExtractToDirectory(filePath, Path.GetDirectoryName(filePath)!, true);
+            }
+
+            _repository.Save(documentId, new OfflineDocument { DocumentId = documentId, FilePath = filePath, Status = DownloadStatus.IsDownloaded });
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Queues the download again after a delay growing with each retry; after MaxRetries the
+        /// document is marked as in error.
+        /// </summary>
+        public async Task RetryDownload(Account account, string url, Guid documentId)
+        {
+            var offlineDocument = _repository.Get<OfflineDocument>(documentId) ?? new OfflineDocument { DocumentId = documentId };
+            offlineDocument.Retries++;
+            offlineDocument.Status = offlineDocument.Retries > MaxRetries ? DownloadStatus.IsDownloadInError : DownloadStatus.IsDownloadPending;
+            _repository.Save(documentId, offlineDocument);
+            if (offlineDocument.Status == DownloadStatus.IsDownloadInError)
+            {
+                return;
+            }
+
+            await Task.Delay(TimeSpan.FromSeconds(2 * offlineDocument.Retries));
+            var downloadService = Mvx.IoCProvider.Resolve<IPlatformDownloadService>();
+            await downloadService.QueueFileToDownload(url, documentId, account);
+            await downloadService.StartOrResumeSession();
+        }
+
+        /// <summary>
+        /// Path of a file unpacked from the document's offline archive (not checked for existence).
+        /// </summary>
+        public string GetFilePathFromArchive(Guid documentId, string fileName) =>
+            _accountService.Account == null ? null : Path.Combine(GetOfflineFolder(_accountService.Account, documentId), fileName);
+
+        private static bool IsZipArchive(string filePath)
+        {
+            using var file = File.OpenRead(filePath);
+            Span<byte> header = stackalloc byte[4];
+            return file.Read(header) == 4 && header[0] == 'P' && header[1] == 'K' && header[2] == 3 && header[3] == 4;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace LannoDor.Core.Services.Entities
+{
+    /// <summary>
+    /// Kind of device the app runs on.
+    /// </summary>
+    public enum FormFactor
+    {
+        Desktop
+    }
+}

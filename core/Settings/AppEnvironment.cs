@@ -1,0 +1,10 @@
+namespace LannoDor.Settings
+{
+    public enum AppEnvironment
+    {
+        DotNet,
+        Test,
+        Staging,
+        Production
+    }
+}

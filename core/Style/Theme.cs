@@ -1,0 +1,15 @@
+using System.Drawing;
+
+namespace LannoDor.Core.Style
+{
+    /// <summary>
+    /// The app's colours, for code that draws.
+    /// </summary>
+    public static class Theme
+    {
+        public static class Colors
+        {
+            public static Color Red { get; } = Color.FromArgb(0xD3, 0x2F, 0x2F);
+        }
+    }
+}

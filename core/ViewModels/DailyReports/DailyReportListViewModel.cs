@@ -1,0 +1,101 @@
+using System.Windows.Input;
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
+using LannoDor.Client.Entities;
+using LannoDor.Client.Entities.DailyReport;
+using LannoDor.Core.Models;
+using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels.DailyReports.Entities;
+using LannoDor.Core.ViewModels.DailyReports.Modals;
+using LannoDor.Core.ViewModels.DailyReports.Popovers;
+
+namespace LannoDor.Core.ViewModels.DailyReports
+{
+    /// <summary>
+    /// A project's daily reports by week, newest first, filtered by date.
+    /// </summary>
+    public class DailyReportListViewModel : BaseViewModel, IMvxViewModel<Project>
+    {
+        private readonly IDailyReportService _service;
+        private readonly IMvxNavigationService _navigation;
+        private List<DailyReportWeekGroupViewModel> _weekGroups = new();
+        private DailyReportFilters _filters = new();
+
+        public DailyReportListViewModel(IDailyReportService service, IMvxNavigationService navigation)
+        {
+            _service = service;
+            _navigation = navigation;
+            SelectDailyReportCommand = new MvxAsyncCommand<DailyReportViewModel>(
+                row => _navigation.Navigate<DailyReportDetailViewModel, DailyReport>(row.Report), row => row != null);
+            AddCommand = new MvxAsyncCommand(Add);
+            ShowFiltersCommand = new MvxAsyncCommand<object>(view =>
+                _navigation.ShowPopover<DailyReportListFilterViewModel, DailyReportListViewModel>(this, this, view));
+            RefreshCommand = new MvxAsyncCommand(Load);
+        }
+
+        public Project Project { get; private set; }
+
+        public DailyReportFilters Filters
+        {
+            get => _filters;
+            private set
+            {
+                SetProperty(ref _filters, value);
+                RaisePropertyChanged(nameof(IsFiltered));
+            }
+        }
+
+        public bool IsFiltered => !Filters.IsEmpty;
+
+        public List<DailyReportWeekGroupViewModel> WeekGroups
+        {
+            get => _weekGroups;
+            private set => SetProperty(ref _weekGroups, value);
+        }
+
+        public ICommand SelectDailyReportCommand { get; }
+
+        public ICommand AddCommand { get; }
+
+        public ICommand ShowFiltersCommand { get; }
+
+        public ICommand RefreshCommand { get; }
+
+        public void Prepare(Project project) => Project = project;
+
+        public override Task Initialize() => Load();
+
+        /// <summary>
+        /// Back from a report, the list shows what changed there.
+        /// </summary>
+        public override void ViewWillAppear(bool isNew = false)
+        {
+            if (!isNew)
+                RefreshCommand.Execute(null);
+        }
+
+        public Task ApplyFilters(DailyReportFilters filters)
+        {
+            Filters = filters;
+            return Load();
+        }
+
+        private async Task Load()
+        {
+            var reports = await _service.GetReports(Project.Id, Filters);
+            WeekGroups = reports.GroupBy(r => DailyReportWeekGroupViewModel.WeekStartOf(r.Date))
+                .Select(week => new DailyReportWeekGroupViewModel(week.Key, week.Select(r => new DailyReportViewModel(r)).ToList()))
+                .ToList();
+        }
+
+        private async Task Add()
+        {
+            var created = await _navigation.Navigate<CreateOrEditDailyReportViewModel, DailyReport, DailyReport>(new DailyReport { ProjectId = Project.Id });
+            if (created == null)
+                return;
+            await Load();
+            await _navigation.Navigate<DailyReportDetailViewModel, DailyReport>(created);
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System.Globalization;
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+using LannoDor.Core.Services;
+
+namespace LannoDor.Core.ViewModels.Preferences
+{
+    /// <summary>
+    /// Popover choosing the language of the app's texts; the screen that opened it shows them
+    /// again in that language.
+    /// </summary>
+    public class LanguageMenuViewModel : BaseViewModel
+    {
+        private readonly PreferencesService _preferences;
+        private readonly IMvxNavigationService _navigationService;
+
+        public LanguageMenuViewModel(PreferencesService preferences, IMvxNavigationService navigationService)
+        {
+            _preferences = preferences;
+            _navigationService = navigationService;
+            SelectLanguageCommand = new MvxAsyncCommand<CultureInfo>(SelectLanguage);
+            CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
+        }
+
+        public IReadOnlyList<CultureInfo> Languages => PreferencesService.Languages;
+
+        public CultureInfo SelectedLanguage => _preferences.CurrentLanguage;
+
+        public MvxAsyncCommand<CultureInfo> SelectLanguageCommand { get; }
+
+        public MvxAsyncCommand CloseCommand { get; }
+
+        private async Task SelectLanguage(CultureInfo language)
+        {
+            _preferences.SetLanguage(language);
+            await _navigationService.Close(this);
+            if (CallingViewModel is BaseViewModel caller)
+            {
+                await caller.RaiseAllPropertiesChanged();
+            }
+        }
+    }
+}

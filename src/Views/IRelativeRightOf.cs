@@ -1,0 +1,9 @@
+namespace LannoDor.Views
+{
+    /// <summary>
+    /// The popover is placed right of the element that opened it.
+    /// </summary>
+    public interface IRelativeRightOf
+    {
+    }
+}

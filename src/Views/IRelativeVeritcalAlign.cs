@@ -1,0 +1,7 @@
+namespace LannoDor.Views
+{
+    public interface IRelativeVeritcalAlign
+    {
+        VerticalAlignWith VerticalAlign { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace LannoDor.Views
+{
+    /// <summary>
+    /// A popover shown in this view's context is placed over the view's popup container.
+    /// </summary>
+    public interface IUsePopupContainerForPlacement
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace LannoDor.Views
+{
+    public enum VerticalAlignWith
+    {
+        TopOf,
+        BottomOf
+    }
+}

@@ -1,0 +1,39 @@
+using LannoDor.Client.Api.Http;
+using LannoDor.Client.Entities;
+using LannoDor.Core.PresentationHints;
+using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels;
+
+namespace LannoDor.Core.Tests
+{
+    public class HomeTests
+    {
+        [Fact]
+        public async Task HomeListsTheProjectsTheAccountHasOnTheServerAfterASync()
+        {
+            await using var app = await ServerFixture.StartAsync();
+            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
+            var project = new Project { Id = Guid.NewGuid(), AccountId = "1", Name = "Tower A" };
+            await app.Resolve<ApiClient>().Put("projects", project.Id.ToString(), project);
+
+            var (home, _) = await SignInTests.Open<HomeViewModel>();
+
+            Assert.Equal(project.Id, Assert.Single(home.Projects).Id);
+        }
+
+        [Fact]
+        public async Task SignOutReturnsToTheSignInScreenAndForgetsTheStoredSession()
+        {
+            await using var app = await ServerFixture.StartAsync();
+            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
+            var (menu, shown) = await SignInTests.Open<MenuViewModel>();
+
+            await menu.SignOutCommand.ExecuteAsync();
+
+            var hint = Assert.IsType<ShowViewModelAndClearTopHint>(shown.Last());
+            Assert.Equal(typeof(LoginViewModel), hint.MvxViewModelRequest.ViewModelType);
+            app.StartApp();
+            Assert.Null(app.Resolve<IAccountService>().Account);
+        }
+    }
+}

@@ -1,0 +1,144 @@
+using LannoDor.Client.Entities.IssueTracking;
+using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels.IssueTracking;
+using LannoDor.Core.ViewModels.IssueTracking.Modals;
+using MvvmCross;
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+using MvvmCross.Presenters;
+using MvvmCross.ViewModels;
+using MvvmCross.Views;
+
+namespace LannoDor.Core.Tests
+{
+    public class IssueTests
+    {
+        private readonly List<IMvxViewModel> _shown = [];
+
+        [Fact]
+        public async Task AnIssueCreatedWithATitleAndAPriorityIsSavedAndListsFirstInItsGroup()
+        {
+            await using var app = await StartSignedIn();
+            var list = await OpenList();
+            await Create(list, "Crack in slab");
+            await Create(list, "Missing handrail", IssuePriority.High);
+
+            var first = list.WithGroupNumberDescending.First(i => i.Status == IssueStatus.New);
+            Assert.Equal((2, "Missing handrail", IssuePriority.High), (first.Number, first.Title, first.Priority));
+        }
+
+        [Fact]
+        public async Task AnIssueWithAnEmptyTitleIsRefusedWithItsMessage()
+        {
+            await using var app = await StartSignedIn();
+            var list = await OpenList();
+            var detail = await Create(list, " ");
+
+            Assert.Equal("Enter a title for the issue.", detail.ErrorMessage);
+            await list.RefreshCommand.ExecuteAsync();
+            Assert.Empty(list.AllIssues);
+        }
+
+        [Fact]
+        public async Task ChangingTheAssigneeAddsAHistoryEventNamingTheOldAndNewAssignee()
+        {
+            await using var app = await StartSignedIn();
+            var detail = await OpenNewIssue();
+            await Select<IssueSelectAssigneeViewModel, IssueAssignee>(detail.SelectAssigneeCommand, detail.Lookups.Assignees.Single(a => a.Id == "1"));
+            await Select<IssueSelectAssigneeViewModel, IssueAssignee>(detail.SelectAssigneeCommand, detail.Lookups.Assignees.Single(a => a.Id == "2"));
+
+            await detail.HistoryCommand.ExecuteAsync();
+            var change = Shown<IssueHistoryViewModel>().Entries.First();
+            Assert.Equal(("assignee", "Dana Demo", "Sam Site"), (change.Field, change.OldValue, change.NewValue));
+        }
+
+        [Fact]
+        public async Task ClosingAnIssueMovesItOutOfTheOpenFilter()
+        {
+            await using var app = await StartSignedIn();
+            var detail = await OpenNewIssue();
+            await detail.CloseIssueCommand.ExecuteAsync();
+            await Shown<IssueCloseViewModel>().CloseIssueCommand.ExecuteAsync();
+
+            var list = Shown<IssuesViewModel>();
+            await list.RefreshCommand.ExecuteAsync();
+            Assert.Equal(IssueStatus.Closed, Assert.Single(list.AllIssues).Status);
+            Assert.Empty(list.NoGroupNumberDescending);
+        }
+
+        [Fact]
+        public async Task ACommentAppearsWithItsAuthorAndDate()
+        {
+            await using var app = await StartSignedIn();
+            var detail = await OpenNewIssue();
+            await detail.CommentsCommand.ExecuteAsync();
+            var comments = Shown<IssueCommentViewModel>();
+            comments.Text = "Fixed by Friday";
+            await comments.SendCommand.ExecuteAsync();
+
+            var comment = Assert.Single(comments.Comments);
+            Assert.Equal(("Fixed by Friday", "Dana Demo", DateTime.Today), (comment.Text, comment.AuthorName, comment.Date.LocalDateTime.Date));
+        }
+
+        private T Shown<T>() => _shown.OfType<T>().Last();
+
+        private async Task<IssuesViewModel> OpenList()
+        {
+            await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<IssuesViewModel, Guid>(Guid.NewGuid());
+            return Shown<IssuesViewModel>();
+        }
+
+        /// <summary>
+        /// Creates an issue through the list's new-issue steps; returns its detail.
+        /// </summary>
+        private async Task<IssueDetailViewModel> Create(IssuesViewModel list, string title, IssuePriority priority = IssuePriority.None)
+        {
+            await list.CreateIssueCommand.ExecuteAsync();
+            await Shown<IssueSelectCategoryViewModel>().SelectCommand.ExecuteAsync();
+            var detail = Shown<IssueDetailViewModel>();
+            detail.Title = title;
+            await Select<IssueSelectPriorityViewModel, IssuePriority>(detail.SelectPriorityCommand, priority);
+            await detail.SaveCommand.ExecuteAsync();
+            await list.RefreshCommand.ExecuteAsync();
+            return detail;
+        }
+
+        private async Task<IssueDetailViewModel> OpenNewIssue()
+        {
+            var list = await OpenList();
+            await Create(list, "Leak");
+            await list.OpenIssueCommand.ExecuteAsync(list.AllIssues.Single());
+            return Shown<IssueDetailViewModel>();
+        }
+
+        private async Task Select<TModal, T>(MvxAsyncCommand open, T option) where TModal : IssueSelectModalViewModel<T>
+        {
+            await open.ExecuteAsync();
+            await Shown<TModal>().SelectCommand.ExecuteAsync(option);
+        }
+
+        private async Task<ServerFixture> StartSignedIn()
+        {
+            var app = await ServerFixture.StartAsync();
+            var ioc = Mvx.IoCProvider;
+            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
+            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new RecordingPresenter(_shown)));
+            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
+            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
+            return app;
+        }
+
+        private class RecordingPresenter(List<IMvxViewModel> shown) : IMvxViewPresenter
+        {
+            public Task<bool> Show(MvxViewModelRequest request)
+            {
+                shown.Add(((MvxViewModelInstanceRequest)request).ViewModelInstance);
+                return Task.FromResult(true);
+            }
+
+            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(true);
+
+            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using System.Globalization;
+using LannoDor.Client.Api.Http;
+using LannoDor.Client.Entities;
+using LannoDor.Core.DownloadCacheEx;
+using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels;
+using LannoDor.Core.ViewModels.Preferences;
+using MvvmCross;
+using MvvmCross.Localization;
+using MvvmCross.Navigation;
+using MvvmCross.Plugin.ResxLocalization;
+using MvvmCross.Presenters;
+using MvvmCross.ViewModels;
+using MvvmCross.Views;
+
+namespace LannoDor.Core.Tests
+{
+    public class PreferencesTests
+    {
+        private readonly List<Type> _shown = [];
+
+        [Fact]
+        public async Task ChangingThePasswordLetsTheAccountSignInWithTheNewOne()
+        {
+            await using var app = await StartSignedIn();
+            var vm = Create<ChangePasswordViewModel>();
+            vm.CurrentPassword = "demo";
+            vm.NewPassword = vm.ConfirmPassword = "n3w";
+            await vm.ChangePasswordCommand.ExecuteAsync();
+
+            Assert.Null(vm.ErrorMessage);
+            Assert.False(await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo"));
+            Assert.True(await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "n3w"));
+        }
+
+        [Fact]
+        public async Task AWrongCurrentPasswordOrADifferentConfirmationIsRefused()
+        {
+            await using var app = await StartSignedIn();
+            var vm = Create<ChangePasswordViewModel>();
+            vm.CurrentPassword = "wrong";
+            vm.NewPassword = vm.ConfirmPassword = "n3w";
+            await vm.ChangePasswordCommand.ExecuteAsync();
+            Assert.Equal(vm.Localize("change_password_wrong_current"), vm.ErrorMessage);
+
+            vm.CurrentPassword = "demo";
+            vm.ConfirmPassword = "other";
+            await vm.ChangePasswordCommand.ExecuteAsync();
+            Assert.Equal(vm.Localize("change_password_mismatch"), vm.ErrorMessage);
+            Assert.True(await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo"));
+        }
+
+        [Fact]
+        public async Task AnEditedProfileNameReadsBackFromTheServer()
+        {
+            await using var app = await StartSignedIn();
+            var vm = Create<EditProfileViewModel>();
+            vm.FirstName = "Dora";
+            await vm.SaveCommand.ExecuteAsync();
+
+            Assert.Equal("Dora", (await app.Resolve<ApiClient>().Get<Account>("api/accounts/1")).FirstName);
+        }
+
+        [Fact]
+        public async Task ChoosingALanguageChangesTheTextOfTheLanguageBinder()
+        {
+            await using var app = await StartSignedIn();
+            var binder = app.Resolve<IMvxLanguageBinder>();
+
+            await Create<SelectLanguageViewModel>().SelectLanguageCommand.ExecuteAsync(new CultureInfo("en"));
+            Assert.Equal("Language", binder.GetText("preferences_language"));
+            await Create<SelectLanguageViewModel>().SelectLanguageCommand.ExecuteAsync(new CultureInfo("fr"));
+            Assert.Equal("Langue", binder.GetText("preferences_language"));
+        }
+
+        [Fact]
+        public async Task ClearingTheCacheRemovesTheDownloadedFilesAndReportsZero()
+        {
+            await using var app = await StartSignedIn();
+            var client = app.Resolve<ApiClient>();
+            await client.PutFile("sheet-1", [1, 2, 3]);
+            var path = await app.Resolve<ILannoDorFileDownloadCache>().GetOrDownloadFile(client.FileUrl("sheet-1").AbsoluteUri);
+
+            var vm = Create<CacheSettingsViewModel>();
+            Assert.Equal(3, vm.CacheSize);
+            await vm.ClearCacheCommand.ExecuteAsync();
+            Assert.False(File.Exists(path));
+            Assert.Equal(0, vm.CacheSize);
+        }
+
+        [Fact]
+        public async Task OnTheFreePlanCustomFormsShowTheProAdScreen()
+        {
+            await using var app = await StartSignedIn();
+            await Create<PreferencesViewModel>().CustomFormsCommand.ExecuteAsync();
+
+            Assert.Equal([typeof(CustomFormsProAdViewModel)], _shown);
+        }
+
+        private static T Create<T>() where T : class => Mvx.IoCProvider.IoCConstruct<T>();
+
+        /// <summary>
+        /// Signs the demo account in, with the text provider and navigation Setup registers; the
+        /// presenter records the view models shown.
+        /// </summary>
+        private async Task<ServerFixture> StartSignedIn()
+        {
+            var app = await ServerFixture.StartAsync();
+            var ioc = Mvx.IoCProvider;
+            ioc.RegisterSingleton<IMvxTextProvider>(new MvxResxTextProvider(Strings.ResourceManager));
+            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
+            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new RecordingPresenter(_shown)));
+            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
+            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
+            return app;
+        }
+
+        private class RecordingPresenter(List<Type> shown) : IMvxViewPresenter
+        {
+            public Task<bool> Show(MvxViewModelRequest request)
+            {
+                shown.Add(request.ViewModelType);
+                return Task.FromResult(true);
+            }
+
+            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(true);
+
+            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
+        }
+    }
+}
