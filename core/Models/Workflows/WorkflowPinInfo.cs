@@ -10,22 +10,12 @@ namespace LannoDor.Core.Models.Workflows
     /// </summary>
     public class WorkflowPinInfo : MvxNotifyPropertyChanged
     {
-        private Workflow _workflow;
-
         public WorkflowPinInfo(Workflow workflow)
         {
             Workflow = workflow;
         }
 
-        public Workflow Workflow
-        {
-            get => _workflow;
-            set
-            {
-                _workflow = value;
-                RaiseAllPropertiesChanged();
-            }
-        }
+        public Workflow Workflow { get; }
 
         public Guid WorkflowId => Workflow.Id;
         public string Status => Workflow.Status;

@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -46,9 +45,9 @@ namespace LannoDor.Core.ViewModels.DailyReports
             private set => SetProperty(ref _error, value);
         }
 
-        public ICommand SaveCommand { get; }
+        public MvxAsyncCommand SaveCommand { get; }
 
-        public ICommand CancelCommand { get; }
+        public MvxAsyncCommand CancelCommand { get; }
 
         public TaskCompletionSource<object> CloseCompletionSource { get; set; }
 

@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
@@ -111,23 +110,23 @@ namespace LannoDor.Core.ViewModels.DailyReports
             private set => SetProperty(ref _error, value);
         }
 
-        public ICommand SaveCommand { get; }
+        public MvxAsyncCommand SaveCommand { get; }
 
-        public ICommand SubmitCommand { get; }
+        public MvxAsyncCommand SubmitCommand { get; }
 
-        public ICommand ApproveCommand { get; }
+        public MvxAsyncCommand ApproveCommand { get; }
 
-        public ICommand RejectCommand { get; }
+        public MvxAsyncCommand RejectCommand { get; }
 
-        public ICommand EditCommand { get; }
+        public MvxAsyncCommand EditCommand { get; }
 
-        public ICommand DeleteCommand { get; }
+        public MvxAsyncCommand DeleteCommand { get; }
 
-        public ICommand ShowMenuCommand { get; }
+        public MvxAsyncCommand<object> ShowMenuCommand { get; }
 
-        public ICommand ShowAddMenuCommand { get; }
+        public MvxAsyncCommand<object> ShowAddMenuCommand { get; }
 
-        public ICommand ShowJumpToCommand { get; }
+        public MvxAsyncCommand<object> ShowJumpToCommand { get; }
 
         public void Prepare(DailyReport report) => Report = report;
 

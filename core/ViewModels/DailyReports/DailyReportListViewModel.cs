@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -54,13 +53,13 @@ namespace LannoDor.Core.ViewModels.DailyReports
             private set => SetProperty(ref _weekGroups, value);
         }
 
-        public ICommand SelectDailyReportCommand { get; }
+        public MvxAsyncCommand<DailyReportViewModel> SelectDailyReportCommand { get; }
 
-        public ICommand AddCommand { get; }
+        public MvxAsyncCommand AddCommand { get; }
 
-        public ICommand ShowFiltersCommand { get; }
+        public MvxAsyncCommand<object> ShowFiltersCommand { get; }
 
-        public ICommand RefreshCommand { get; }
+        public MvxAsyncCommand RefreshCommand { get; }
 
         public void Prepare(Project project) => Project = project;
 

@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 
@@ -14,6 +13,6 @@ namespace LannoDor.Core.ViewModels.DailyReports
             CloseCommand = new MvxAsyncCommand(() => navigation.Close(this));
         }
 
-        public ICommand CloseCommand { get; }
+        public MvxAsyncCommand CloseCommand { get; }
     }
 }

@@ -14,6 +14,7 @@ namespace LannoDor.Core.ViewModels.IssueTracking
     {
         private readonly IMvxNavigationService _navigationService;
         private EditIssueListModalViewModel _list;
+        private IssueCategory _value;
 
         public IssuesCategoryContextMenuViewModel(IMvxNavigationService navigationService)
         {
@@ -30,7 +31,11 @@ namespace LannoDor.Core.ViewModels.IssueTracking
             });
         }
 
-        public IssueCategory Value { get; set; }
+        public IssueCategory Value
+        {
+            get => _value;
+            set => SetProperty(ref _value, value);
+        }
 
         public MvxAsyncCommand RenameCommand { get; }
 

@@ -6,8 +6,7 @@ using LannoDor.Core.Services;
 namespace LannoDor.Core.ViewModels.Preferences
 {
     /// <summary>
-    /// Popover choosing the language of the app's texts; the screen that opened it shows them
-    /// again in that language.
+    /// Popover choosing the language of the app's texts, kept in the preferences.
     /// </summary>
     public class LanguageMenuViewModel : BaseViewModel
     {
@@ -34,10 +33,6 @@ namespace LannoDor.Core.ViewModels.Preferences
         {
             _preferences.SetLanguage(language);
             await _navigationService.Close(this);
-            if (CallingViewModel is BaseViewModel caller)
-            {
-                await caller.RaiseAllPropertiesChanged();
-            }
         }
     }
 }

@@ -16,7 +16,5 @@ namespace LannoDor.Core.ViewModels.Workflows
         public string Name { get; }
 
         public IEnumerable<WorkflowViewModel> Workflows { get; }
-
-        public override string ToString() => Name;
     }
 }

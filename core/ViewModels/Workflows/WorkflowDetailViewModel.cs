@@ -125,11 +125,11 @@ namespace LannoDor.Core.ViewModels.Workflows
 
         public ICommand ShowItemMenuCommand { get; }
 
-        public ICommand ShowHistoryFiltersCommand { get; }
+        public MvxAsyncCommand<object> ShowHistoryFiltersCommand { get; }
 
         public ICommand EditReferenceNumberCommand { get; }
 
-        public ICommand AttachFilesCommand { get; }
+        public MvxAsyncCommand AttachFilesCommand { get; }
 
         public void Prepare(WorkflowViewModel parameter)
         {

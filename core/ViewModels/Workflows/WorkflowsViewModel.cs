@@ -22,6 +22,7 @@ namespace LannoDor.Core.ViewModels.Workflows
         private List<GroupedWorkflowsViewModel> _groups = new();
         private List<WorkflowFilterItemViewModel> _filters = new();
         private WorkflowDropdownItem<WorkflowGroupBy> _selectedGroupBy;
+        private Project _project;
 
         public WorkflowsViewModel(WorkflowService workflowService, IMvxNavigationService navigationService)
         {
@@ -42,8 +43,6 @@ namespace LannoDor.Core.ViewModels.Workflows
                 view => _navigationService.ShowPopover<WorkflowFiltersViewModel, List<WorkflowFilterItemViewModel>>(this, Filters, view));
             RefreshCommand = new MvxAsyncCommand(Load);
         }
-
-        public Project Project { get; private set; }
 
         public List<WorkflowDropdownItem<WorkflowGroupBy>> GroupByOptions { get; }
 
@@ -79,19 +78,19 @@ namespace LannoDor.Core.ViewModels.Workflows
 
         public ICommand SelectGroupByCommand { get; }
 
-        public ICommand SelectionChangedCommand { get; }
+        public MvxAsyncCommand<WorkflowViewModel> SelectionChangedCommand { get; }
 
         public ICommand ShowFiltersCommand { get; }
 
         public ICommand RefreshCommand { get; }
 
-        public void Prepare(Project parameter) => Project = parameter;
+        public void Prepare(Project parameter) => _project = parameter;
 
         public override Task Initialize() => Load();
 
         private async Task Load()
         {
-            _workflows = (await _workflowService.GetWorkflows(Project.Id)).OrderBy(w => w.Number).Select(w => new WorkflowViewModel(w)).ToList();
+            _workflows = (await _workflowService.GetWorkflows(_project.Id)).OrderBy(w => w.Number).Select(w => new WorkflowViewModel(w)).ToList();
             var items = _workflows.Cast<object>().ToList();
             Filters = new List<WorkflowFilterItemViewModel>
             {

@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using LannoDor.Client.Entities.DailyReport;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Interfaces;
@@ -31,6 +30,7 @@ namespace LannoDor.Core.ViewModels.DailyReports.Groups
             {
                 owner.Report.NoneSections ^= section;
                 RaisePropertyChanged(nameof(IsNone));
+                AddCommand.RaiseCanExecuteChanged();
             }, () => !IsReadOnly);
         }
 
@@ -54,15 +54,15 @@ namespace LannoDor.Core.ViewModels.DailyReports.Groups
             }
         }
 
-        public ICommand AddCommand { get; }
+        public MvxAsyncCommand AddCommand { get; }
 
-        public ICommand ItemSelectedCommand { get; }
+        public MvxAsyncCommand<IBaseReportItem> ItemSelectedCommand { get; }
 
-        public ICommand DeleteItemCommand { get; }
+        public MvxAsyncCommand<IBaseReportItem> DeleteItemCommand { get; }
 
-        public ICommand ShowNotesCommand { get; }
+        public MvxAsyncCommand<NotesCommandParams> ShowNotesCommand { get; }
 
-        public ICommand ToggleNoneCommand { get; }
+        public MvxCommand ToggleNoneCommand { get; }
 
         /// <summary>
         /// The view model of an item: deliveries and visitors have their own.

@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -41,9 +40,9 @@ namespace LannoDor.Core.ViewModels.DailyReports.Modals
             private set => SetProperty(ref _error, value);
         }
 
-        public ICommand SaveCommand { get; }
+        public MvxAsyncCommand SaveCommand { get; }
 
-        public ICommand CloseCommand { get; }
+        public MvxAsyncCommand CloseCommand { get; }
 
         public TaskCompletionSource<object> CloseCompletionSource { get; set; }
 

@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -42,9 +41,9 @@ namespace LannoDor.Core.ViewModels.DailyReports.Modals
             private set => SetProperty(ref _error, value);
         }
 
-        public ICommand ConfirmCommand { get; }
+        public MvxAsyncCommand ConfirmCommand { get; }
 
-        public ICommand CancelCommand { get; }
+        public MvxAsyncCommand CancelCommand { get; }
 
         public TaskCompletionSource<object> CloseCompletionSource { get; set; }
 

@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -19,9 +18,9 @@ namespace LannoDor.Core.ViewModels.DailyReports.Modals
 
         public DailyReport Report { get; private set; }
 
-        public ICommand ConfirmCommand { get; }
+        public MvxAsyncCommand ConfirmCommand { get; }
 
-        public ICommand CancelCommand { get; }
+        public MvxAsyncCommand CancelCommand { get; }
 
         public TaskCompletionSource<object> CloseCompletionSource { get; set; }
 

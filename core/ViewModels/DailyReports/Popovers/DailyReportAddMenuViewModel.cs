@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -24,7 +23,7 @@ namespace LannoDor.Core.ViewModels.DailyReports.Popovers
 
         public IEnumerable<SectionViewModel> Sections => _report.Sections;
 
-        public ICommand SelectCommand { get; }
+        public MvxAsyncCommand<SectionViewModel> SelectCommand { get; }
 
         public void Prepare(DailyReportDetailViewModel report) => _report = report;
     }

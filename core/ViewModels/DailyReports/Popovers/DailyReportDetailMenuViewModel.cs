@@ -24,17 +24,17 @@ namespace LannoDor.Core.ViewModels.DailyReports.Popovers
 
         public bool CanEdit => _report.CanEdit;
 
-        public ICommand EditCommand { get; }
+        public MvxAsyncCommand EditCommand { get; }
 
-        public ICommand DeleteCommand { get; }
+        public MvxAsyncCommand DeleteCommand { get; }
 
-        public ICommand ExpandAllCommand { get; }
+        public MvxAsyncCommand ExpandAllCommand { get; }
 
-        public ICommand CollapseAllCommand { get; }
+        public MvxAsyncCommand CollapseAllCommand { get; }
 
         public void Prepare(DailyReportDetailViewModel report) => _report = report;
 
-        private ICommand CloseThen(Action action) => new MvxAsyncCommand(async () =>
+        private MvxAsyncCommand CloseThen(Action action) => new MvxAsyncCommand(async () =>
         {
             await _navigation.Close(this);
             action();

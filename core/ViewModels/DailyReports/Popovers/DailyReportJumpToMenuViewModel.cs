@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
@@ -24,7 +23,7 @@ namespace LannoDor.Core.ViewModels.DailyReports.Popovers
 
         public IEnumerable<SectionViewModel> Sections { get; private set; }
 
-        public ICommand SelectCommand { get; }
+        public MvxAsyncCommand<SectionViewModel> SelectCommand { get; }
 
         public void Prepare(DailyReportDetailViewModel report) => Sections = report.Sections;
     }

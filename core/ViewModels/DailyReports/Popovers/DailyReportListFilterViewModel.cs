@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -28,7 +27,7 @@ namespace LannoDor.Core.ViewModels.DailyReports.Popovers
                     DateAfter = IsAfter ? Date : null,
                     DateBefore = IsBefore ? Date : null
                 });
-            }, () => Date != null);
+            });
             ClearCommand = new MvxAsyncCommand(async () =>
             {
                 await navigation.Close(this);
@@ -65,9 +64,9 @@ namespace LannoDor.Core.ViewModels.DailyReports.Popovers
             set => SetProperty(ref _date, value);
         }
 
-        public ICommand ApplyCommand { get; }
+        public MvxAsyncCommand ApplyCommand { get; }
 
-        public ICommand ClearCommand { get; }
+        public MvxAsyncCommand ClearCommand { get; }
 
         public void Prepare(DailyReportListViewModel list)
         {

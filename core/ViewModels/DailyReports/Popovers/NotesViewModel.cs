@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -32,7 +31,7 @@ namespace LannoDor.Core.ViewModels.DailyReports.Popovers
 
         public bool CanEdit => _report.CanEdit;
 
-        public ICommand SaveCommand { get; }
+        public MvxAsyncCommand SaveCommand { get; }
 
         public void Prepare((DailyReportDetailViewModel Report, NotesCommandParams Item) parameter)
         {

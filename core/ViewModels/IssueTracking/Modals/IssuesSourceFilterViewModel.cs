@@ -18,14 +18,14 @@ namespace LannoDor.Core.ViewModels.IssueTracking.Modals
         public void Prepare(IssuesViewModel list)
         {
             var documents = list.AllIssues.Select(i => i.Issue.Location).Where(l => l != null)
-                .GroupBy(l => l.DocumentId).Select(g => (Id: (Guid?)g.Key, g.First().DocumentName)).OrderBy(d => d.DocumentName);
-            Sources = documents.Prepend((null, Strings.issue_source_all)).Select(d => new FilterItemViewModel(d.Item2, false, list.Filter.DocumentId == d.Item1, selected =>
+                .GroupBy(l => l.DocumentId).Select(g => (Id: (Guid?)g.Key, Name: g.First().DocumentName)).OrderBy(d => d.Name);
+            Sources = documents.Prepend((null, Strings.issue_source_all)).Select(d => new FilterItemViewModel(d.Name, false, list.Filter.DocumentId == d.Id, selected =>
             {
                 if (!selected)
                     return;
-                list.Filter.DocumentId = d.Item1;
+                list.Filter.DocumentId = d.Id;
                 list.Filter.RaiseChanged();
-                _navigationService.Close(this);
+                _ = _navigationService.Close(this);
             })).ToList();
         }
     }
