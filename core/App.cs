@@ -30,6 +30,7 @@ namespace LannoDor.Core
             ioc.LazyConstructAndRegisterSingleton<IFeatureService, FeatureService>();
             ioc.LazyConstructAndRegisterSingleton<ApplicationService, ApplicationService>();
             ioc.LazyConstructAndRegisterSingleton<AnnotationService, AnnotationService>();
+            ioc.LazyConstructAndRegisterSingleton<DocumentOrientationService, DocumentOrientationService>();
 
             // data services
             ioc.LazyConstructAndRegisterSingleton<AppSettings, AppSettings>();
@@ -43,9 +44,15 @@ namespace LannoDor.Core
             ioc.LazyConstructAndRegisterSingleton<DocumentDownloadService, DocumentDownloadService>();
             ioc.LazyConstructAndRegisterSingleton<IDocumentDownloadService>(() => ioc.Resolve<DocumentDownloadService>());
             ioc.LazyConstructAndRegisterSingleton<ILannoDorFileDownloadCache, LannoDorFileDownloadCache>();
+            ioc.LazyConstructAndRegisterSingleton<DocumentService, DocumentService>();
+            ioc.LazyConstructAndRegisterSingleton<FavoritesService, FavoritesService>();
             ioc.LazyConstructAndRegisterSingleton<PreferencesService, PreferencesService>();
             ioc.LazyConstructAndRegisterSingleton<WorkflowService, WorkflowService>();
             ioc.LazyConstructAndRegisterSingleton<IssueService, IssueService>();
+            ioc.LazyConstructAndRegisterSingleton<HyperlinkService, HyperlinkService>();
+            ioc.LazyConstructAndRegisterSingleton<DocumentViewerService, DocumentViewerService>();
+            // Each photo screen gets its own: it holds the photos the screen shows.
+            ioc.RegisterType<PhotoService, PhotoService>();
             ioc.LazyConstructAndRegisterSingleton<IDailyReportService, DailyReportService>();
             ioc.LazyConstructAndRegisterSingleton<CustomFormDataService, CustomFormDataService>();
 

@@ -541,5 +541,331 @@ namespace LannoDor.Core
         public static string issue_no_category => ResourceManager.GetString("issue_no_category", Culture);
 
         public static string issue_count => ResourceManager.GetString("issue_count", Culture);
+
+        public static string photos_title => ResourceManager.GetString("photos_title", Culture);
+
+        public static string photo_add => ResourceManager.GetString("photo_add", Culture);
+
+        public static string photo_take => ResourceManager.GetString("photo_take", Culture);
+
+        public static string photo_add_files => ResourceManager.GetString("photo_add_files", Culture);
+
+        public static string photo_source => ResourceManager.GetString("photo_source", Culture);
+
+        public static string photo_source_all => ResourceManager.GetString("photo_source_all", Culture);
+
+        public static string photo_source_camera => ResourceManager.GetString("photo_source_camera", Culture);
+
+        public static string photo_source_file => ResourceManager.GetString("photo_source_file", Culture);
+
+        public static string photo_error_not_an_image => ResourceManager.GetString("photo_error_not_an_image", Culture);
+
+        public static string photo_share => ResourceManager.GetString("photo_share", Culture);
+
+        public static string photo_annotate => ResourceManager.GetString("photo_annotate", Culture);
+
+        public static string photo_full_screen => ResourceManager.GetString("photo_full_screen", Culture);
+
+        public static string photo_previous => ResourceManager.GetString("photo_previous", Culture);
+
+        public static string photo_next => ResourceManager.GetString("photo_next", Culture);
+
+        public static string photo_menu => ResourceManager.GetString("photo_menu", Culture);
+
+        public static string photo_remove => ResourceManager.GetString("photo_remove", Culture);
+
+        public static string photo_done => ResourceManager.GetString("photo_done", Culture);
+
+        public static string camera_none_found => ResourceManager.GetString("camera_none_found", Culture);
+
+        public static string camera_find => ResourceManager.GetString("camera_find", Culture);
+
+        public static string camera_retry => ResourceManager.GetString("camera_retry", Culture);
+
+        public static string camera_take => ResourceManager.GetString("camera_take", Culture);
+
+        public static string camera_take_annotate => ResourceManager.GetString("camera_take_annotate", Culture);
+
+        public static string contextmenu_annotation_paste_on_all_documents => ResourceManager.GetString("contextmenu_annotation_paste_on_all_documents", Culture);
+
+        public static string contextmenu_annotation_paste_on_all_pages => ResourceManager.GetString("contextmenu_annotation_paste_on_all_pages", Culture);
+
+        public static string viewer_search => ResourceManager.GetString("viewer_search", Culture);
+
+        public static string viewer_search_clear => ResourceManager.GetString("viewer_search_clear", Culture);
+
+        public static string viewer_search_results => ResourceManager.GetString("viewer_search_results", Culture);
+
+        public static string viewer_rotate => ResourceManager.GetString("viewer_rotate", Culture);
+
+        public static string viewer_fit_page => ResourceManager.GetString("viewer_fit_page", Culture);
+
+        public static string viewer_info => ResourceManager.GetString("viewer_info", Culture);
+
+        public static string viewer_info_project => ResourceManager.GetString("viewer_info_project", Culture);
+
+        public static string viewer_info_folder => ResourceManager.GetString("viewer_info_folder", Culture);
+
+        public static string viewer_info_size => ResourceManager.GetString("viewer_info_size", Culture);
+
+        public static string viewer_revisions => ResourceManager.GetString("viewer_revisions", Culture);
+
+        public static string viewer_share => ResourceManager.GetString("viewer_share", Culture);
+
+        public static string viewer_share_view => ResourceManager.GetString("viewer_share_view", Culture);
+
+        public static string viewer_share_email => ResourceManager.GetString("viewer_share_email", Culture);
+
+        public static string viewer_share_save => ResourceManager.GetString("viewer_share_save", Culture);
+
+        public static string viewer_share_print => ResourceManager.GetString("viewer_share_print", Culture);
+
+        public static string viewer_share_full_sheet => ResourceManager.GetString("viewer_share_full_sheet", Culture);
+
+        public static string viewer_filter => ResourceManager.GetString("viewer_filter", Culture);
+
+        public static string viewer_filter_takeoffs => ResourceManager.GetString("viewer_filter_takeoffs", Culture);
+
+        public static string viewer_recently_viewed => ResourceManager.GetString("viewer_recently_viewed", Culture);
+
+        public static string hyperlink_no_target => ResourceManager.GetString("hyperlink_no_target", Culture);
+
+        public static string hyperlink_target_missing => ResourceManager.GetString("hyperlink_target_missing", Culture);
+
+        public static string hyperlink_target => ResourceManager.GetString("hyperlink_target", Culture);
+
+        public static string hyperlink_choose_target => ResourceManager.GetString("hyperlink_choose_target", Culture);
+
+        public static string hyperlink_page => ResourceManager.GetString("hyperlink_page", Culture);
+
+        public static string hyperlink_open => ResourceManager.GetString("hyperlink_open", Culture);
+
+        public static string hyperlink_edit => ResourceManager.GetString("hyperlink_edit", Culture);
+
+        public static string hyperlink_create_title => ResourceManager.GetString("hyperlink_create_title", Culture);
+
+        public static string hyperlink_edit_title => ResourceManager.GetString("hyperlink_edit_title", Culture);
+
+        public static string smartlink_create_title => ResourceManager.GetString("smartlink_create_title", Culture);
+
+        public static string smartlink_edit_title => ResourceManager.GetString("smartlink_edit_title", Culture);
+
+        public static string smartlink_manage_title => ResourceManager.GetString("smartlink_manage_title", Culture);
+
+        public static string smartlink_hide_all => ResourceManager.GetString("smartlink_hide_all", Culture);
+
+        public static string smartlink_option_create => ResourceManager.GetString("smartlink_option_create", Culture);
+
+        public static string smartlink_option_manage => ResourceManager.GetString("smartlink_option_manage", Culture);
+
+        public static string link_documents_title => ResourceManager.GetString("link_documents_title", Culture);
+
+        public static string compare_title => ResourceManager.GetString("compare_title", Culture);
+
+        public static string compare_with => ResourceManager.GetString("compare_with", Culture);
+
+        public static string compare_revision => ResourceManager.GetString("compare_revision", Culture);
+
+        public static string compare_side_by_side => ResourceManager.GetString("compare_side_by_side", Culture);
+
+        public static string compare_stacked => ResourceManager.GetString("compare_stacked", Culture);
+
+        public static string compare_flip => ResourceManager.GetString("compare_flip", Culture);
+
+        public static string compare_color => ResourceManager.GetString("compare_color", Culture);
+
+        public static string compare_share => ResourceManager.GetString("compare_share", Culture);
+
+        public static string compare_share_file_name => ResourceManager.GetString("compare_share_file_name", Culture);
+
+        public static string browse_add_to_favorites => ResourceManager.GetString("browse_add_to_favorites", Culture);
+
+        public static string browse_available_offline => ResourceManager.GetString("browse_available_offline", Culture);
+
+        public static string browse_error_file_unavailable => ResourceManager.GetString("browse_error_file_unavailable", Culture);
+
+        public static string browse_favorites => ResourceManager.GetString("browse_favorites", Culture);
+
+        public static string browse_filter => ResourceManager.GetString("browse_filter", Culture);
+
+        public static string browse_filter_clear => ResourceManager.GetString("browse_filter_clear", Culture);
+
+        public static string browse_filter_name => ResourceManager.GetString("browse_filter_name", Culture);
+
+        public static string browse_filter_offline => ResourceManager.GetString("browse_filter_offline", Culture);
+
+        public static string browse_make_offline => ResourceManager.GetString("browse_make_offline", Culture);
+
+        public static string browse_menu => ResourceManager.GetString("browse_menu", Culture);
+
+        public static string browse_offline_count => ResourceManager.GetString("browse_offline_count", Culture);
+
+        public static string browse_open => ResourceManager.GetString("browse_open", Culture);
+
+        public static string browse_preview => ResourceManager.GetString("browse_preview", Culture);
+
+        public static string browse_remove_offline => ResourceManager.GetString("browse_remove_offline", Culture);
+
+        public static string browse_revisions => ResourceManager.GetString("browse_revisions", Culture);
+
+        public static string browse_share => ResourceManager.GetString("browse_share", Culture);
+
+        public static string browse_show_list => ResourceManager.GetString("browse_show_list", Culture);
+
+        public static string browse_show_thumbnails => ResourceManager.GetString("browse_show_thumbnails", Culture);
+
+        public static string browse_thumbnail_size => ResourceManager.GetString("browse_thumbnail_size", Culture);
+
+        public static string browse_up => ResourceManager.GetString("browse_up", Culture);
+
+        public static string document_share_message => ResourceManager.GetString("document_share_message", Culture);
+
+        public static string download_status_downloaded => ResourceManager.GetString("download_status_downloaded", Culture);
+
+        public static string download_status_error => ResourceManager.GetString("download_status_error", Culture);
+
+        public static string download_status_in_progress => ResourceManager.GetString("download_status_in_progress", Culture);
+
+        public static string download_status_pending => ResourceManager.GetString("download_status_pending", Culture);
+
+        public static string favorite_add => ResourceManager.GetString("favorite_add", Culture);
+
+        public static string favorite_manage_shared => ResourceManager.GetString("favorite_manage_shared", Culture);
+
+        public static string favorite_name => ResourceManager.GetString("favorite_name", Culture);
+
+        public static string favorite_permission_my_favorites => ResourceManager.GetString("favorite_permission_my_favorites", Culture);
+
+        public static string favorite_permission_private => ResourceManager.GetString("favorite_permission_private", Culture);
+
+        public static string favorite_permission_public => ResourceManager.GetString("favorite_permission_public", Culture);
+
+        public static string favorite_permission_shared => ResourceManager.GetString("favorite_permission_shared", Culture);
+
+        public static string favorite_public => ResourceManager.GetString("favorite_public", Culture);
+
+        public static string favorite_remove => ResourceManager.GetString("favorite_remove", Culture);
+
+        public static string favorite_share => ResourceManager.GetString("favorite_share", Culture);
+
+        public static string favorite_share_error_no_user => ResourceManager.GetString("favorite_share_error_no_user", Culture);
+
+        public static string favorite_stop_sharing => ResourceManager.GetString("favorite_stop_sharing", Culture);
+
+        public static string restricted_access_message => ResourceManager.GetString("restricted_access_message", Culture);
+
+        public static string restricted_access_title => ResourceManager.GetString("restricted_access_title", Culture);
+
+        public static string sync_status_error => ResourceManager.GetString("sync_status_error", Culture);
+
+        public static string measure_calibration_required => ResourceManager.GetString("measure_calibration_required", Culture);
+
+        public static string annotation_layer_private_default => ResourceManager.GetString("annotation_layer_private_default", Culture);
+
+        public static string annotation_layer_public_default => ResourceManager.GetString("annotation_layer_public_default", Culture);
+
+        public static string measure_group_default => ResourceManager.GetString("measure_group_default", Culture);
+
+        public static string count_group_default => ResourceManager.GetString("count_group_default", Culture);
+
+        public static string contextmenu_annotation_measuregroup => ResourceManager.GetString("contextmenu_annotation_measuregroup", Culture);
+
+        public static string contextmenu_annotation_changelayer => ResourceManager.GetString("contextmenu_annotation_changelayer", Culture);
+
+        public static string contextmenu_annotation_make_public => ResourceManager.GetString("contextmenu_annotation_make_public", Culture);
+
+        public static string contextmenu_annotation_make_private => ResourceManager.GetString("contextmenu_annotation_make_private", Culture);
+
+        public static string contextmenu_annotation_override => ResourceManager.GetString("contextmenu_annotation_override", Culture);
+
+        public static string contextmenu_annotation_close => ResourceManager.GetString("contextmenu_annotation_close", Culture);
+
+        public static string contextmenu_annotation_reopen => ResourceManager.GetString("contextmenu_annotation_reopen", Culture);
+
+        public static string contextmenu_annotation_copy => ResourceManager.GetString("contextmenu_annotation_copy", Culture);
+
+        public static string contextmenu_annotation_cut => ResourceManager.GetString("contextmenu_annotation_cut", Culture);
+
+        public static string contextmenu_annotation_delete => ResourceManager.GetString("contextmenu_annotation_delete", Culture);
+
+        public static string contextmenu_annotation_fill => ResourceManager.GetString("contextmenu_annotation_fill", Culture);
+
+        public static string contextmenu_annotation_unfill => ResourceManager.GetString("contextmenu_annotation_unfill", Culture);
+
+        public static string contextmenu_annotation_edit_text => ResourceManager.GetString("contextmenu_annotation_edit_text", Culture);
+
+        public static string contextmenu_annotation_view => ResourceManager.GetString("contextmenu_annotation_view", Culture);
+
+        public static string contextmenu_annotation_edit_photos => ResourceManager.GetString("contextmenu_annotation_edit_photos", Culture);
+
+        public static string contextmenu_annotation_view_notes => ResourceManager.GetString("contextmenu_annotation_view_notes", Culture);
+
+        public static string annotation_shapes => ResourceManager.GetString("annotation_shapes", Culture);
+
+        public static string annotation_colors => ResourceManager.GetString("annotation_colors", Culture);
+
+        public static string annotation_custom_color => ResourceManager.GetString("annotation_custom_color", Culture);
+
+        public static string annotation_line_style => ResourceManager.GetString("annotation_line_style", Culture);
+
+        public static string annotation_text => ResourceManager.GetString("annotation_text", Culture);
+
+        public static string annotation_text_note => ResourceManager.GetString("annotation_text_note", Culture);
+
+        public static string annotation_stamps => ResourceManager.GetString("annotation_stamps", Culture);
+
+        public static string annotation_add_stamp => ResourceManager.GetString("annotation_add_stamp", Culture);
+
+        public static string annotation_pins => ResourceManager.GetString("annotation_pins", Culture);
+
+        public static string annotation_undo => ResourceManager.GetString("annotation_undo", Culture);
+
+        public static string annotation_redo => ResourceManager.GetString("annotation_redo", Culture);
+
+        public static string layers_title => ResourceManager.GetString("layers_title", Culture);
+
+        public static string layers_add => ResourceManager.GetString("layers_add", Culture);
+
+        public static string layers_share => ResourceManager.GetString("layers_share", Culture);
+
+        public static string layers_delete => ResourceManager.GetString("layers_delete", Culture);
+
+        public static string layers_users => ResourceManager.GetString("layers_users", Culture);
+
+        public static string measure_groups_title => ResourceManager.GetString("measure_groups_title", Culture);
+
+        public static string measure_groups_add => ResourceManager.GetString("measure_groups_add", Culture);
+
+        public static string measure_length => ResourceManager.GetString("measure_length", Culture);
+
+        public static string measure_use_measured => ResourceManager.GetString("measure_use_measured", Culture);
+
+        public static string calibration_title => ResourceManager.GetString("calibration_title", Culture);
+
+        public static string calibration_real_length => ResourceManager.GetString("calibration_real_length", Culture);
+
+        public static string calibration_ratio => ResourceManager.GetString("calibration_ratio", Culture);
+
+        public static string calibration_metric => ResourceManager.GetString("calibration_metric", Culture);
+
+        public static string calibration_imperial => ResourceManager.GetString("calibration_imperial", Culture);
+
+        public static string calibration_error => ResourceManager.GetString("calibration_error", Culture);
+
+        public static string count_title => ResourceManager.GetString("count_title", Culture);
+
+        public static string count_pause => ResourceManager.GetString("count_pause", Culture);
+
+        public static string count_resume => ResourceManager.GetString("count_resume", Culture);
+
+        public static string count_finish => ResourceManager.GetString("count_finish", Culture);
+
+        public static string takeoffs_title => ResourceManager.GetString("takeoffs_title", Culture);
+
+        public static string estimate_comment => ResourceManager.GetString("estimate_comment", Culture);
+
+        public static string estimate_legend => ResourceManager.GetString("estimate_legend", Culture);
+
+        public static string estimate_sticky_note => ResourceManager.GetString("estimate_sticky_note", Culture);
     }
 }

@@ -7,15 +7,25 @@ namespace LannoDor.Core.Extensions
 {
     public static class EnumerableExtensions
     {
-        public static bool None<T>(this IEnumerable<T> source) => !source.Any();
+        /// <summary>
+        /// True when the source is null or empty.
+        /// </summary>
+        public static bool None<T>(this IEnumerable<T> source) => source == null || !source.Any();
 
         /// <summary>
-        /// Runs the action on every item at once (not deferred).
+        /// True when the source is null or no item matches.
         /// </summary>
-        public static void Do<T>(this IEnumerable<T> source, Action<T> action)
+        public static bool None<T>(this IEnumerable<T> source, Func<T, bool> predicate) => source == null || !source.Any(predicate);
+
+        /// <summary>
+        /// Runs the action on every item at once (not deferred) and gives the items back.
+        /// </summary>
+        public static IEnumerable<T> Do<T>(this IEnumerable<T> source, Action<T> action)
         {
-            foreach (var item in source)
+            var items = source.ToList();
+            foreach (var item in items)
                 action(item);
+            return items;
         }
 
         /// <summary>

@@ -5,6 +5,8 @@ namespace LannoDor.Core.Extensions
 {
     public static class StringExtensions
     {
+        public static bool FileExists(this string path) => File.Exists(path);
+
         /// <summary>
         /// Judged by the file extension (.jpg or .jpeg, any case).
         /// </summary>

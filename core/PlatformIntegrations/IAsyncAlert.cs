@@ -11,5 +11,15 @@ namespace LannoDor.Core.PlatformIntegrations
         /// Asks the question; true when the user chose the ok button.
         /// </summary>
         Task<bool> ShowSystem(string title, string message, string okButton, string cancelButton);
+
+        /// <summary>
+        /// Confirms an action that can't be undone; true when the user chose the ok button.
+        /// </summary>
+        Task<bool> ShowDestructive(string title, string message, string warning, string okButton, string cancelButton);
+
+        /// <summary>
+        /// Asks for a text; null when the user cancelled.
+        /// </summary>
+        Task<PromptResult> ShowPrompt(string title, string message, string okButton, string cancelButton, string placeholder = null, bool isPassword = false);
     }
 }

@@ -14,9 +14,9 @@ namespace LannoDor.Behaviors;
 public class AutoClickBehavior : Behavior<Button>
 {
 	public static readonly DependencyProperty AutoClickCommandProperty = DependencyProperty.Register(nameof(AutoClickCommand), typeof(ICommand), typeof(AutoClickBehavior), new PropertyMetadata(null, AutoClickCommandChanged));
-	public bool AutoClickCommand
+	public ICommand AutoClickCommand
 	{
-		get { return (bool)GetValue(AutoClickCommandProperty); }
+		get { return (ICommand)GetValue(AutoClickCommandProperty); }
 		set { SetValue(AutoClickCommandProperty, value); }
 	}
 

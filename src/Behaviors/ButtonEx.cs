@@ -37,10 +37,9 @@ namespace LannoDor.Behaviors
 		}
 
 		/// <summary>
-		/// Getter for ShowMenuArrowIcon despite its name; it reads that property, defaulting to
-		/// false.
+		/// Defaults to false.
 		/// </summary>
-		public static bool GeShowIconTemplate(ButtonBase element)
+		public static bool GetShowMenuArrowIcon(ButtonBase element)
 		{
 			return (bool)element.GetValue(ShowMenuArrowIconProperty);
 		}

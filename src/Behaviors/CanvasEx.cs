@@ -67,11 +67,8 @@ public class CanvasEx
 		element.SetValue(SpinBehaviourProperty, value);
 	}
 
-	/// <summary>
-	/// Reads a bool property but casts to Guid.
-	/// </summary>
-	public static Guid GetSpinBehaviour(DependencyObject element)
+	public static bool GetSpinBehaviour(DependencyObject element)
 	{
-		return (Guid)element.GetValue(SpinBehaviourProperty);
+		return (bool)element.GetValue(SpinBehaviourProperty);
 	}
 }

@@ -20,7 +20,7 @@ namespace LannoDor.Behaviors
     public static readonly DependencyProperty InitialFocusProperty =
         DependencyProperty.RegisterAttached("InitialFocus",
                                             typeof(bool),
-                                            typeof(FrameworkElement),
+                                            typeof(InitialFocusBehavior),
                                             new PropertyMetadata(false, OnInitialFocusPropertyChanged));
 
     private static void OnInitialFocusPropertyChanged(DependencyObject obj,

@@ -72,7 +72,7 @@ namespace LannoDor.Behaviors
                 new FrameworkPropertyMetadata(0.0)
             );
 
-        public static void SetHintTextFontSize(Control inputBox, Brush value)
+        public static void SetHintTextFontSize(Control inputBox, double value)
         {
             inputBox.SetValue(HintTextFontSizeProperty, value);
         }
@@ -171,6 +171,8 @@ namespace LannoDor.Behaviors
                 (((FrameworkElement)o).GetValue(EnterCommandProperty) as ICommand).ExecuteIfPossible(null);
             };
 
+            if (sender is Control previous)
+                previous.KeyUp -= handler;
             if (sender is Control control && args.NewValue != null)
                 control.KeyUp += handler;
             else if (sender is Control control2)
@@ -216,6 +218,7 @@ namespace LannoDor.Behaviors
 
             // This is a hard cast, so this property is meant to be attached only to a Control.
             var control = (Control)sender;
+            control.KeyUp -= handler;
 
             if (nextControl == null)
             {

@@ -167,9 +167,9 @@ namespace LannoDor.Behaviors
                     // panning
                     if (args.DeltaManipulation.Translation.Length > 0)
                     {
-                        // The cumulative translation is applied, not the delta, which is appended
-                        // to the current matrix.
-                        var translation = args.CumulativeManipulation.Translation;
+                        // The delta is appended to the current matrix, so the pan follows the
+                        // pointer.
+                        var translation = args.DeltaManipulation.Translation;
                         matrix.Translate(translation.X, translation.Y);
                     }
 

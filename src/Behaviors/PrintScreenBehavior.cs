@@ -11,6 +11,7 @@ using LannoDor.Core.Extensions;
 using LannoDor.Core.PlatformIntegrations;
 using System.IO;
 using LannoDor.Controls.ViewerControls;
+using DocumentViewer = LannoDor.Controls.ViewerControls.DocumentViewer;
 using MvvmCross;
 
 namespace LannoDor.Behaviors

@@ -67,7 +67,7 @@ namespace LannoDor.Behaviors
 
             if((bool)args.NewValue)
             {
-                if(args.NewValue is false)
+                if(args.NewValue is true)
                 {
                     selector.PreviewMouseLeftButtonDown += OnPreviewMouseLeftButtonDown;
                     selector.PreviewMouseLeftButtonUp += OnPreviewMouseLeftButtonUp;

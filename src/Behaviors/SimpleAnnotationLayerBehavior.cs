@@ -10,7 +10,7 @@ using LannoDor.Controls.ViewerControls;
 using LannoDor.Extensions;
 using LannoDor.Core.PlatformIntegrations;
 using LannoDor.MouseHelpers;
-using LannoDor.Resources;
+using LannoDor.Core;
 
 namespace LannoDor.Behaviors
 {

@@ -39,6 +39,10 @@ namespace LannoDor.Behaviors
 
         public override IDisposable StartAttach()
         {
+            // Sizes set before attaching are applied when OnAttached starts this.
+            if (AssociatedObject == null)
+                return Disposable.Empty;
+
             // An existing TranslateTransform is reused. Any other transform type is replaced.
             var renderTransform = (AssociatedObject.RenderTransform as TranslateTransform) ?? new TranslateTransform();
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
@@ -189,9 +190,10 @@ public class AlertDialog : Overlay
     }
 
     /// <summary>
-    /// Wraps the result subject in a task, following the Rx ToTask contract.
+    /// Completes with the first answer given after the call; the initial false the subject holds
+    /// is skipped.
     /// </summary>
-    public Task<bool> GetResult() => _dialogResultSubject.ToTask();
+    public Task<bool> GetResult() => _dialogResultSubject.Skip(1).Take(1).ToTask();
 
     private void SetResult(bool result) => _dialogResultSubject.OnNext(result);
 }

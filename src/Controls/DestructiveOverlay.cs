@@ -187,12 +187,11 @@ public class DestructiveOverlay : Overlay
     }
 
     /// <summary>
-    /// Negative goes through the non-forced dismissal, which reports false through
-    /// OnDismissOverlay.
+    /// Negative dismisses the overlay, which reports false through OnDismissOverlay.
     /// </summary>
     protected virtual void NegativeClick(object sender, RoutedEventArgs args)
     {
-        DismissOverlay(force: false);
+        DismissOverlay(false);
     }
 
     /// <summary>

@@ -92,6 +92,7 @@ namespace LannoDor.Controls
         private static void HighlightedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             HighlightedTextBlock sender = d as HighlightedTextBlock;
+            ((TextBlock)sender).Text = sender.Text;
 
             if (!string.IsNullOrEmpty(sender.Text))
             {

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using LannoDor.Client.Entities.Annotations;
 using LannoDor.Core.Helpers;
+using Point = System.Windows.Point;
 
 namespace LannoDor.Controls
 {

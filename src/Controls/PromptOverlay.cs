@@ -297,20 +297,20 @@ public class PromptOverlay : Overlay
     public override void OnApplyTemplate()
     {
         base.OnApplyTemplate();
-        var negativeButton = FindChildControl<ButtonBase>(NegativeButtonPart).ValidateNotNull(NegativeButtonPart);
-        var positiveButton = FindChildControl<ButtonBase>(PositiveButtonPart).ValidateNotNull(PositiveButtonPart);
-        var inputBox = FindChildControl<TextBox>(InputBoxPart).ValidateNotNull(InputBoxPart);
+        var negativeButton = this.FindChildControl<ButtonBase>(NegativeButtonPart).ValidateNotNull(NegativeButtonPart);
+        var positiveButton = this.FindChildControl<ButtonBase>(PositiveButtonPart).ValidateNotNull(PositiveButtonPart);
+        var inputBox = this.FindChildControl<TextBox>(InputBoxPart).ValidateNotNull(InputBoxPart);
         // Visibility is decided once, when the template is applied, so changing IsPassword or
         // DisplayTextBox afterwards does not show or hide anything. IsPassword wins over both text
         // flags. The text box and the text area can both show if both flags are true.
         inputBox.Visibility = !IsPassword && DisplayTextBox ? Visibility.Visible : Visibility.Collapsed;
-        var passwordBox = FindChildControl<PasswordBox>(PasswordBoxPart).ValidateNotNull(PasswordBoxPart);
+        var passwordBox = this.FindChildControl<PasswordBox>(PasswordBoxPart).ValidateNotNull(PasswordBoxPart);
         passwordBox.Visibility = IsPassword ? Visibility.Visible : Visibility.Collapsed;
-        var textArea = FindChildControl<TextBox>(TextAreaPart).ValidateNotNull(TextAreaPart);
+        var textArea = this.FindChildControl<TextBox>(TextAreaPart).ValidateNotNull(TextAreaPart);
         textArea.Visibility = !IsPassword && DisplayTextArea ? Visibility.Visible : Visibility.Collapsed;
-        var title = FindChildControl<FrameworkElement>(TitlePart).ValidateNotNull(TitlePart);
-        _checkBox = FindChildControl<CheckBox>(CheckboxPart).ValidateNotNull(CheckboxPart);
-        var message = FindChildControl<System.Windows.Controls.TextBlock>(MessagePart).ValidateNotNull(MessagePart);
+        var title = this.FindChildControl<FrameworkElement>(TitlePart).ValidateNotNull(TitlePart);
+        _checkBox = this.FindChildControl<CheckBox>(CheckboxPart).ValidateNotNull(CheckboxPart);
+        var message = this.FindChildControl<System.Windows.Controls.TextBlock>(MessagePart).ValidateNotNull(MessagePart);
         // A blank message gets zero height so it takes no room. This is checked only here, so text
         // that arrives after the template is applied stays at zero height.
         if (string.IsNullOrWhiteSpace(message.Text))

@@ -220,7 +220,7 @@ public class ScrollableAlertDialog : Overlay
         base.OnApplyTemplate();
         // Removing the handler first keeps a button that is found again on re-templating from
         // firing PositiveClick twice.
-        var positiveButton = FindChildControl<ButtonBase>(PositiveButtonPart);
+        var positiveButton = this.FindChildControl<ButtonBase>(PositiveButtonPart);
         positiveButton.Click -= PositiveClick;
         positiveButton.Click += PositiveClick;
     }

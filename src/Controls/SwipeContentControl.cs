@@ -365,7 +365,7 @@ namespace LannoDor.Controls
 
             var animationCollection = storyboard.Children;
 
-            var animation = new DoubleAnimation(3, 100, new Duration(new TimeSpan(0, 0, 0, 1)))
+            var animation = new DoubleAnimation(x, new Duration(new TimeSpan(0, 0, 0, 1)))
                                 {
                                     EasingFunction = new PowerEase()
                                                          {

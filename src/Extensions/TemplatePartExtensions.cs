@@ -1,4 +1,8 @@
 using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Xaml.Behaviors;
 
 namespace LannoDor.Extensions
 {
@@ -9,5 +13,15 @@ namespace LannoDor.Extensions
         /// </summary>
         public static T ValidateNotNull<T>(this T value, string partName) where T : class =>
             value ?? throw new InvalidOperationException($"The control template has no part named {partName}.");
+
+        /// <summary>
+        /// The object named in the control's template, or the behavior of type T attached to the
+        /// element of that name; null when there is none.
+        /// </summary>
+        public static T FindTemplate<T>(this Control control, string name) where T : class
+        {
+            var part = control.Template?.FindName(name, control);
+            return part as T ?? (part is DependencyObject element ? Interaction.GetBehaviors(element).OfType<T>().FirstOrDefault() : null);
+        }
     }
 }

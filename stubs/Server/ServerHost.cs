@@ -49,6 +49,10 @@ namespace LannoDor.Server
                 string auth = ctx.Request.Headers.Authorization;
                 if (auth != null && auth.StartsWith("Bearer ") && store.Tokens.TryGetValue(auth[7..].Trim(), out var accountId))
                     ctx.Items["account"] = accountId;
+                // A file may also be fetched with the token in the query, for downloaders that send no header.
+                else if (HttpMethods.IsGet(ctx.Request.Method) && path.StartsWith("/api/files/")
+                    && store.Tokens.TryGetValue(ctx.Request.Query["access_token"].ToString(), out accountId))
+                    ctx.Items["account"] = accountId;
                 else if (!open) { ctx.Response.StatusCode = 401; return; }
                 await next();
             });

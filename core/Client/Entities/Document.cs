@@ -22,5 +22,9 @@ namespace LannoDor.Client.Entities
         public int TilesSize { get; set; }
         public bool IsMultipage { get; set; }
         public bool HyperlinksParsed { get; set; }
+        /// <summary>
+        /// The account may see the document in the list but not open it.
+        /// </summary>
+        public bool IsRestricted { get; set; }
     }
 }

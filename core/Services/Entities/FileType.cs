@@ -7,6 +7,7 @@ namespace LannoDor.Core.Services.Entities
     {
         Png,
         Pdf,
-        Csv
+        Csv,
+        Jpg
     }
 }

@@ -180,8 +180,7 @@ namespace LannoDor.Controls.Inputs
         private void RefreshButtons()
         {
             IncreaseButton.IsEnabled = Value + 1 <= MaximumValue;
-            // Decrease is enabled only while Value is above 1, whatever MinimumValue is.
-            DecreaseButton.IsEnabled = Value >= MinimumValue && Value > 1;
+            DecreaseButton.IsEnabled = Value - 1 >= MinimumValue;
         }
     }
 }

@@ -11,17 +11,12 @@ using MvvmCross;
 using MvvmCross.Plugin.Messenger;
 using Sentry;
 using LannoDor.Client.Entities.Annotations;
-using LannoDor.Client.Entities.Events;
-using LannoDor.Client.Entities.ExtensionMethods;
 using LannoDor.Client.Entities.SmartPath;
 using LannoDor.Core.ViewModels.Annotations;
 using LannoDor.Core.ViewModels.Editor;
-using LannoDor.Core.Framework;
 using LannoDor.Core.Services;
-using LannoDor.Controls.Annotations;
 using LannoDor.Logging;
 using LannoDor.PlatformIntegrations;
-using LannoDor.PlatformIntegrations.Events;
 using LannoDor.Views.Viewer;
 using Timer = System.Windows.Forms.Timer;
 using LannoDor.Core.ViewModels.Viewer;
@@ -31,7 +26,6 @@ using System.Reactive.Linq;
 using System.Windows.Media.Animation;
 using LannoDor.Client.Extensions;
 using Rect = System.Windows.Rect;
-using LannoDor.Core.Framework.Popup;
 using Point = System.Windows.Point;
 
 namespace LannoDor.Controls.ViewerControls

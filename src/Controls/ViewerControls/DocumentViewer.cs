@@ -26,32 +26,24 @@ using LannoDor.Behaviors;
 using LannoDor.Client;
 using LannoDor.Client.Entities;
 using LannoDor.Client.Entities.Annotations;
-using LannoDor.Client.Entities.Filter;
 using LannoDor.Client.Entities.SheetText;
 using LannoDor.Client.Extensions;
-using LannoDor.Client.Repositories;
-using LannoDor.Controls.Adorners;
 using LannoDor.Controls.ViewerControls;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Helpers;
-using LannoDor.Core.Mailing;
 using LannoDor.Core.PlatformIntegrations;
-using LannoDor.Core.Repositories;
 using LannoDor.Core.Services;
-using LannoDor.Core.Tools;
 using LannoDor.Core.ViewModels.Annotations;
 using LannoDor.Core.ViewModels.Browse;
-using LannoDor.Core.ViewModels.Bubbles;
 using LannoDor.Core.ViewModels.Viewer;
 using LannoDor.Database.Repositories;
 using LannoDor.Extensions;
 using LannoDor.Logging;
 using LannoDor.MouseHelpers;
 using LannoDor.Settings;
-using LannoDor.Utilities;
-using LannoDor.ViewModels;
 using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 using Point = System.Windows.Point;
+using Size = System.Windows.Size;
 using Rectangle = LannoDor.Client.Entities.Annotations.Rectangle;
 
 namespace LannoDor.Controls.ViewerControls
@@ -194,7 +186,7 @@ namespace LannoDor.Controls.ViewerControls
                 }
                 else
                 {
-                    (o as DocumentViewer)?._tileLayer.Clear(false);
+                    (o as DocumentViewer)?._tileLayer?.Clear(false);
                 }
             }));
 
@@ -729,15 +721,15 @@ namespace LannoDor.Controls.ViewerControls
         }
 
         /// <summary>
-        /// The unrotated image width and height are passed here, unlike the Loaded handler and
-        /// ResetLayer, which swap them for 90 and 270.
+        /// As on Loaded and in ResetLayer, width and height are swapped for 90 and 270.
         /// </summary>
         private void ScrollHost_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             var scrollViewer = sender as ScrollViewer;
             if (scrollViewer != null)
             {
-                CalculateAndSetMinimumScale(scrollViewer, ImageWidth, ImageHeight);
+                var isTurned = Rotation == 90 || Rotation == 270;
+                CalculateAndSetMinimumScale(scrollViewer, isTurned ? ImageHeight : ImageWidth, isTurned ? ImageWidth : ImageHeight);
             }
         }
 
@@ -962,6 +954,7 @@ namespace LannoDor.Controls.ViewerControls
             if (hyperlink.IsLoaded)
             {
                 ZoomToHyperlink(hyperlink);
+                ZoomedOnHyperlink = null;
                 return;
             }
 
@@ -1269,6 +1262,7 @@ namespace LannoDor.Controls.ViewerControls
                         return;
                     }
                     _annotationManager.SetContainersAnimationState(true);
+                    IsScalingWithMouse = true;
                 })
                 .Select(args => args.EventArgs)
                 .Do(HandleMouseWheel)
@@ -1598,8 +1592,7 @@ namespace LannoDor.Controls.ViewerControls
             }
 
             // The velocity is mapped back into page coordinates so that a swipe means the same
-            // direction on rotated sheets. 0 and 270 fall through unchanged, because only -90, 90
-            // and ±180 are remapped.
+            // direction on rotated sheets. 0 falls through unchanged; 270 is mapped as -90.
             var velocityX = velocities.LinearVelocity.X;
             var velocityY = velocities.LinearVelocity.Y;
 
@@ -1607,7 +1600,7 @@ namespace LannoDor.Controls.ViewerControls
 #pragma warning disable IDE0066 // Convert switch statement to expression
             switch (rotation)
             {
-                case -90:
+                case -90 or 270:
                     velocityX = velocities.LinearVelocity.Y;
                     velocityY = velocities.LinearVelocity.X * (-1);
                     break;

@@ -152,7 +152,7 @@ namespace LannoDor.Controls.ViewerControls
             };
         }
 
-        protected void AddContextMenuItem(string menuKey, MouseButtonEventHandler clickHandler, bool staysOpenOnClick, bool localizeMenuItem = true)
+        protected void AddContextMenuItem(string menuKey, MouseButtonEventHandler clickHandler, bool staysOpenOnClick = false, bool localizeMenuItem = true)
         {
             if (ContextMenu == null)
             {

@@ -20,6 +20,7 @@ using LannoDor.Core.ViewModels;
 using LannoDor.Core.ViewModels.Annotations;
 using LannoDor.Core.ViewModels.Viewer;
 using LannoDor.Extensions;
+using Point = System.Windows.Point;
 
 namespace LannoDor.Controls.ViewerControls;
 

@@ -448,6 +448,7 @@ namespace LannoDor.Controls.ViewerControls
             // lands in the current layer context.
             SimpleAnnotationLayer.SetAnnotationContainers();
             ViewModel.PasteAnnotation(_pressedPoint.ToAnnotationPoint(), SimpleAnnotationLayer.AnnotationManagerContextId);
+            ContextMenu.IsOpen = false;
         }
 
         #endregion Annotations
@@ -800,7 +801,7 @@ namespace LannoDor.Controls.ViewerControls
             }
             else
             {
-                TileLayer.Clear(false);
+                TileLayer?.Clear(false);
             }
         }
 
@@ -1001,7 +1002,7 @@ namespace LannoDor.Controls.ViewerControls
             // page. It is then placed from those stored coordinates like any other link.
             if (hyperlinkViewModel.IsTemporary)
             {
-                var scrollViewer = this.FindParentControl<ScrollViewer>();
+                var scrollViewer = ScrollViewer;
                 var xCenter = scrollViewer.ActualWidth/2;
                 var yCenter = scrollViewer.ActualHeight/2;
                 var centerPoint = new Point(xCenter, yCenter);

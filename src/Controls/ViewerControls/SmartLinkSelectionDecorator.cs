@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using LannoDor.Client.Entities.Annotations;
 using LannoDor.Core.ViewModels.Viewer;
 using LannoDor.Extensions;
 using Rectangle = System.Windows.Shapes.Rectangle;

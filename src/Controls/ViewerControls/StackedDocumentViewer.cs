@@ -13,7 +13,6 @@ using System.Reactive.Linq;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.ViewModels.Browse;
 using LannoDor.Extensions;
-using IObservableExtensions = LannoDor.Extensions.IObservableExtensions;
 
 namespace LannoDor.Controls.ViewerControls
 {
@@ -642,6 +641,7 @@ namespace LannoDor.Controls.ViewerControls
 
         protected override void UseCustomColorChanged(bool useCustomColor)
         {
+            base.UseCustomColorChanged(useCustomColor);
             if (_foregroundLayer == null)
             {
                 return;

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Collections.Immutable;
+using System.IO;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Windows;
@@ -118,11 +119,11 @@ public class TileLayer : Control
             _backgroundImage.Visibility = Visibility.Visible;
             // The tile canvas is hidden behind the thumbnail only in transparency mode, so the two
             // transparent layers are never drawn on top of each other.
-            _ = _tileContainer.ExecuteOnDispatcher(canvas => canvas.Visibility = Visibility.Collapsed);
+            _tileContainer.ExecuteOnDispatcher(canvas => canvas.Visibility = Visibility.Collapsed);
         }
         else
         {
-            _ = _tileContainer.ExecuteOnDispatcher(canvas => canvas.Visibility = Visibility.Visible);
+            _tileContainer.ExecuteOnDispatcher(canvas => canvas.Visibility = Visibility.Visible);
             _backgroundImage.Visibility = Visibility.Collapsed;
         }
     }
@@ -417,6 +418,10 @@ public class TileLayer : Control
                 var bitmap = imageUrl.ToBitmapSource();
                 bitmap.Freeze();
                 _backgroundImage.Source = bitmap;
+                if (!HasTiles)
+                {
+                    _loadedSubject.OnNext(true);
+                }
 
             });
 
@@ -509,7 +514,7 @@ public class TileLayer : Control
             // including when downloading throws, so downloads resume and the overlay hides.
             using var disposable = new CompositeDisposable(
                 MvvmCross.Mvx.IoCProvider.Resolve<ILoadingOverlay>()
-                    .Show(displayGlobally: true, hideOnScreenInteraction: false),
+                    .Show(showStatusBar: true, showOverlay: false),
                 _downloadCacheService!.SuspendEagerlyThumbnailDownloader(),
                 _platformDownloadService!.SuspendAllDownloads());
 

@@ -296,7 +296,7 @@ namespace LannoDor.PlatformIntegrations.Annotations
                 // Markers are built along the start-to-end vector, so they align with the
                 // dimension line.
                 var transform2 = GetTransformForStartPoint(start, v1);
-                var (leftSide, rightSide) = DrawPathForMarker(v1.Length, scaledStrokeThickness * 10.0, scaledStrokeThickness * 5.0, transform2);
+                var (leftSide, rightSide) = GetArrowPoints(v1.Length, scaledStrokeThickness * 10.0, scaledStrokeThickness * 5.0, transform2);
 
 
                 var leftSegmentsCollection = new System.Windows.Media.PathSegmentCollection();

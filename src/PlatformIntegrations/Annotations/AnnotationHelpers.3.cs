@@ -10,7 +10,6 @@ using LannoDor.Core.Helpers.Geometries;
 using LannoDor.Core.ViewModels.Annotations;
 using LannoDor.Core.ViewModels.Editor;
 using LannoDor.Client.Entities.Annotations;
-using LannoDor.Client.Environment;
 using LannoDor.Helpers;
 using LannoDor.Logging;
 using System;

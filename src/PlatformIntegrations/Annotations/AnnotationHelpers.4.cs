@@ -12,6 +12,7 @@ using LannoDor.Logging;
 using Line = LannoDor.Client.Entities.Annotations.Line;
 using Point = LannoDor.Client.Entities.Annotations.Point;
 using WinPoint = System.Windows.Point;
+using Size = System.Windows.Size;
 
 namespace LannoDor.PlatformIntegrations.Annotations;
 

@@ -25,33 +25,17 @@ using MvvmCross.Logging;
 using System.Reactive.Linq;
 using LannoDor.Client.Entities.SmartPath;
 using MvvmCross.Plugin.Messenger;
-using LannoDor.Core.Messages.SmartPath;
 using System.Windows.Controls.Primitives;
-using LannoDor.Wpf.Extensions;
-using LannoDor.Core.Dependency.Platform;
-using LannoDor.Wpf.ViewModels;
-using LannoDor.Wpf.Views.Editor;
-using LannoDor.Core.ViewModels.Pages;
-using LannoDor.Platform;
 using RenderSize = System.Windows.Size;
 using Path = System.Windows.Shapes.Path;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Point = System.Windows.Point;
+using Line = LannoDor.Client.Entities.Annotations.Line;
 using DirectShowLib;
 using LannoDor.Logging;
 using LannoDor.Core.Services;
-using LannoDor.Core.ViewModels.Editor.Layers;
-using LannoDor.Core.ViewModels.Editor.Bands;
 using System.Windows.Media.Effects;
-using LannoDor.Core.Services.Messaging;
-using LannoDor.Core.ViewModels.Editor.Editing;
-using LannoDor.Client.Entities.Annotations.DefaultPresets;
-using LannoDor.Core.Messages.Editor;
-using LannoDor.Wpf.Behaviors;
-using LannoDor.Wpf.Utils;
 using System.Windows.Interop;
-using static LannoDor.Platform.Win32.Win32Helpers;
-using LannoDor.Core.Models.Editor.Annotations;
 
 namespace LannoDor.PlatformIntegrations.Annotations;
 
@@ -563,7 +547,7 @@ public static partial class AnnotationHelpers
 
         // The stamp address is fetched off the UI thread. The image address is only assigned on
         // the main thread, and only if the fetch succeeded; on failure the image stays empty.
-        _ = Task.Run(async () => await annotation.GetStampUrl()).ContinueWith(task =>
+        Task.Run(async () => await annotation.GetStampUrl()).ContinueWith(task =>
         {
             Mvx.IoCProvider.Resolve<IMvxMainThreadAsyncDispatcher>()
                 .ExecuteOnMainThreadAsync(() =>

@@ -16,7 +16,7 @@ using LannoDor.Core.ViewModels.Editor;
 using LannoDor.Extensions;
 using Color = System.Drawing.Color;
 using Colors = LannoDor.Core.Style.Theme.Colors;
-using Entities = LannoDor.Client.Entities;
+using ClientEntities = LannoDor.Client.Entities;
 using FontFamily = System.Windows.Media.FontFamily;
 using Geometries = LannoDor.Core.Helpers.Geometries;
 using GeometryCollection = LannoDor.Core.Helpers.Geometries.GeometryCollection;
@@ -24,6 +24,8 @@ using Point = System.Windows.Point;
 using Rectangle = LannoDor.Client.Entities.Annotations.Rectangle;
 using LineStackingStrategy = System.Windows.LineStackingStrategy;
 using TextBlock = System.Windows.Controls.TextBlock;
+using Line = LannoDor.Client.Entities.Annotations.Line;
+using Size = System.Windows.Size;
 
 namespace LannoDor.PlatformIntegrations.Annotations;
 
@@ -57,7 +59,7 @@ public static partial class AnnotationHelpers
     {
         // No badges are produced when the annotation cannot be drawn or does not use badges.
         if (!annotation.CanBeDrawn || !annotation.HasMeasureBadges) return [];
-        Entities.Annotations.Point[] points = annotation.Strokes.First().Points;
+        ClientEntities.Annotations.Point[] points = annotation.Strokes.First().Points;
         // A single point cannot form lines, so a zero-length line is built from it, and the badge
         // shows a placeholder instead of a length.
         bool bypassLines = points.Length == 1;
@@ -76,12 +78,12 @@ public static partial class AnnotationHelpers
         AnnotationType annotationType = annotation.AnnotationType;
         bool isRectangle = annotationType == AnnotationType.Rectangle || annotationType == AnnotationType.Ellipse;
         bool displayMeasure = annotation.DisplayMeasure;
-        Entities.Annotations.Point firstPoint = points[0];
-        Entities.Annotations.Point secondPoint = points.Count() > 1 ? points[1] : points[0];
+        ClientEntities.Annotations.Point firstPoint = points[0];
+        ClientEntities.Annotations.Point secondPoint = points.Count() > 1 ? points[1] : points[0];
         switch (annotationType)
         {
             case AnnotationType.Tape:
-                Entities.Annotations.Point tapeMeasurePoint;
+                ClientEntities.Annotations.Point tapeMeasurePoint;
                 if (points.Count() < 2)
                 {
                     tapeMeasurePoint = points[0];
@@ -99,7 +101,7 @@ public static partial class AnnotationHelpers
                 // badge.
                 if (!isRectangle || !displayMeasure)
                 {
-                    Entities.Annotations.Point measurePoint = annotation.Strokes[0].MiddlePoint();
+                    ClientEntities.Annotations.Point measurePoint = annotation.Strokes[0].MiddlePoint();
                     badges.Add(GenerateMeasureBadge(annotation, measurePoint, 0, bypassLines));
                 }
 
@@ -154,13 +156,13 @@ public static partial class AnnotationHelpers
                 annotation.AnnotationManagerContextId);
         }
 
-        Entities.Annotations.Point middlePoint = annotation.BoundingBox.Center();
+        ClientEntities.Annotations.Point middlePoint = annotation.BoundingBox.Center();
         return GetMeasureBadgeFrameworkElement($"P: {annotation.Measure.Perimeter}{Environment.NewLine}A: {annotation.Measure.Area}", annotation, middlePoint, addOverrideMarker: false, rectangularMeasure: true, textAlignment: TextAlignment.Left);
     }
 
     [SuppressMessage("ReSharper", "UseIndexFromEndExpression")]
     public static FrameworkElement? GenerateMeasureBadge(AnnotationViewModel annotation,
-        Entities.Annotations.Point badgeLocation, int strokeIndex, bool isInitial)
+        ClientEntities.Annotations.Point badgeLocation, int strokeIndex, bool isInitial)
     {
         MeasureViewModel? measure = annotation.Measure;
         var isTape = annotation.AnnotationType == AnnotationType.Tape;
@@ -221,7 +223,7 @@ public static partial class AnnotationHelpers
     private static FrameworkElement GetMeasureBadgeFrameworkElement(
         string text,
         AnnotationViewModel annotation,
-        Entities.Annotations.Point badgeLocation,
+        ClientEntities.Annotations.Point badgeLocation,
         bool isOverride = false,
         bool addOverrideMarker = true,
         bool rectangularMeasure = false,

@@ -9,6 +9,7 @@ using LannoDor.Core.Helpers;
 using LannoDor.Core.ViewModels.Annotations;
 using Point = System.Windows.Point;
 using AnnotationPoint = LannoDor.Client.Entities.Annotations.Point;
+using Size = System.Windows.Size;
 
 namespace LannoDor.PlatformIntegrations.Annotations;
 

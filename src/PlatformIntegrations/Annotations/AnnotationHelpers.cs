@@ -13,7 +13,6 @@ using Rect = System.Windows.Rect;
 using Size = System.Windows.Size;
 using Color = LannoDor.Client.Entities.Annotations.Color;
 using LannoDor.Client.Entities.Annotations;
-using LannoDor.Client.Entities.Documents.Pdf;
 using LannoDor.Core.Helpers;
 using LannoDor.Core.PlatformIntegrations;
 using LannoDor.Core.ViewModels.Annotations;
@@ -184,7 +183,7 @@ namespace LannoDor.PlatformIntegrations.Annotations
         private static readonly double TextPadding;
         private const double WorkflowPinScreenScale = 1.3636363636363635;
 
-        private static bool UseWhiteColor(Color color)
+        private static bool UseWhiteColor(this Color color)
         {
             var current = color.ToInt();
             return current == Color.Black.ToInt()

@@ -5,7 +5,6 @@ using MvvmCross.Platforms.Wpf.Presenters.Attributes;
 using MvvmCross.Platforms.Wpf.Views;
 using MvvmCross.ViewModels;
 using LannoDor.Core.ViewModels.Takeoffs;
-using LannoDor.Utilities.TypeExtensions;
 
 namespace LannoDor.Views.takeoffs
 {

@@ -37,6 +37,12 @@ namespace LannoDor.Client.Api.Http
 
         public Uri FileUrl(string fileId) => new(BaseAddress, "api/files/" + Uri.EscapeDataString(fileId));
 
+        /// <summary>
+        /// The file's url carrying the token as access_token, for downloads that send no
+        /// Authorization header (the platform's background downloads).
+        /// </summary>
+        public Uri AuthorizedFileUrl(string fileId) => new(FileUrl(fileId) + "?access_token=" + Uri.EscapeDataString(Token ?? ""));
+
         public Task<T> Get<T>(string path, CancellationToken ct = default) => Send<T>(HttpMethod.Get, path, null, ct);
 
         /// <summary>

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MvvmCross.Platforms.Wpf.Views;
 using LannoDor.Core.ViewModels.Viewer;
-using LannoDor.Popups;
 
 namespace LannoDor.Views.Viewer.Popovers
 {

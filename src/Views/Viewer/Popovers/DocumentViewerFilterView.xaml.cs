@@ -30,6 +30,9 @@ namespace LannoDor.Views.Viewer.Popovers
         /// </summary>
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            // The presenter clears the DataContext when the popover closes.
+            if (ViewModel == null) return;
+
             _issuesView = new IssuesFilterView();
             // Direct cast: this view model must also be an IssuesFilterViewModel or this line
             // throws.

@@ -1,6 +1,5 @@
 using System.Windows;
 using MvvmCross.Platforms.Wpf.Views;
-using LannoDor.Core.Models.Annotations;
 using LannoDor.Core.ViewModels.Viewer;
 
 namespace LannoDor.Views.Viewer.Popovers

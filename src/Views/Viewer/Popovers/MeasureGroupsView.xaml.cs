@@ -2,8 +2,6 @@ using System.Drawing;
 using MvvmCross.Platforms.Wpf.Views;
 using MvvmCross.ViewModels;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
-using LannoDor.Utilities.MarkupExtensions;
-using LannoDor.Utilities.Popup.Placements;
 using Brush = System.Windows.Media.Brush;
 using ListBox = System.Windows.Controls.ListBox;
 

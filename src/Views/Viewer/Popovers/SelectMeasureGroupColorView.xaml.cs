@@ -1,7 +1,6 @@
 using MvvmCross.Platforms.Wpf.Views;
 using MvvmCross.ViewModels;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
-using LannoDor.Utilities.Popup.Placements;
 
 namespace LannoDor.Views.Viewer.Popovers
 {

@@ -3,7 +3,6 @@ using System.Windows.Media.Animation;
 using MvvmCross.Platforms.Wpf.Views;
 using MvvmCross.ViewModels;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
-using LannoDor.Utilities.Popup.Placements;
 
 namespace LannoDor.Views.Viewer.Popovers
 {

@@ -1,6 +1,5 @@
 using MvvmCross.Platforms.Wpf.Views;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
-using LannoDor.Utilities.Popup.Placements;
 
 namespace LannoDor.Views.Viewer.Popovers
 {

@@ -2,10 +2,6 @@ using MvvmCross.Platforms.Wpf.Views;
 using MvvmCross.ViewModels;
 using LannoDor.Core.Models;
 using LannoDor.Core.ViewModels.Viewer;
-using LannoDor.Utilities.MarkupExtensions;
-using LannoDor.Utilities.Popup.Placements;
-using LannoDor.Utilities.ShapesGeometry;
-using LannoDor.Utilities.Types;
 
 namespace LannoDor.Views.Viewer.Popovers
 {

@@ -1,0 +1,7 @@
+namespace LannoDor.Client.Entities.Annotations
+{
+    public class CountInfo
+    {
+        public CountType Type { get; set; }
+    }
+}

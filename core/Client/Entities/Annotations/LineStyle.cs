@@ -1,0 +1,9 @@
+namespace LannoDor.Client.Entities.Annotations
+{
+    public enum LineStyle
+    {
+        Solid,
+        Dashed,
+        Dotted
+    }
+}

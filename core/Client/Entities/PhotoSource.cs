@@ -1,0 +1,11 @@
+namespace LannoDor.Client.Entities
+{
+    /// <summary>
+    /// Where a photo was added from.
+    /// </summary>
+    public enum PhotoSource
+    {
+        Camera,
+        File
+    }
+}

@@ -1,0 +1,8 @@
+namespace LannoDor.Client.Entities.SmartPath
+{
+    public class GeometryProperty
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace LannoDor.Core.Helpers.Geometries
+{
+    public record Circle(Point Center, decimal Radius);
+}

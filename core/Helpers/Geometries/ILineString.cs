@@ -1,0 +1,7 @@
+namespace LannoDor.Core.Helpers.Geometries
+{
+    public interface ILineString
+    {
+        IList<Point> GetPoints();
+    }
+}

@@ -1,0 +1,8 @@
+namespace LannoDor.Core.Helpers
+{
+    public enum LineCapKind
+    {
+        Flat,
+        Round
+    }
+}

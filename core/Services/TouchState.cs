@@ -1,0 +1,10 @@
+namespace LannoDor.Core.Services
+{
+    public enum TouchState
+    {
+        Started,
+        Move,
+        Released,
+        Tapped
+    }
+}

@@ -1,0 +1,79 @@
+using MvvmCross;
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
+using LannoDor.Client.Entities;
+using LannoDor.Core.Services;
+
+namespace LannoDor.Core.ViewModels.Viewer
+{
+    /// <summary>
+    /// The popup of a tapped link: its target, following it, editing it.
+    /// </summary>
+    public class HyperlinkPopupViewModel : BaseViewModel, IMvxViewModel<HyperlinkViewModel>
+    {
+        private readonly HyperlinkService _hyperlinkService;
+        private Document _target;
+        private string _errorMessage;
+
+        public HyperlinkPopupViewModel(HyperlinkService hyperlinkService, IMvxNavigationService navigationService)
+        {
+            _hyperlinkService = hyperlinkService;
+            OpenCommand = new MvxAsyncCommand(async () =>
+            {
+                if (Target == null)
+                {
+                    ErrorMessage = Strings.hyperlink_target_missing;
+                    return;
+                }
+
+                await navigationService.Close(this);
+                var viewer = Mvx.IoCProvider.IoCConstruct<DocumentViewerViewModel>();
+                await navigationService.Navigate(viewer, Target);
+                viewer.ChangeOnSwipePage.Execute(Link.Hyperlink.TargetPageIndex);
+            });
+            EditCommand = new MvxAsyncCommand(async () =>
+            {
+                await navigationService.Close(this);
+                if (Link.Hyperlink.HyperlinkType == HyperlinkType.SmartLink)
+                    await LinkPopovers.ShowLinkPopover<EditSmartLinkViewModel, HyperlinkViewModel>(Link, Link.View);
+                else
+                    await LinkPopovers.ShowLinkPopover<EditHyperlinkViewModel, HyperlinkViewModel>(Link, Link.View);
+            });
+            CloseCommand = new MvxAsyncCommand(() => navigationService.Close(this));
+        }
+
+        public HyperlinkViewModel Link { get; private set; }
+
+        /// <summary>
+        /// The linked document; null when it is gone.
+        /// </summary>
+        public Document Target
+        {
+            get => _target;
+            private set => SetProperty(ref _target, value);
+        }
+
+        public int TargetPageNumber => Link.Hyperlink.TargetPageIndex + 1;
+
+        public string ErrorMessage
+        {
+            get => _errorMessage;
+            private set => SetProperty(ref _errorMessage, value);
+        }
+
+        public MvxAsyncCommand OpenCommand { get; }
+
+        public MvxAsyncCommand EditCommand { get; }
+
+        public MvxAsyncCommand CloseCommand { get; }
+
+        public void Prepare(HyperlinkViewModel link) => Link = link;
+
+        public override async Task Initialize()
+        {
+            if (Link.Hyperlink.TargetDocumentId is { } id)
+                Target = await _hyperlinkService.GetDocument(id);
+        }
+    }
+}

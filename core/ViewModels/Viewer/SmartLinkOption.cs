@@ -1,0 +1,8 @@
+namespace LannoDor.Core.ViewModels.Viewer
+{
+    public enum SmartLinkOption
+    {
+        Create,
+        Manage
+    }
+}

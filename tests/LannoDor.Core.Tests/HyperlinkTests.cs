@@ -1,0 +1,163 @@
+using LannoDor.Client.Api.Http;
+using LannoDor.Client.Entities;
+using LannoDor.Core.PresentationHints;
+using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels.Documents.Modals;
+using LannoDor.Core.ViewModels.Viewer;
+using LannoDor.Core.ViewModels.Viewer.Popovers;
+using MvvmCross;
+using MvvmCross.Navigation;
+using MvvmCross.Presenters;
+using MvvmCross.ViewModels;
+using MvvmCross.Views;
+
+namespace LannoDor.Core.Tests
+{
+    public class HyperlinkTests
+    {
+        private readonly List<IMvxViewModel> _shown = [];
+        private readonly Guid _projectId = Guid.NewGuid();
+        private Document _plan;
+        private Document _details;
+
+        [Fact]
+        public async Task AHyperlinkToPage2OfAnotherDocumentIsSavedAndFollowingItOpensThatDocumentOnPage2()
+        {
+            await using var app = await Start();
+            await Create(_details, 2);
+            var saved = Assert.Single(await app.Resolve<HyperlinkService>().GetHyperlinks(_plan.Id, 0));
+
+            await new HyperlinkViewModel(saved).ShowPopup.ExecuteAsync();
+            var popup = Shown<HyperlinkPopupViewModel>();
+            await popup.InitializeTask;
+            await popup.OpenCommand.ExecuteAsync();
+
+            var viewer = Shown<DocumentViewerViewModel>();
+            Assert.Equal((_details.Id, 2), (viewer.DocumentId, viewer.PageNumber));
+        }
+
+        [Fact]
+        public async Task DeletingAHyperlinkRemovesItFromTheServer()
+        {
+            await using var app = await Start();
+            var link = await Create(_details, 1);
+
+            var editing = Navigation.Navigate<EditHyperlinkViewModel, HyperlinkViewModel, bool>(link);
+            await Shown<EditHyperlinkViewModel>().DeleteCommand.ExecuteAsync();
+
+            Assert.True(await editing);
+            Assert.Empty(await app.Resolve<ApiClient>().GetList<Hyperlink>("hyperlinks", default, ("documentId", _plan.Id)));
+        }
+
+        [Fact]
+        public async Task LinkingWithNoTargetChosenIsRefused()
+        {
+            await using var app = await Start();
+            await Create(null, 1);
+
+            Assert.Equal("Choose the document the link opens.", Shown<CreateHyperlinkViewModel>().ErrorMessage);
+            Assert.Empty(await app.Resolve<ApiClient>().GetList<Hyperlink>("hyperlinks", default));
+        }
+
+        [Fact]
+        public async Task TheCompareSelectionListsTheOtherRevisionsAndComparingOpensBoth()
+        {
+            await using var app = await Start();
+            var client = app.Resolve<ApiClient>();
+            for (var number = 1; number <= 3; number++)
+            {
+                var document = number == 3 ? _plan : new Document { Id = Guid.NewGuid(), ProjectId = _projectId, Name = $"A-101 rev {number}" };
+                await client.Put("documents", document.Id.ToString(), document);
+                await AddPage(client, document.Id, 1);
+                var revision = new DocumentRevision { Id = Guid.NewGuid(), DocumentId = _plan.Id, RevisionDocumentId = document.Id, Number = number };
+                await client.Put("revisions", revision.Id.ToString(), revision);
+            }
+
+            await Navigation.Navigate<CompareSelectionViewModel, Document>(_plan);
+            var selection = Shown<CompareSelectionViewModel>();
+            Assert.Equal(["Revision 2", "Revision 1"], selection.Items.Select(i => i.Name));
+            await selection.CompareCommand.ExecuteAsync(selection.Items[0]);
+
+            var comparer = Shown<ComparerViewViewModel>();
+            Assert.Equal((_plan.Id, selection.Items[0].Revision.RevisionDocumentId), (comparer.Current.DocumentId, comparer.Previous.DocumentId));
+            Assert.True(comparer.Current.HasTiles && comparer.Previous.HasTiles);
+        }
+
+        private static IMvxNavigationService Navigation => Mvx.IoCProvider.Resolve<IMvxNavigationService>();
+
+        private T Shown<T>() => _shown.OfType<T>().Last();
+
+        /// <summary>
+        /// Draws a new link on the plan's first page and links it through the link-documents modal
+        /// to the target's page (no target: none chosen).
+        /// </summary>
+        private async Task<HyperlinkViewModel> Create(Document target, int pageNumber)
+        {
+            var link = new HyperlinkViewModel(new Hyperlink { ProjectId = _projectId, DocumentId = _plan.Id, X = 100, Y = 80, Width = 60, Height = 40 }, true);
+            var creating = Navigation.Navigate<CreateHyperlinkViewModel, HyperlinkViewModel, bool>(link);
+            var editor = Shown<CreateHyperlinkViewModel>();
+            if (target != null)
+            {
+                var choosing = editor.ChooseTargetCommand.ExecuteAsync();
+                var modal = Shown<LinkDocumentsRootViewModel>();
+                await modal.SelectDocumentCommand.ExecuteAsync(modal.Documents.Single(d => d.Id == target.Id));
+                await choosing;
+            }
+
+            editor.TargetPageNumber = pageNumber;
+            await editor.SaveCommand.ExecuteAsync();
+            if (target != null)
+                Assert.True(await creating);
+            return link;
+        }
+
+        /// <summary>
+        /// Signed in, with the plan and a two-page document of details synced.
+        /// </summary>
+        private async Task<ServerFixture> Start()
+        {
+            var app = await ServerFixture.StartAsync();
+            var ioc = Mvx.IoCProvider;
+            new MvvmCross.Plugin.Messenger.Plugin().Load();
+            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
+            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new RecordingPresenter(_shown)));
+            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
+            var accountService = app.Resolve<IAccountService>();
+            await accountService.SignIn("demo@lannodor.test", "demo");
+            var client = app.Resolve<ApiClient>();
+            await client.Put("projects", _projectId.ToString(), new Project { Id = _projectId, AccountId = accountService.Account.Id, Name = "Tower A" });
+            _plan = new Document { Id = Guid.NewGuid(), ProjectId = _projectId, Name = "A-101 Plan" };
+            _details = new Document { Id = Guid.NewGuid(), ProjectId = _projectId, Name = "A-501 Details" };
+            foreach (var document in new[] { _plan, _details })
+                await client.Put("documents", document.Id.ToString(), document);
+            await AddPage(client, _details.Id, 1);
+            await AddPage(client, _details.Id, 2);
+            await app.Resolve<GlobalSyncService>().Sync(true, true, true);
+            return app;
+        }
+
+        private static Task AddPage(ApiClient client, Guid documentId, int number)
+        {
+            var page = new DocumentPage { Id = Guid.NewGuid(), DocumentId = documentId, Number = number, ImageFileId = $"{documentId}-{number}", Width = 400, Height = 300 };
+            return client.Put("pages", page.Id.ToString(), page);
+        }
+
+        private class RecordingPresenter(List<IMvxViewModel> shown) : IMvxViewPresenter
+        {
+            public Task<bool> Show(MvxViewModelRequest request)
+            {
+                shown.Add(((MvxViewModelInstanceRequest)request).ViewModelInstance);
+                return Task.FromResult(true);
+            }
+
+            public Task<bool> ChangePresentation(MvxPresentationHint hint)
+            {
+                if (hint is ShowPopoverViewModelHint { MvxViewModelRequest: MvxViewModelInstanceRequest popover })
+                    shown.Add(popover.ViewModelInstance);
+                return Task.FromResult(true);
+            }
+
+            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using LannoDor.Client.Api.Http;
+using LannoDor.Client.Entities;
+using LannoDor.Client.Entities.SheetText;
+using LannoDor.Core.DownloadCacheEx;
+using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels.Viewer;
+using MvvmCross;
+using MvvmCross.Navigation;
+using MvvmCross.Plugin.Messenger;
+
+namespace LannoDor.Core.Tests
+{
+    public class ViewerTests
+    {
+        private readonly Document _plan = new() { Id = Guid.NewGuid(), ProjectId = Guid.NewGuid(), Name = "A-101 Plan", Width = 1000, Height = 800 };
+
+        [Fact]
+        public async Task OpeningATwoPageDocumentShowsPage1AndNextPageMovesToPage2AndStopsThere()
+        {
+            await using var app = await Start();
+            var viewer = await Open(_plan);
+            Assert.Equal((1, 2), (viewer.PageNumber, viewer.PageCount));
+
+            viewer.NextPageCommand.Execute();
+            viewer.NextPageCommand.Execute();
+
+            Assert.Equal(2, viewer.PageNumber);
+            Assert.False(viewer.NextPageCommand.CanExecute());
+        }
+
+        [Fact]
+        public async Task PreviousPageOnPage1DoesNothing()
+        {
+            await using var app = await Start();
+            var viewer = await Open(_plan);
+
+            viewer.PreviousPageCommand.Execute();
+
+            Assert.Equal((1, "page-1"), (viewer.PageNumber, viewer.Tiles.Tiles.Single().ImageUrl.Segments.Last()));
+        }
+
+        [Fact]
+        public async Task TheTilesOfAPageComeFromThatPagesImage()
+        {
+            await using var app = await Start();
+            var viewer = await Open(_plan);
+
+            viewer.ChangeOnSwipePage.Execute(1);
+
+            var tile = Assert.Single(viewer.Tiles.Tiles);
+            Assert.Equal(app.Resolve<ApiClient>().FileUrl("page-2"), tile.ImageUrl);
+            Assert.Equal([2, 2], await File.ReadAllBytesAsync(app.Resolve<ILannoDorFileDownloadCache>().GetOrDownloadTile(tile.ImageUrl)));
+        }
+
+        [Fact]
+        public async Task ASearchFindsTheSheetTextMatchesAndAnEmptyQueryClearsThem()
+        {
+            await using var app = await Start();
+            var viewer = await Open(_plan);
+
+            viewer.SearchText = "door";
+            viewer.SearchCommand.Execute();
+            var found = viewer.SearchResults.Select(r => (r.PageIndex, r.Text)).ToList();
+            viewer.SearchText = "";
+            viewer.SearchCommand.Execute();
+
+            Assert.Equal([(1, "Door D1"), (2, "DOOR schedule")], found);
+            Assert.Empty(viewer.SearchResults);
+        }
+
+        [Fact]
+        public async Task ADocumentViewedIsFirstInRecentlyViewed()
+        {
+            await using var app = await Start();
+            var viewer = await Open(_plan);
+            var details = new Document { Id = Guid.NewGuid(), ProjectId = _plan.ProjectId, Name = "A-501 Details" };
+
+            await viewer.OpenDocumentCommand.ExecuteAsync(details);
+
+            Assert.Equal(["A-501 Details", "A-101 Plan"], app.Resolve<DocumentViewerService>().GetRecentlyViewed().Select(d => d.Name));
+        }
+
+        /// <summary>
+        /// Signed in, with the plan's two pages and their images on the service.
+        /// </summary>
+        private async Task<ServerFixture> Start()
+        {
+            var app = await ServerFixture.StartAsync();
+            Mvx.IoCProvider.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(Mvx.IoCProvider));
+            Mvx.IoCProvider.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
+            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
+            var client = app.Resolve<ApiClient>();
+            for (var number = 1; number <= 2; number++)
+            {
+                var text = new SheetText { Text = number == 1 ? "Door D1" : "DOOR schedule", X = 10, Y = 10, Width = 50, Height = 10 };
+                var page = new DocumentPage { Id = Guid.NewGuid(), DocumentId = _plan.Id, Number = number, ImageFileId = $"page-{number}", Width = 4000, Height = 3200, Texts = [text, new SheetText { Text = "Wall" }] };
+                await client.Put("pages", page.Id.ToString(), page);
+                await client.PutFile(page.ImageFileId, [(byte)number, (byte)number]);
+            }
+
+            return app;
+        }
+
+        private static async Task<DocumentViewerViewModel> Open(Document document)
+        {
+            var viewer = Mvx.IoCProvider.IoCConstruct<DocumentViewerViewModel>();
+            viewer.Prepare(document);
+            await viewer.Initialize();
+            return viewer;
+        }
+    }
+}
