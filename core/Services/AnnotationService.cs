@@ -20,6 +20,7 @@ using LannoDor.Database.Repositories;
 using MvvmCross;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
+using Newtonsoft.Json;
 using Point = LannoDor.Client.Entities.Annotations.Point;
 using Size = LannoDor.Client.Entities.Annotations.Size;
 
@@ -204,6 +205,8 @@ namespace LannoDor.Core.Services
         public void Close()
         {
             ClearSelection();
+            if (Annotations.Count > 0)
+                Manager?.Reset("Main");
             _drawing = _editing = null;
             SelectedAnnotationType = AnnotationType.None;
             foreach (var layer in Layers)
@@ -521,8 +524,9 @@ namespace LannoDor.Core.Services
             {
                 _editing = null;
                 edited.EndEdit();
-                if (edited.Modified)
-                    Record(new[] { new Change(edited.Id, _beforeEdit, edited.Model.Copy()) }, edited);
+                var after = edited.Model.Copy();
+                if (JsonConvert.SerializeObject(after) != JsonConvert.SerializeObject(_beforeEdit))
+                    Record(new[] { new Change(edited.Id, _beforeEdit, after) }, edited);
                 return Modified(edited);
             }
 

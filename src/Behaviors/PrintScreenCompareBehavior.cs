@@ -135,9 +135,7 @@ namespace LannoDor.Behaviors
             // path to an old or missing file.
             try
             {
-                // OpenWrite does not truncate, so a smaller PNG leaves trailing bytes from a
-                // larger earlier capture.
-                using (var file = File.OpenWrite(filePath))
+                using (var file = File.Create(filePath))
                 {
                     pngBitmapEncoder.Save(file);
                     file.Flush();

@@ -7,10 +7,13 @@ using LannoDor.Core.DownloadCacheEx;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Interfaces;
 using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels.DailyReports;
 using LannoDor.Core.ViewModels.Documents.Modals;
 using LannoDor.Core.ViewModels.Documents.Popovers;
 using LannoDor.Core.ViewModels.Favorites;
 using LannoDor.Core.ViewModels.Files.Popovers;
+using LannoDor.Core.ViewModels.IssueTracking;
+using LannoDor.Core.ViewModels.PhotosExplorer;
 using LannoDor.Core.ViewModels.Viewer;
 
 namespace LannoDor.Core.ViewModels.Browse
@@ -29,6 +32,7 @@ namespace LannoDor.Core.ViewModels.Browse
         private readonly IAccountService _accountService;
         private readonly ILannoDorFileDownloadCache _downloadCache;
         private readonly IMvxNavigationService _navigationService;
+        private readonly WorkflowService _workflowService;
         private CancellationTokenSource _thumbnails = new();
         private List<Favorite> _allFavorites = [];
         private Folder _currentFolder;
@@ -43,7 +47,7 @@ namespace LannoDor.Core.ViewModels.Browse
 
         public FolderViewModel(DocumentService documentService, FavoritesService favoritesService, GlobalSyncService globalSyncService,
             IConnectivityService connectivityService, IAccountService accountService, ILannoDorFileDownloadCache downloadCache,
-            IMvxNavigationService navigationService)
+            IMvxNavigationService navigationService, WorkflowService workflowService)
         {
             _documentService = documentService;
             _favoritesService = favoritesService;
@@ -52,6 +56,7 @@ namespace LannoDor.Core.ViewModels.Browse
             _accountService = accountService;
             _downloadCache = downloadCache;
             _navigationService = navigationService;
+            _workflowService = workflowService;
 
             OpenFolderCommand = new MvxCommand<FolderItemViewModel>(item => GoTo(item.Folder));
             GoToCommand = new MvxCommand<object>(item => GoTo((item as FolderItemViewModel)?.Folder));
@@ -59,6 +64,10 @@ namespace LannoDor.Core.ViewModels.Browse
             BackCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
             OpenDocumentCommand = new MvxAsyncCommand<DocumentItemViewModel>(item => OpenDocument(item.Document));
             SyncCommand = new MvxAsyncCommand(() => Sync(force: true));
+            IssuesCommand = new MvxAsyncCommand(() => _navigationService.Navigate<IssuesViewModel, Guid>(Project.Id));
+            PhotosCommand = new MvxAsyncCommand(() => _navigationService.Navigate<PhotosExplorerViewModel, Project>(Project));
+            DailyReportsCommand = new MvxAsyncCommand(() => _navigationService.ShowDailyReports(_accountService, Project));
+            WorkflowsCommand = new MvxAsyncCommand(() => _workflowService.ShowWorkflows(Project));
             MenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<FolderViewMenuViewModel, FolderViewModel>(this, this, view));
             FilterCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<FilterViewModel, FolderViewModel>(this, this, view));
             OpenFavoriteCommand = new MvxAsyncCommand<FavoriteItemViewModel>(OpenFavorite);
@@ -169,6 +178,20 @@ namespace LannoDor.Core.ViewModels.Browse
         public MvxAsyncCommand<DocumentItemViewModel> OpenDocumentCommand { get; }
 
         public MvxAsyncCommand SyncCommand { get; }
+
+        public MvxAsyncCommand IssuesCommand { get; }
+
+        public MvxAsyncCommand PhotosCommand { get; }
+
+        /// <summary>
+        /// A paid-plan feature: the free plan shows the upsell instead.
+        /// </summary>
+        public MvxAsyncCommand DailyReportsCommand { get; }
+
+        /// <summary>
+        /// A paid-plan feature: the free plan shows the upsell instead.
+        /// </summary>
+        public MvxAsyncCommand WorkflowsCommand { get; }
 
         /// <summary>
         /// Parameter: the view the menu opens next to.

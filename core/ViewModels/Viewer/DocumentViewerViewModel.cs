@@ -66,6 +66,7 @@ namespace LannoDor.Core.ViewModels.Viewer
         private int _toastVersion;
         private Task _pageLayers = Task.CompletedTask;
         private List<Hyperlink> _pageLinks = [];
+        private DocumentLinksViewModel _links;
         private bool _isViewReady;
 
         public DocumentViewerViewModel(DocumentViewerService viewerService, DocumentService documentService, IConnectivityService connectivityService,
@@ -389,6 +390,11 @@ namespace LannoDor.Core.ViewModels.Viewer
         public ObservableList<HyperlinkViewModel> Hyperlinks { get; } = new();
 
         /// <summary>
+        /// Placing links on the page, the smart-link menu and comparing revisions.
+        /// </summary>
+        public DocumentLinksViewModel Links => _links ??= new DocumentLinksViewModel(this);
+
+        /// <summary>
         /// The keyboard commands on markups: paste (at the page's centre), copy, cut, delete, select
         /// all, leave multiple selection, undo and redo.
         /// </summary>
@@ -449,10 +455,10 @@ namespace LannoDor.Core.ViewModels.Viewer
                 SearchResults = [];
                 _viewerService.AddRecentlyViewed(document);
                 RecentlyViewed = _viewerService.GetRecentlyViewed();
-                await LoadFilters();
                 Tiles = null;
                 BackgroundImage = null;
                 GoToPage(0);
+                await LoadFilters();
             }
             finally
             {
@@ -562,6 +568,8 @@ namespace LannoDor.Core.ViewModels.Viewer
 
         private async Task LoadFilters()
         {
+            _issues = [];
+            _workflowPins = [];
             try
             {
                 IssueFilter.DocumentId = Document.Id;
@@ -578,6 +586,7 @@ namespace LannoDor.Core.ViewModels.Viewer
             if (WorkflowPinFilter != null)
                 WorkflowPinFilter.FilterChanged += (_, _) => ApplyFilters();
             RaisePropertyChanged(nameof(WorkflowPinFilter));
+            ApplyFilters();
         }
 
         private void ApplyFilters()
