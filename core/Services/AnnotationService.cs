@@ -246,6 +246,8 @@ namespace LannoDor.Core.Services
 
         private void AddTakeoff(SmartPathAnnotationViewModel takeoff)
         {
+            if (!takeoff.CanBeDrawn)
+                return;
             Prepare(takeoff);
             Annotations.Add(takeoff);
             Manager?.Add(new AnnotationViewModel[] { takeoff }, takeoff.TakeoffSnapshotId ?? Guid.Empty, true);
@@ -259,6 +261,32 @@ namespace LannoDor.Core.Services
             foreach (var takeoff in Annotations.OfType<SmartPathAnnotationViewModel>().Where(t => t.TakeoffSnapshotId == snapshotId))
                 takeoff.IsHiddenByFilter = !isVisible;
             Manager?.UpdateAnnotationsVisibilityForSmartPathLayer(snapshotId);
+        }
+
+        /// <summary>
+        /// Shows the pins of the page's workflows (page units), in place of those shown before;
+        /// they are not markups of a layer and are not saved.
+        /// </summary>
+        public void ShowWorkflowPins(IEnumerable<Models.Workflows.WorkflowPinInfo> pins)
+        {
+            foreach (var pin in Annotations.Where(a => a.IsWorkflowPin).ToArray())
+            {
+                Annotations.Remove(pin);
+                Manager?.Remove(new[] { pin }, Guid.Empty);
+            }
+
+            var added = pins.Where(p => p.PageIndex == PageIndex).Select(pin =>
+            {
+                var annotation = new AnnotationViewModel(new Annotation
+                {
+                    Id = pin.WorkflowId, Type = AnnotationType.WorkflowPin, Strokes = { new Stroke(new[] { new Point(pin.X * 2, pin.Y * 2) }) }
+                }) { WorkflowPinInfo = pin };
+                Prepare(annotation);
+                Annotations.Add(annotation);
+                return annotation;
+            }).ToArray();
+            if (added.Length > 0)
+                Manager?.Add(added, Guid.Empty, true);
         }
 
         #endregion
@@ -595,6 +623,8 @@ namespace LannoDor.Core.Services
             RefreshGroups();
             if (drawn.AnnotationType is AnnotationType.Text or AnnotationType.TextBox)
                 ShowTextAccessory(drawn, Manager?.GetAccessoryPositionRect(drawn));
+            else if (drawn.AnnotationType is AnnotationType.Photo or AnnotationType.File)
+                ShowSelectPhoto(drawn, true, true);
             return drawn;
         }
 

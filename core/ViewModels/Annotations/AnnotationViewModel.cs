@@ -308,7 +308,7 @@ namespace LannoDor.Core.ViewModels.Annotations
 
         public bool CannotBeCopied => IsIssue || IsWorkflowPin || AnnotationType.IsTakeOffAnnotation();
 
-        public bool CannotBeDeleted => AnnotationType.IsTakeOffAnnotation();
+        public bool CannotBeDeleted => IsWorkflowPin || AnnotationType.IsTakeOffAnnotation();
 
         #endregion
 

@@ -68,8 +68,8 @@ namespace LannoDor.Core.ViewModels.Browse
             PhotosCommand = new MvxAsyncCommand(() => _navigationService.Navigate<PhotosExplorerViewModel, Project>(Project));
             DailyReportsCommand = new MvxAsyncCommand(() => _navigationService.ShowDailyReports(_accountService, Project));
             WorkflowsCommand = new MvxAsyncCommand(() => _workflowService.ShowWorkflows(Project));
-            MenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<FolderViewMenuViewModel, FolderViewModel>(this, this, view));
-            FilterCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<FilterViewModel, FolderViewModel>(this, this, view));
+            MenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<FolderViewMenuViewModel, FolderViewModel>(this, view, this));
+            FilterCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<FilterViewModel, FolderViewModel>(this, view, this));
             OpenFavoriteCommand = new MvxAsyncCommand<FavoriteItemViewModel>(OpenFavorite);
             RemoveFavoriteCommand = new MvxAsyncCommand<FavoriteItemViewModel>(RemoveFavorite);
             ShareFavoriteCommand = new MvxAsyncCommand<FavoriteItemViewModel>(item =>
@@ -340,8 +340,8 @@ namespace LannoDor.Core.ViewModels.Browse
         }
 
         private Task ShowDocumentMenu(DocumentItemViewModel item, object view) => item.IsFile
-            ? _navigationService.ShowPopover<FilesMenuViewModel, DocumentItemViewModel>(this, item, view)
-            : _navigationService.ShowPopover<DocumentMenuViewModel, DocumentItemViewModel>(this, item, view);
+            ? _navigationService.ShowPopover<FilesMenuViewModel, DocumentItemViewModel>(item, view, this)
+            : _navigationService.ShowPopover<DocumentMenuViewModel, DocumentItemViewModel>(item, view, this);
 
         /// <summary>
         /// Lists the open folder's items from the local store as filtered, and asks the download

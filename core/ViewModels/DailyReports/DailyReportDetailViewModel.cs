@@ -38,9 +38,9 @@ namespace LannoDor.Core.ViewModels.DailyReports
             RejectCommand = new MvxAsyncCommand(() => Review(false));
             EditCommand = new MvxAsyncCommand(Edit);
             DeleteCommand = new MvxAsyncCommand(Delete);
-            ShowMenuCommand = new MvxAsyncCommand<object>(view => _navigation.ShowPopover<DailyReportDetailMenuViewModel, DailyReportDetailViewModel>(this, this, view));
-            ShowAddMenuCommand = new MvxAsyncCommand<object>(view => _navigation.ShowPopover<DailyReportAddMenuViewModel, DailyReportDetailViewModel>(this, this, view));
-            ShowJumpToCommand = new MvxAsyncCommand<object>(view => _navigation.ShowPopover<DailyReportJumpToMenuViewModel, DailyReportDetailViewModel>(this, this, view));
+            ShowMenuCommand = new MvxAsyncCommand<object>(view => _navigation.ShowPopover<DailyReportDetailMenuViewModel, DailyReportDetailViewModel>(this, view, this));
+            ShowAddMenuCommand = new MvxAsyncCommand<object>(view => _navigation.ShowPopover<DailyReportAddMenuViewModel, DailyReportDetailViewModel>(this, view, this));
+            ShowJumpToCommand = new MvxAsyncCommand<object>(view => _navigation.ShowPopover<DailyReportJumpToMenuViewModel, DailyReportDetailViewModel>(this, view, this));
         }
 
         public DailyReport Report
@@ -143,7 +143,7 @@ namespace LannoDor.Core.ViewModels.DailyReports
         public Task DeleteItem(DailyReportSection section, Guid itemId) => ChangeItem(section, itemId, (items, item) => items.Remove(item));
 
         public Task ShowNotes(NotesCommandParams item) =>
-            _navigation.ShowPopover<NotesViewModel, (DailyReportDetailViewModel, NotesCommandParams)>(this, (this, item), item.OriginatingView);
+            _navigation.ShowPopover<NotesViewModel, (DailyReportDetailViewModel, NotesCommandParams)>((this, item), item.OriginatingView, this);
 
         public string GetNotes(NotesCommandParams item) => Find(Report, item.DailyReportSection, item.Id)?.Notes;
 

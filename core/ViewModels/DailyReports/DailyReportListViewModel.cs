@@ -8,6 +8,7 @@ using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.DailyReports.Entities;
 using LannoDor.Core.ViewModels.DailyReports.Modals;
 using LannoDor.Core.ViewModels.DailyReports.Popovers;
+using LannoDor.Core.Extensions;
 
 namespace LannoDor.Core.ViewModels.DailyReports
 {
@@ -29,7 +30,7 @@ namespace LannoDor.Core.ViewModels.DailyReports
                 row => _navigation.Navigate<DailyReportDetailViewModel, DailyReport>(row.Report), row => row != null);
             AddCommand = new MvxAsyncCommand(Add);
             ShowFiltersCommand = new MvxAsyncCommand<object>(view =>
-                _navigation.ShowPopover<DailyReportListFilterViewModel, DailyReportListViewModel>(this, this, view));
+                _navigation.ShowPopover<DailyReportListFilterViewModel, DailyReportListViewModel>(this, view, this));
             RefreshCommand = new MvxAsyncCommand(Load);
         }
 

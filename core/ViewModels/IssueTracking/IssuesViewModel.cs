@@ -5,6 +5,7 @@ using LannoDor.Core.ViewModels.IssueTracking.Modals;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
+using LannoDor.Core.Extensions;
 
 namespace LannoDor.Core.ViewModels.IssueTracking
 {

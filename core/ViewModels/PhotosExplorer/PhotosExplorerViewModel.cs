@@ -7,6 +7,7 @@ using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.IssueTracking;
 using LannoDor.Core.ViewModels.PhotosExplorer.Popovers;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
+using LannoDor.Core.Extensions;
 
 namespace LannoDor.Core.ViewModels.PhotosExplorer
 {

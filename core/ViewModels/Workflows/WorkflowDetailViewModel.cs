@@ -36,13 +36,13 @@ namespace LannoDor.Core.ViewModels.Workflows
                 RaisePropertyChanged(nameof(FilteredHistoryItems));
             });
             ClearHistoryFiltersCommand = new MvxCommand(() => HistoryFilters.ForEach(f => f.Clear()));
-            ShowMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowDetailMenuViewModel, WorkflowDetailViewModel>(this, this, view));
-            ShowHistoryMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowHistoryMenuViewModel, WorkflowDetailViewModel>(this, this, view));
-            ShowJumpToMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowJumpToMenuViewModel, WorkflowDetailViewModel>(this, this, view));
-            ShowStatusInfoCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowStatusInfoViewModel, WorkflowDetailViewModel>(this, this, view));
-            ShowItemMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowItemMenuViewModel, WorkflowDetailViewModel>(this, this, view));
+            ShowMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowDetailMenuViewModel, WorkflowDetailViewModel>(this, view, this));
+            ShowHistoryMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowHistoryMenuViewModel, WorkflowDetailViewModel>(this, view, this));
+            ShowJumpToMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowJumpToMenuViewModel, WorkflowDetailViewModel>(this, view, this));
+            ShowStatusInfoCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowStatusInfoViewModel, WorkflowDetailViewModel>(this, view, this));
+            ShowItemMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowItemMenuViewModel, WorkflowDetailViewModel>(this, view, this));
             ShowHistoryFiltersCommand = new MvxAsyncCommand<object>(view =>
-                _navigationService.ShowPopover<WorkflowHistoryItemsFiltersViewModel, List<WorkflowFilterItemViewModel>>(this, HistoryFilters, view));
+                _navigationService.ShowPopover<WorkflowHistoryItemsFiltersViewModel, List<WorkflowFilterItemViewModel>>(HistoryFilters, view, this));
             EditReferenceNumberCommand = new MvxAsyncCommand(async () =>
             {
                 await _navigationService.Navigate<ReferenceNumberViewModel, WorkflowViewModel>(Workflow);

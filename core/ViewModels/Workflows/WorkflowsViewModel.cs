@@ -4,6 +4,7 @@ using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using LannoDor.Client.Entities;
 using LannoDor.Core.Enums.Workflow;
+using LannoDor.Core.Extensions;
 using LannoDor.Core.Interfaces;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.Workflows.Entities;
@@ -40,7 +41,7 @@ namespace LannoDor.Core.ViewModels.Workflows
             SelectionChangedCommand = new MvxAsyncCommand<WorkflowViewModel>(
                 workflow => _navigationService.Navigate<WorkflowDetailViewModel, WorkflowViewModel>(workflow), workflow => workflow != null);
             ShowFiltersCommand = new MvxAsyncCommand<object>(
-                view => _navigationService.ShowPopover<WorkflowFiltersViewModel, List<WorkflowFilterItemViewModel>>(this, Filters, view));
+                view => _navigationService.ShowPopover<WorkflowFiltersViewModel, List<WorkflowFilterItemViewModel>>(Filters, view, this));
             RefreshCommand = new MvxAsyncCommand(Load);
         }
 

@@ -432,7 +432,7 @@ namespace LannoDor.Controls.ViewerControls
             //Chain the mouse event so the viewer can get event and control 
             var eventArgs = new MouseButtonEventArgs(e.MouseDevice, 0, e.ChangedButton)
             {
-                RoutedEvent = e.MiddleButton == MouseButtonState.Pressed ? Mouse.PreviewMouseDownEvent : Mouse.PreviewMouseUpEvent,
+                RoutedEvent = e.ButtonState == MouseButtonState.Pressed ? Mouse.PreviewMouseDownEvent : Mouse.PreviewMouseUpEvent,
                 Source = this
             };
             grid.RaiseEvent(eventArgs);

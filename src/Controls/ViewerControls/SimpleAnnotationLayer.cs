@@ -184,8 +184,8 @@ public class SimpleAnnotationLayer : Control
 
         Unloaded += (sender, args) =>
         {
-            // Disposing the SerialDisposable also disposes any current collection subscription.
-            _annotationsSubscription.Dispose();
+            // Clearing the SerialDisposable disposes the current collection subscription; it stays usable for the next load.
+            _annotationsSubscription.Disposable = null;
 
             _annotationManager.Reset(AnnotationManagerContextId, EnableAnnotationManager);
 

@@ -4,6 +4,7 @@ using LannoDor.Core.Services;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
+using LannoDor.Core.Extensions;
 
 namespace LannoDor.Core.ViewModels.IssueTracking.Modals
 {

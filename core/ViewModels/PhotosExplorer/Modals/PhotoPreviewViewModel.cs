@@ -3,6 +3,7 @@ using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using LannoDor.Core.ViewModels.IssueTracking;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
+using LannoDor.Core.Extensions;
 
 namespace LannoDor.Core.ViewModels.PhotosExplorer.Modals
 {

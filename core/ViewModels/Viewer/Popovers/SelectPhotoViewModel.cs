@@ -5,6 +5,7 @@ using LannoDor.Core.PlatformIntegrations;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.IssueTracking;
 using LannoDor.Core.ViewModels.PhotosExplorer;
+using LannoDor.Core.Extensions;
 
 namespace LannoDor.Core.ViewModels.Viewer.Popovers
 {
