@@ -40,6 +40,7 @@ namespace LannoDor.Core.ViewModels.Viewer
         private readonly IssueService _issueService;
         private readonly WorkflowService _workflowService;
         private readonly AnnotationService _annotationService;
+        private AnnotationToolsViewModel _annotationTools;
         private readonly HyperlinkService _hyperlinkService;
         private readonly CompositeDisposable _subscriptions = new();
         private Document _document;
@@ -383,6 +384,11 @@ namespace LannoDor.Core.ViewModels.Viewer
         /// The markups of the current page.
         /// </summary>
         public ObservableList<AnnotationViewModel> AnnotationViewModels => _annotationService.Annotations;
+
+        /// <summary>
+        /// The markup and measure sidebars' buttons: pickers and tools.
+        /// </summary>
+        public AnnotationToolsViewModel AnnotationTools => _annotationTools ??= new AnnotationToolsViewModel(_annotationService);
 
         /// <summary>
         /// The links of the current page; the viewer follows its changes.
