@@ -822,6 +822,16 @@ namespace LannoDor.Core
 
         public static string annotation_redo => ResourceManager.GetString("annotation_redo", Culture);
 
+        public static string annotation_select => ResourceManager.GetString("annotation_select", Culture);
+
+        public static string annotation_finish => ResourceManager.GetString("annotation_finish", Culture);
+
+        public static string measure_path => ResourceManager.GetString("measure_path", Culture);
+
+        public static string measure_area => ResourceManager.GetString("measure_area", Culture);
+
+        public static string measure_tape => ResourceManager.GetString("measure_tape", Culture);
+
         public static string layers_title => ResourceManager.GetString("layers_title", Culture);
 
         public static string layers_add => ResourceManager.GetString("layers_add", Culture);

@@ -267,24 +267,37 @@ namespace LannoDor.Core.Services
         /// Shows the pins of the page's workflows (page units), in place of those shown before;
         /// they are not markups of a layer and are not saved.
         /// </summary>
-        public void ShowWorkflowPins(IEnumerable<Models.Workflows.WorkflowPinInfo> pins)
+        public void ShowWorkflowPins(IEnumerable<Models.Workflows.WorkflowPinInfo> pins) =>
+            ShowPins(a => a.IsWorkflowPin, pins.Where(p => p.PageIndex == PageIndex).Select(pin => new AnnotationViewModel(new Annotation
+            {
+                Id = pin.WorkflowId, Type = AnnotationType.WorkflowPin, Strokes = { new Stroke(new[] { new Point(pin.X * 2, pin.Y * 2) }) }
+            }) { WorkflowPinInfo = pin }));
+
+        /// <summary>
+        /// Shows the page's issues as pins that open them, as the workflow pins; their author owns them.
+        /// </summary>
+        public void ShowIssuePins(IEnumerable<Client.Entities.IssueTracking.Issue> issues) =>
+            ShowPins(a => a.IsIssue, issues.Where(i => i.Location?.PageIndex == PageIndex).Select(issue => new AnnotationViewModel(new Annotation
+            {
+                Id = issue.Id, Type = AnnotationType.Issue, IssueId = issue.Id, OwnerId = issue.CreatedById,
+                Strokes = { new Stroke(new[] { new Point(issue.Location.X * 2, issue.Location.Y * 2) }) }
+            })));
+
+        private void ShowPins(Func<AnnotationViewModel, bool> isPin, IEnumerable<AnnotationViewModel> pins)
         {
-            foreach (var pin in Annotations.Where(a => a.IsWorkflowPin).ToArray())
+            foreach (var pin in Annotations.Where(isPin).ToArray())
             {
                 Annotations.Remove(pin);
                 Manager?.Remove(new[] { pin }, Guid.Empty);
             }
 
-            var added = pins.Where(p => p.PageIndex == PageIndex).Select(pin =>
+            var added = pins.ToArray();
+            foreach (var pin in added)
             {
-                var annotation = new AnnotationViewModel(new Annotation
-                {
-                    Id = pin.WorkflowId, Type = AnnotationType.WorkflowPin, Strokes = { new Stroke(new[] { new Point(pin.X * 2, pin.Y * 2) }) }
-                }) { WorkflowPinInfo = pin };
-                Prepare(annotation);
-                Annotations.Add(annotation);
-                return annotation;
-            }).ToArray();
+                Prepare(pin);
+                Annotations.Add(pin);
+            }
+
             if (added.Length > 0)
                 Manager?.Add(added, Guid.Empty, true);
         }
@@ -795,6 +808,12 @@ namespace LannoDor.Core.Services
 
         public void Reopen(IEnumerable<AnnotationViewModel> annotations, bool overrideAsUserAction) =>
             Modify(annotations, a => a.IsClosed = false, overrideAsUserAction);
+
+        /// <summary>
+        /// The photos of a photo or file pin, by id.
+        /// </summary>
+        public void SetPhotos(AnnotationViewModel annotation, IEnumerable<string> photoIds) =>
+            Modify(new[] { annotation }, a => a.PhotoIds = photoIds.ToList(), true);
 
         public void FillAnnotation(AnnotationViewModel annotation, bool fill, bool userAction) => Modify(new[] { annotation }, a => a.IsFilled = fill, userAction);
 

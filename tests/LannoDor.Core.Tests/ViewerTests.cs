@@ -1,12 +1,20 @@
 using LannoDor.Client.Api.Http;
 using LannoDor.Client.Entities;
+using LannoDor.Client.Entities.Annotations;
 using LannoDor.Client.Entities.SheetText;
 using LannoDor.Core.DownloadCacheEx;
+using LannoDor.Core.PlatformIntegrations;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.Viewer;
+using LannoDor.Core.ViewModels.Viewer.Popovers;
 using MvvmCross;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
+using MvvmCross.Presenters;
+using MvvmCross.Presenters.Hints;
+using MvvmCross.ViewModels;
+using MvvmCross.Views;
+using Point = LannoDor.Client.Entities.Annotations.Point;
 
 namespace LannoDor.Core.Tests
 {
@@ -80,6 +88,32 @@ namespace LannoDor.Core.Tests
             Assert.Equal(["A-501 Details", "A-101 Plan"], app.Resolve<DocumentViewerService>().GetRecentlyViewed().Select(d => d.Name));
         }
 
+        [Fact]
+        public async Task ThePhotosChosenForAPhotoPinAreSavedOnIt()
+        {
+            await using var app = await Start();
+            var shown = new List<IMvxViewModel>();
+            var ioc = Mvx.IoCProvider;
+            ioc.RegisterSingleton<IPhotoManager>(new NoPhotoManager());
+            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
+            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new Presenter(shown)));
+            var details = new Document { Id = Guid.NewGuid(), ProjectId = _plan.ProjectId, Name = "A-501 Details" };
+            await Open(details);
+            var service = app.Resolve<AnnotationService>();
+            await service.Open(details, 0);
+
+            service.SelectTool(AnnotationType.Photo);
+            service.ReceiveTouch(new Point(50, 50), TouchState.Started);
+            var pin = service.ReceiveTouch(new Point(50, 50), TouchState.Released).ModifiedAnnotations.Single();
+            await ioc.Resolve<IMvxNavigationService>().Close<IReadOnlyList<string>>(shown.OfType<SelectPhotoViewModel>().Single(), ["p1", "p2"]);
+            for (var i = 0; i < 100 && pin.Model.PhotoIds.Count == 0; i++)
+                await Task.Delay(20);
+            await service.WhenSaved();
+
+            await service.Open(details, 0);
+            Assert.Equal(["p1", "p2"], service.Annotations.Single(a => a.Id == pin.Id).Model.PhotoIds);
+        }
+
         /// <summary>
         /// Signed in, with the plan's two pages and their images on the service.
         /// </summary>
@@ -107,6 +141,30 @@ namespace LannoDor.Core.Tests
             viewer.Prepare(document);
             await viewer.Initialize();
             return viewer;
+        }
+
+        private class NoPhotoManager : IPhotoManager
+        {
+            public Task<TakeOrSelectPhotoResult[]> TakePhoto() => null;
+
+            public Task<TakeOrSelectPhotoResult[]> SelectPhotosFromGallery() => null;
+
+            public Task<byte[]> PhotoToBytes(string path) => null;
+
+            public Task<TakeOrSelectPhotoResult[]> OpenFiles() => null;
+        }
+
+        private class Presenter(List<IMvxViewModel> shown) : IMvxViewPresenter
+        {
+            public Task<bool> Show(MvxViewModelRequest request)
+            {
+                shown.Add(((MvxViewModelInstanceRequest)request).ViewModelInstance);
+                return Task.FromResult(true);
+            }
+
+            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(true);
+
+            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
         }
     }
 }

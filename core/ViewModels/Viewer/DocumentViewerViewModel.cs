@@ -1,5 +1,7 @@
+using System.ComponentModel;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
+using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -9,6 +11,7 @@ using LannoDor.Client.Entities.SheetText;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Models;
 using LannoDor.Core.Models.Workflows;
+using LannoDor.Core.PlatformIntegrations;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.Browse;
 using LannoDor.Core.ViewModels.IssueTracking;
@@ -119,6 +122,26 @@ namespace LannoDor.Core.ViewModels.Viewer
             DiscardMultiSelectCommand = new MvxCommand(_annotationService.DisableMultiSelect);
             UndoCommand = new MvxCommand(_annotationService.Undo, () => _annotationService.CanUndo);
             RedoCommand = new MvxCommand(_annotationService.Redo, () => _annotationService.CanRedo);
+            _annotationService.GetAndObserveSelectedAnnotationsCount().Subscribe(_ =>
+            {
+                CopyCommand.RaiseCanExecuteChanged();
+                CutCommand.RaiseCanExecuteChanged();
+                DeleteCommand.RaiseCanExecuteChanged();
+            }).DisposeWith(_subscriptions);
+            Observable.FromEventPattern<PropertyChangedEventArgs>(_annotationService, nameof(AnnotationService.PropertyChanged)).Subscribe(_ =>
+            {
+                UndoCommand.RaiseCanExecuteChanged();
+                RedoCommand.RaiseCanExecuteChanged();
+            }).DisposeWith(_subscriptions);
+
+            // The photo and link markups of the page shown (not those of a viewer it opened) ask for their popups.
+            IObservable<(AnnotationViewModel Annotation, bool CanEdit)> Requested(string name) =>
+                Observable.FromEventPattern<(AnnotationViewModel, bool)>(_annotationService, name)
+                    .Where(_ => _annotationService.Document == Document).Select(e => e.EventArgs);
+            Requested(nameof(AnnotationService.PhotoPopupRequested)).Subscribe(e => ChoosePhotos(e.Annotation, e.CanEdit).FireAndForget())
+                .DisposeWith(_subscriptions);
+            Requested(nameof(AnnotationService.HyperlinkPopupRequested)).Subscribe(e => ShowHyperlink(e.Annotation).FireAndForget())
+                .DisposeWith(_subscriptions);
 
             IssueFilter.Changed += (_, _) => ApplyFilters();
             TakeoffsFilter.FilterChanged += (_, _) => RaisePropertyChanged(nameof(TakeoffsFilter));
@@ -534,6 +557,7 @@ namespace LannoDor.Core.ViewModels.Viewer
             if (document != Document || pageIndex != CurrentPageIndex)
                 return;
             await _annotationService.Open(document, pageIndex);
+            ShowPins();
             var links = await _hyperlinkService.GetHyperlinks(document.Id, pageIndex);
             if (document != Document || pageIndex != CurrentPageIndex)
                 return;
@@ -599,6 +623,43 @@ namespace LannoDor.Core.ViewModels.Viewer
         {
             VisibleIssues = _issues.Where(i => i.Location.PageIndex == CurrentPageIndex && IssueFilter.Matches(i)).ToList();
             VisibleWorkflowPins = _workflowPins.Where(p => p.PageIndex == CurrentPageIndex && WorkflowPinFilter?.IsVisible(p) != false).ToList();
+            ShowPins();
+        }
+
+        /// <summary>
+        /// The markup layer draws the visible issues and workflow pins once the page's markups are open.
+        /// </summary>
+        private void ShowPins()
+        {
+            if (_annotationService.Document != Document || _annotationService.PageIndex != CurrentPageIndex)
+                return;
+            _annotationService.ShowIssuePins(VisibleIssues);
+            _annotationService.ShowWorkflowPins(VisibleWorkflowPins);
+        }
+
+        /// <summary>
+        /// The photos of a photo or file pin: those chosen are kept on it.
+        /// </summary>
+        private async Task ChoosePhotos(AnnotationViewModel annotation, bool canEdit)
+        {
+            var photoIds = await _navigationService.Navigate<SelectPhotoViewModel, (Guid, IReadOnlyList<string>, bool), IReadOnlyList<string>>(
+                (ProjectId, annotation.Model.PhotoIds, !canEdit));
+            if (canEdit && photoIds != null && !photoIds.SequenceEqual(annotation.Model.PhotoIds))
+                _annotationService.SetPhotos(annotation, photoIds);
+        }
+
+        /// <summary>
+        /// The popup of a hyperlink markup, which follows the link; the markup is edited on the layer.
+        /// </summary>
+        private Task ShowHyperlink(AnnotationViewModel annotation)
+        {
+            var anchor = Mvx.IoCProvider.TryResolve<IAnnotationManager>(out var manager) ? manager.GetAccessoryPositionRect(annotation) : null;
+            var link = new HyperlinkViewModel(new Hyperlink
+            {
+                Id = annotation.Id, ProjectId = ProjectId, DocumentId = DocumentId, PageIndex = CurrentPageIndex,
+                TargetDocumentId = annotation.HyperlinkInfo?.TargetDocumentId, TargetPageIndex = annotation.HyperlinkInfo?.TargetPageIndex ?? 0
+            }) { IsMarkup = true, View = anchor };
+            return _navigationService.ShowPopover<HyperlinkPopupViewModel, HyperlinkViewModel>(link, anchor, this);
         }
 
         private void RaiseCommandsCanExecuteChanged()

@@ -39,7 +39,7 @@ namespace LannoDor.Core.ViewModels.Viewer
                     await LinkPopovers.ShowLinkPopover<EditSmartLinkViewModel, HyperlinkViewModel>(Link, Link.View);
                 else
                     await LinkPopovers.ShowLinkPopover<EditHyperlinkViewModel, HyperlinkViewModel>(Link, Link.View);
-            });
+            }, () => Link?.IsMarkup != true);
             CloseCommand = new MvxAsyncCommand(() => navigationService.Close(this));
         }
 

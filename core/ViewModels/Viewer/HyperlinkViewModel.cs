@@ -39,6 +39,11 @@ namespace LannoDor.Core.ViewModels.Viewer
         /// </summary>
         public bool IsTemporary { get; }
 
+        /// <summary>
+        /// A hyperlink markup of the annotation layer: followed from its popup, edited as a markup.
+        /// </summary>
+        public bool IsMarkup { get; init; }
+
         public bool Hidden
         {
             get => _hidden;

@@ -4,6 +4,7 @@ using LannoDor.Core.PlatformIntegrations;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.Annotations;
 using MvvmCross;
+using MvvmCross.Commands;
 using MvvmCross.ViewModels;
 
 namespace LannoDor.Core.ViewModels.Viewer
@@ -21,9 +22,23 @@ namespace LannoDor.Core.ViewModels.Viewer
         private Point _start;
         private Color _color = Color.Red;
 
-        public SimpleLayersViewModel(AnnotationService service) => _service = service;
+        public SimpleLayersViewModel(AnnotationService service)
+        {
+            _service = service;
+            CopyCommand = new MvxCommand(CopySelected);
+            DeleteCommand = new MvxCommand(DeleteSelected);
+        }
 
         public ObservableList<AnnotationViewModel> Annotations { get; } = new();
+
+        /// <summary>
+        /// The palette the sidebar offers for new markups.
+        /// </summary>
+        public IEnumerable<Color> Colors => Color.Palette.Select(p => p.Color);
+
+        public MvxCommand CopyCommand { get; }
+
+        public MvxCommand DeleteCommand { get; }
 
         public bool IsInScrollMode { get; set; }
 
