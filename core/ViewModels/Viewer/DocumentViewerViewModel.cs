@@ -517,6 +517,19 @@ namespace LannoDor.Core.ViewModels.Viewer
             }
         }
 
+        /// <summary>
+        /// Back from a viewer opened over this one, whose closing closed the shared markups: the
+        /// page's markups open again.
+        /// </summary>
+        public override void ViewWillAppear(bool isNew = false)
+        {
+            if (!isNew && IsPage(CurrentPageIndex))
+            {
+                _pageLayers = OpenPageLayers(_pageLayers, Document, CurrentPageIndex);
+                _pageLayers.FireAndForget();
+            }
+        }
+
         public void Dispose()
         {
             _subscriptions.Dispose();
