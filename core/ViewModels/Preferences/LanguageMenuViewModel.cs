@@ -32,6 +32,7 @@ namespace LannoDor.Core.ViewModels.Preferences
         private async Task SelectLanguage(CultureInfo language)
         {
             _preferences.SetLanguage(language);
+            await RaisePropertyChanged(nameof(SelectedLanguage));
             await _navigationService.Close(this);
         }
     }
