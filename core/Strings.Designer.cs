@@ -27,6 +27,14 @@ namespace LannoDor.Core
 
         public static string loading_please_wait => ResourceManager.GetString("loading_please_wait", Culture);
 
+        public static string update_available_title => ResourceManager.GetString("update_available_title", Culture);
+
+        public static string update_available_message => ResourceManager.GetString("update_available_message", Culture);
+
+        public static string update_install => ResourceManager.GetString("update_install", Culture);
+
+        public static string update_later => ResourceManager.GetString("update_later", Culture);
+
         public static string tooltip_admin_web_portal => ResourceManager.GetString("tooltip_admin_web_portal", Culture);
 
         public static string account_email => ResourceManager.GetString("account_email", Culture);
@@ -877,5 +885,17 @@ namespace LannoDor.Core
         public static string estimate_legend => ResourceManager.GetString("estimate_legend", Culture);
 
         public static string estimate_sticky_note => ResourceManager.GetString("estimate_sticky_note", Culture);
+
+        public static string file_header => ResourceManager.GetString("file_header", Culture);
+
+        public static string folder_header => ResourceManager.GetString("folder_header", Culture);
+
+        public static string file_plural => ResourceManager.GetString("file_plural", Culture);
+
+        public static string folder_plural => ResourceManager.GetString("folder_plural", Culture);
+
+        public static string favorite_plural => ResourceManager.GetString("favorite_plural", Culture);
+
+        public static string daily_report_placeholder_activity => ResourceManager.GetString("daily_report_placeholder_activity", Culture);
     }
 }

@@ -175,6 +175,7 @@ namespace LannoDor
 			var updateManager = Mvx.IoCProvider.Resolve<UpdateManager>();
 			updateManager.StartUpdateCheckTimer().DisposeWith(_subscriptions);
             _globalSyncService = Mvx.IoCProvider.Resolve<GlobalSyncService>();
+            PlatformIntegrations.ConnectivityWidget.Init();
 
 			// MainWindow must already be set when this subscribes, because the add handler
 			// dereferences it. Throttle uses the default scheduler, so the sync request runs off

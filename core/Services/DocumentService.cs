@@ -47,10 +47,12 @@ namespace LannoDor.Core.Services
 
         /// <summary>
         /// Queues the document's file in the platform's download session; it is kept in the
-        /// offline folder once downloaded (DocumentDownloadService).
+        /// offline folder once downloaded (DocumentDownloadService). The pages are stored for the
+        /// viewer to read offline.
         /// </summary>
         public async Task MakeAvailableOffline(Document document)
         {
+            await _viewerService.GetPages(document.Id);
             _repository.Save(document.Id, new OfflineDocument { DocumentId = document.Id, Status = DownloadStatus.IsDownloadPending });
             var downloadService = Mvx.IoCProvider.Resolve<IPlatformDownloadService>();
             await downloadService.QueueFileToDownload(_client.AuthorizedFileUrl(document.Id.ToString()).AbsoluteUri, document.Id);

@@ -52,10 +52,12 @@ namespace LannoDor.Core.Services
         public TileCollection GetTiles(DocumentPage page) => TileCollection.FromPageImage(GetPageImageUrl(page));
 
         /// <summary>
-        /// The documents of the document's folder in the local store, by name.
+        /// The document and the other drawings of its folder in the local store that the account
+        /// may open, by name.
         /// </summary>
         public List<Document> GetFolderDocuments(Document document) =>
-            _repository.GetAll<Document>().Where(d => d.ProjectId == document.ProjectId && d.FolderId == document.FolderId)
+            _repository.GetAll<Document>().Where(d => d.ProjectId == document.ProjectId && d.FolderId == document.FolderId
+                    && (d.Id == document.Id || !d.IsRestricted && !DocumentItemViewModel.IsFileDocument(d)))
                 .OrderBy(d => d.Name, StringComparer.CurrentCultureIgnoreCase).ToList();
 
         /// <summary>

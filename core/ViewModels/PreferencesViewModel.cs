@@ -32,6 +32,7 @@ namespace LannoDor.Core.ViewModels
             OSSLicensesCommand = new MvxAsyncCommand(() => _navigationService.Navigate<OSSLicensesViewModel>());
             CustomFormsCommand = new MvxAsyncCommand(ShowCustomForms);
             PlanCommand = new MvxAsyncCommand(() => _navigationService.Navigate<PlanProAdViewModel>(), () => IsFreePlan);
+            CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
         }
 
         public Account Account => _accountService.Account;
@@ -73,6 +74,8 @@ namespace LannoDor.Core.ViewModels
         /// The plan upsell, on the free plan.
         /// </summary>
         public MvxAsyncCommand PlanCommand { get; }
+
+        public MvxAsyncCommand CloseCommand { get; }
 
         public override async Task Initialize()
         {

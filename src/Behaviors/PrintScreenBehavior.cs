@@ -126,7 +126,7 @@ namespace LannoDor.Behaviors
 			// whether the file was written.
 			try
 			{
-				using (FileStream outputStream = File.OpenWrite(filePath))
+				using (FileStream outputStream = File.Create(filePath))
 				{
 					encoder.Save(outputStream);
 					outputStream.Flush();

@@ -265,7 +265,7 @@ namespace LannoDor.Core.ViewModels.Annotations
 
         public bool IsWorkflowPin => AnnotationType == AnnotationType.WorkflowPin;
 
-        public bool IsMeasure => Model.IsMeasure || AnnotationType is AnnotationType.Tape or AnnotationType.CountMeasure or AnnotationType.MultiMeasureLink;
+        public bool IsMeasure => Model.IsMeasure || AnnotationType is AnnotationType.Tape or AnnotationType.Scale or AnnotationType.CountMeasure or AnnotationType.MultiMeasureLink;
 
         public bool IsArea => AnnotationType is AnnotationType.Polygon or AnnotationType.PolyCloud or AnnotationType.Rectangle;
 

@@ -38,6 +38,7 @@ namespace LannoDor.Core.ViewModels.DailyReports
             RejectCommand = new MvxAsyncCommand(() => Review(false));
             EditCommand = new MvxAsyncCommand(Edit);
             DeleteCommand = new MvxAsyncCommand(Delete);
+            CloseCommand = new MvxAsyncCommand(() => _navigation.Close(this));
             ShowMenuCommand = new MvxAsyncCommand<object>(view => _navigation.ShowPopover<DailyReportDetailMenuViewModel, DailyReportDetailViewModel>(this, view, this));
             ShowAddMenuCommand = new MvxAsyncCommand<object>(view => _navigation.ShowPopover<DailyReportAddMenuViewModel, DailyReportDetailViewModel>(this, view, this));
             ShowJumpToCommand = new MvxAsyncCommand<object>(view => _navigation.ShowPopover<DailyReportJumpToMenuViewModel, DailyReportDetailViewModel>(this, view, this));
@@ -121,6 +122,8 @@ namespace LannoDor.Core.ViewModels.DailyReports
         public MvxAsyncCommand EditCommand { get; }
 
         public MvxAsyncCommand DeleteCommand { get; }
+
+        public MvxAsyncCommand CloseCommand { get; }
 
         public MvxAsyncCommand<object> ShowMenuCommand { get; }
 

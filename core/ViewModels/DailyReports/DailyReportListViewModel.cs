@@ -32,6 +32,7 @@ namespace LannoDor.Core.ViewModels.DailyReports
             ShowFiltersCommand = new MvxAsyncCommand<object>(view =>
                 _navigation.ShowPopover<DailyReportListFilterViewModel, DailyReportListViewModel>(this, view, this));
             RefreshCommand = new MvxAsyncCommand(Load);
+            CloseCommand = new MvxAsyncCommand(() => _navigation.Close(this));
         }
 
         public Project Project { get; private set; }
@@ -61,6 +62,8 @@ namespace LannoDor.Core.ViewModels.DailyReports
         public MvxAsyncCommand<object> ShowFiltersCommand { get; }
 
         public MvxAsyncCommand RefreshCommand { get; }
+
+        public MvxAsyncCommand CloseCommand { get; }
 
         public void Prepare(Project project) => Project = project;
 

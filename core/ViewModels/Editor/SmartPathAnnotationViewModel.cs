@@ -17,7 +17,7 @@ namespace LannoDor.Core.ViewModels.Editor
             : base(ToModel(annotation.Id, annotation.GeometryWkt, documentSize, annotation.LineColor, annotation.Text, annotation.FontSize, AnnotationType.SmartPath))
         {
             SmartPathAnnotation = annotation;
-            DocumentSize = documentSize;
+            DocumentSize = new Size(documentSize.Width * 2, documentSize.Height * 2);
             LayerName = layerName;
         }
 
@@ -25,7 +25,7 @@ namespace LannoDor.Core.ViewModels.Editor
             : base(ToModel(geometry.Id, geometry.GeometryWkt, documentSize, geometry.LineColor, null, 0, AnnotationType.SmartPathGeometry))
         {
             SmartPathGeometry = geometry;
-            DocumentSize = documentSize;
+            DocumentSize = new Size(documentSize.Width * 2, documentSize.Height * 2);
             LayerName = layerName;
             Model.Thickness = geometry.LineWidth;
         }
@@ -37,7 +37,8 @@ namespace LannoDor.Core.ViewModels.Editor
         public Guid? TakeoffSnapshotId => SmartPathAnnotation?.TakeoffSnapshotId ?? SmartPathGeometry?.TakeoffSnapshotId;
 
         /// <summary>
-        /// The page size in page units, which scales the page-relative geometry.
+        /// The page size in annotation units (twice page units), which scales the page-relative
+        /// geometry as the strokes are.
         /// </summary>
         public Size DocumentSize { get; }
 

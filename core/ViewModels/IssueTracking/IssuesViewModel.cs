@@ -37,6 +37,7 @@ namespace LannoDor.Core.ViewModels.IssueTracking
             ExportCommand = new MvxAsyncCommand(() =>
                 _navigationService.Navigate<IssuesExportViewModel, IssueExportRequest>(new IssueExportRequest(_visible.Select(i => i.Issue).ToList(), Lookups)));
             EditListsCommand = new MvxAsyncCommand(() => _navigationService.Navigate<EditIssueListModalViewModel, Guid>(ProjectId));
+            CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
         }
 
         public Guid ProjectId { get; private set; }
@@ -80,6 +81,7 @@ namespace LannoDor.Core.ViewModels.IssueTracking
         public MvxAsyncCommand<object> ShowSourceFilterCommand { get; }
         public MvxAsyncCommand ExportCommand { get; }
         public MvxAsyncCommand EditListsCommand { get; }
+        public MvxAsyncCommand CloseCommand { get; }
 
         public void Prepare(Guid projectId) => ProjectId = projectId;
 

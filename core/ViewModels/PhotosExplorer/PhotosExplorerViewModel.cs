@@ -26,6 +26,7 @@ namespace LannoDor.Core.ViewModels.PhotosExplorer
             AddPhotoCommand = new MvxAsyncCommand<object>(view => NavigationService.ShowPopover<AddPhotoMenuViewModel, BasePhotoViewModel>(this, view, this));
             ShowSourceFilterCommand = new MvxAsyncCommand<object>(view =>
                 NavigationService.ShowPopover<PhotosSourceFilterViewModel, PhotosExplorerViewModel>(this, view, this));
+            CloseCommand = new MvxAsyncCommand(() => NavigationService.Close(this));
         }
 
         public Project Project { get; private set; }
@@ -56,6 +57,8 @@ namespace LannoDor.Core.ViewModels.PhotosExplorer
         /// Parameter: the view the source filter opens next to.
         /// </summary>
         public MvxAsyncCommand<object> ShowSourceFilterCommand { get; }
+
+        public MvxAsyncCommand CloseCommand { get; }
 
         public void Prepare(Project project) => Project = project;
 

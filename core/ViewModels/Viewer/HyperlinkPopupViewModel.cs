@@ -4,6 +4,7 @@ using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using LannoDor.Client.Entities;
 using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels.Documents.Modals;
 
 namespace LannoDor.Core.ViewModels.Viewer
 {
@@ -28,6 +29,12 @@ namespace LannoDor.Core.ViewModels.Viewer
                 }
 
                 await navigationService.Close(this);
+                if (Target.IsRestricted)
+                {
+                    await navigationService.Navigate<RestrictedAccessViewModel, Document>(Target);
+                    return;
+                }
+
                 var viewer = Mvx.IoCProvider.IoCConstruct<DocumentViewerViewModel>();
                 await navigationService.Navigate(viewer, Target);
                 viewer.ChangeOnSwipePage.Execute(Link.Hyperlink.TargetPageIndex);

@@ -36,6 +36,7 @@ namespace LannoDor.Core.ViewModels.Workflows
                 RaisePropertyChanged(nameof(FilteredHistoryItems));
             });
             ClearHistoryFiltersCommand = new MvxCommand(() => HistoryFilters.ForEach(f => f.Clear()));
+            CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
             ShowMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowDetailMenuViewModel, WorkflowDetailViewModel>(this, view, this));
             ShowHistoryMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowHistoryMenuViewModel, WorkflowDetailViewModel>(this, view, this));
             ShowJumpToMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowJumpToMenuViewModel, WorkflowDetailViewModel>(this, view, this));
@@ -130,6 +131,8 @@ namespace LannoDor.Core.ViewModels.Workflows
         public ICommand EditReferenceNumberCommand { get; }
 
         public MvxAsyncCommand AttachFilesCommand { get; }
+
+        public ICommand CloseCommand { get; }
 
         public void Prepare(WorkflowViewModel parameter)
         {

@@ -1,3 +1,6 @@
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+
 namespace LannoDor.Core.ViewModels.Workflows
 {
     /// <summary>
@@ -5,5 +8,11 @@ namespace LannoDor.Core.ViewModels.Workflows
     /// </summary>
     public class WorkflowsProAdViewModel : BaseViewModel
     {
+        public WorkflowsProAdViewModel(IMvxNavigationService navigation)
+        {
+            CloseCommand = new MvxAsyncCommand(() => navigation.Close(this));
+        }
+
+        public MvxAsyncCommand CloseCommand { get; }
     }
 }

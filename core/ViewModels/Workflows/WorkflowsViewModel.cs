@@ -43,6 +43,7 @@ namespace LannoDor.Core.ViewModels.Workflows
             ShowFiltersCommand = new MvxAsyncCommand<object>(
                 view => _navigationService.ShowPopover<WorkflowFiltersViewModel, List<WorkflowFilterItemViewModel>>(Filters, view, this));
             RefreshCommand = new MvxAsyncCommand(Load);
+            CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
         }
 
         public List<WorkflowDropdownItem<WorkflowGroupBy>> GroupByOptions { get; }
@@ -84,6 +85,8 @@ namespace LannoDor.Core.ViewModels.Workflows
         public ICommand ShowFiltersCommand { get; }
 
         public ICommand RefreshCommand { get; }
+
+        public ICommand CloseCommand { get; }
 
         public void Prepare(Project parameter) => _project = parameter;
 

@@ -720,6 +720,8 @@ namespace LannoDor.PlatformIntegrations.Annotations
                 AnnotationType.Issue => GenerateIssue(annotation, scale),
                 AnnotationType.Stamp => GenerateStamp(annotation, scale),
                 AnnotationType.WorkflowPin => GenerateWorkflowPin(annotation),
+                // UpdateCountElement gives it its symbol, fitted to the count's box.
+                AnnotationType.Count => new Path { Name = annotation.GetUiNameForAnnotation(), DataContext = annotation, Stretch = Stretch.Fill },
                 AnnotationType.Text or AnnotationType.TextBox or AnnotationType.TextNote or AnnotationType.BoundingBoxText => GenerateTextElement(annotation),
                 _ => GeneratePath(annotation, scale)
             };

@@ -10,7 +10,7 @@ using LannoDor.Core.ViewModels.Viewer;
 namespace LannoDor.Core.ViewModels.Documents.Modals
 {
     /// <summary>
-    /// A drawing's thumbnail shown large, with the way into the viewer.
+    /// A drawing's thumbnail shown large, with the way into the viewer (not for a restricted one).
     /// </summary>
     public class DocumentPreviewViewModel : BaseViewModel, IMvxViewModel<Document>
     {
@@ -27,7 +27,7 @@ namespace LannoDor.Core.ViewModels.Documents.Modals
             {
                 await CloseCommand.ExecuteAsync();
                 await navigationService.Navigate<DocumentViewerViewModel, Document>(Document);
-            });
+            }, () => Document?.IsRestricted != true);
         }
 
         public Document Document { get; private set; }

@@ -1,7 +1,9 @@
 using System.Collections.ObjectModel;
 using LannoDor.Core.Models;
 using LannoDor.Core.PlatformIntegrations;
+using LannoDor.Core.Extensions;
 using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels.Viewer.Popovers;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 
@@ -23,6 +25,8 @@ namespace LannoDor.Core.ViewModels.IssueTracking.Modals
             _navigationService = navigationService;
             TakePhotoCommand = new MvxAsyncCommand(() => Add(_photoManager.TakePhoto));
             SelectPhotosCommand = new MvxAsyncCommand(() => Add(_photoManager.SelectPhotosFromGallery));
+            AddPhotoCommand = new MvxAsyncCommand<object>(view =>
+                _navigationService.ShowPopover<IssuesPhotoMenuViewModel, IssuePhotosViewModel>(this, view, this));
             RemovePhotoCommand = new MvxCommand<IssuePhoto>(photo => Photos.Remove(photo));
             DoneCommand = new MvxAsyncCommand(async () =>
             {
@@ -36,6 +40,7 @@ namespace LannoDor.Core.ViewModels.IssueTracking.Modals
 
         public MvxAsyncCommand TakePhotoCommand { get; }
         public MvxAsyncCommand SelectPhotosCommand { get; }
+        public MvxAsyncCommand<object> AddPhotoCommand { get; }
         public MvxCommand<IssuePhoto> RemovePhotoCommand { get; }
         public MvxAsyncCommand DoneCommand { get; }
         public MvxAsyncCommand CloseCommand { get; }
@@ -46,6 +51,9 @@ namespace LannoDor.Core.ViewModels.IssueTracking.Modals
         {
             foreach (var photo in await pick() ?? Array.Empty<TakeOrSelectPhotoResult>())
             {
+                // A cancelled camera gives a result without an image.
+                if (photo.PhotoBytes == null && photo.Path == null)
+                    continue;
                 var id = await _issueService.UploadFile(photo.PhotoBytes ?? await _photoManager.PhotoToBytes(photo.Path));
                 Photos.Add(photo.Path != null ? new IssuePhoto(id, photo.Path) : (await _issueService.GetPhotos(new[] { id }))[0]);
             }

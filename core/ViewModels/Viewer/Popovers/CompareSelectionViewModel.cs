@@ -22,7 +22,7 @@ namespace LannoDor.Core.ViewModels.Viewer.Popovers
             {
                 await navigationService.Close(this);
                 await navigationService.Navigate<ComparerViewViewModel, CompareItemViewModel>(item);
-            });
+            }, item => item != null);
         }
 
         public IReadOnlyList<CompareItemViewModel> Items
