@@ -114,7 +114,9 @@ namespace LannoDor.Core.ViewModels.Viewer
             CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
 
             bool HasSelection() => _annotationService.SelectedAnnotations.Any();
-            PasteCommand = new MvxCommand(() => _annotationService.PasteAnnotation(new Point(ImageWidth, ImageHeight)).FireAndForget());
+            // The keyboard paste lands at the visible centre of the viewer, the page's centre without a platform.
+            PasteCommand = new MvxCommand(() => _annotationService.PasteAnnotation(Mvx.IoCProvider.TryResolve<IAnnotationManager>(out var manager)
+                ? manager.GetCenterOfDocumentViewer() : new Point(ImageWidth, ImageHeight)).FireAndForget());
             CopyCommand = new MvxCommand(() => _annotationService.SetCopiedAnnotation(_annotationService.SelectedAnnotations), HasSelection);
             CutCommand = new MvxCommand(() => _annotationService.SetCutAnnotation(_annotationService.SelectedAnnotations), HasSelection);
             DeleteCommand = new MvxCommand(_annotationService.DeleteSelected, HasSelection);
