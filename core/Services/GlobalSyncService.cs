@@ -1,7 +1,9 @@
 using LannoDor.Client;
 using LannoDor.Client.Api.Http;
 using LannoDor.Client.Entities;
+using LannoDor.Core.Messages;
 using LannoDor.Database.Repositories;
+using MvvmCross.Plugin.Messenger;
 
 namespace LannoDor.Core.Services
 {
@@ -15,16 +17,19 @@ namespace LannoDor.Core.Services
         private readonly ApiClient _client;
         private readonly EntityRepository _repository;
         private readonly IConnectivityService _connectivityService;
+        private readonly IMvxMessenger _messenger;
         private readonly CancellationTokenSource _cancellation = new();
         private readonly object _lock = new();
         private Task _running = Task.CompletedTask;
 
-        public GlobalSyncService(IAccountService accountService, ApiClient client, EntityRepository repository, IConnectivityService connectivityService)
+        public GlobalSyncService(IAccountService accountService, ApiClient client, EntityRepository repository, IConnectivityService connectivityService,
+            IMvxMessenger messenger)
         {
             _accountService = accountService;
             _client = client;
             _repository = repository;
             _connectivityService = connectivityService;
+            _messenger = messenger;
         }
 
         public bool IsSyncing
@@ -140,6 +145,7 @@ namespace LannoDor.Core.Services
                 }
             });
             LastSyncedAt = DateTimeOffset.Now;
+            _messenger.Publish(new SyncFinishedMessage(this));
         }
     }
 }

@@ -1,8 +1,10 @@
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
+using MvvmCross.Plugin.Messenger;
 using LannoDor.Client;
 using LannoDor.Client.Entities;
 using LannoDor.Core.Extensions;
+using LannoDor.Core.Messages;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.Browse;
 using LannoDor.Core.ViewModels.Modals;
@@ -20,16 +22,19 @@ namespace LannoDor.Core.ViewModels
         private readonly GlobalSyncService _globalSyncService;
         private readonly EntityRepository _repository;
         private readonly IMvxNavigationService _navigationService;
+        private readonly MvxSubscriptionToken _syncFinished;
         private IReadOnlyList<Project> _projects = [];
         private bool _isSyncing;
 
         public HomeViewModel(IAccountService accountService, GlobalSyncService globalSyncService, EntityRepository repository,
-            IMvxNavigationService navigationService)
+            IMvxNavigationService navigationService, IMvxMessenger messenger)
         {
             _accountService = accountService;
             _globalSyncService = globalSyncService;
             _repository = repository;
             _navigationService = navigationService;
+            // A sync started elsewhere (the window's activation) lists what it pulled.
+            _syncFinished = messenger.SubscribeOnMainThread<SyncFinishedMessage>(_ => LoadProjects());
 
             SyncCommand = new MvxAsyncCommand(() => Sync(force: true));
             OpenProjectCommand = new MvxAsyncCommand<Project>(OpenProject);

@@ -19,6 +19,12 @@ namespace LannoDor.Core.Tests
             var (home, _) = await SignInTests.Open<HomeViewModel>();
 
             Assert.Equal(project.Id, Assert.Single(home.Projects).Id);
+
+            // A sync started elsewhere, as on the window's activation, refreshes the list.
+            var second = new Project { Id = Guid.NewGuid(), AccountId = "1", Name = "Tower B" };
+            await app.Resolve<ApiClient>().Put("projects", second.Id.ToString(), second);
+            await app.Resolve<GlobalSyncService>().Sync(true, true, force: true);
+            Assert.Equal(2, home.Projects.Count);
         }
 
         [Fact]

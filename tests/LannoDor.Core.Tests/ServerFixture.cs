@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Maui.Networking;
 using MvvmCross;
 using MvvmCross.IoC;
+using MvvmCross.Plugin.Messenger;
 
 // Mvx.IoCProvider is process-wide, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -57,6 +58,8 @@ namespace LannoDor.Core.Tests
                 CookieContainer = Mvx.IoCProvider.Resolve<CookieContainer>()
             });
 
+            // What the MvvmCross setup's plugins register.
+            ioc.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
             new App().Initialize();
             ioc.Resolve<AppSettings>().ServiceBaseAddress = ServerHost.BaseAddress(Server).ToString();
         }
