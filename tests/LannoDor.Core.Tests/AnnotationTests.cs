@@ -4,11 +4,8 @@ using LannoDor.Core.PresentationHints;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.Annotations;
 using MvvmCross;
-using MvvmCross.Navigation;
-using MvvmCross.Presenters;
-using MvvmCross.Presenters.Hints;
 using MvvmCross.ViewModels;
-using MvvmCross.Views;
+using static LannoDor.Core.Tests.TestNavigation;
 using Point = LannoDor.Client.Entities.Annotations.Point;
 
 namespace LannoDor.Core.Tests
@@ -16,12 +13,11 @@ namespace LannoDor.Core.Tests
     public class AnnotationTests
     {
         private readonly Document _document = new() { Id = Guid.NewGuid(), ProjectId = Guid.NewGuid(), Name = "A-101", Width = 1000, Height = 800 };
-        private readonly List<MvxPresentationHint> _hints = [];
 
         [Fact]
         public async Task ARectangleDrawnIsSavedAndReadBackAfterReopeningTheDocument()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var service = await Open();
             var drawn = Draw(service, AnnotationType.Square, new Point(100, 100), new Point(300, 200));
             await service.WhenSaved();
@@ -36,7 +32,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task UndoRemovesADrawnMarkupAndRedoRestoresIt()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var service = await Open();
             var drawn = Draw(service, AnnotationType.Circle, new Point(10, 10), new Point(90, 90));
 
@@ -51,14 +47,14 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task ACalibratedLengthMeasuresTheRealLengthAndAnUncalibratedOneAsksForCalibration()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var service = await Open();
             var measure = Draw(service, AnnotationType.Line, new Point(0, 0), new Point(400, 0), measure: true);
             Assert.True(measure.Measure.NeedsCalibration);
             Assert.Equal(Strings.measure_calibration_required, measure.Measure.Strokes.Single().EffectiveLengthText);
 
             Draw(service, AnnotationType.Scale, new Point(0, 50), new Point(200, 50));
-            var calibration = (CalibrationAndRatioViewModel)((MvxViewModelInstanceRequest)_hints.OfType<ShowPopoverViewModelHint>().Single().MvxViewModelRequest).ViewModelInstance;
+            var calibration = (CalibrationAndRatioViewModel)((MvxViewModelInstanceRequest)Presenter.Shown.OfType<ShowPopoverViewModelHint>().Single().MvxViewModelRequest).ViewModelInstance;
             calibration.RealLength = "2";
             await calibration.SaveCommand.ExecuteAsync();
 
@@ -68,7 +64,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task HidingALayerHidesItsMarkups()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var service = await Open();
             var drawn = Draw(service, AnnotationType.Square, new Point(100, 100), new Point(300, 200));
 
@@ -81,7 +77,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task ACountAddsOnePerTapInItsGroup()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var service = await Open();
             service.SelectTool(AnnotationType.Count);
             Tap(service, new Point(10, 10), new Point(60, 10), new Point(110, 10));
@@ -114,30 +110,6 @@ namespace LannoDor.Core.Tests
             var service = Mvx.IoCProvider.Resolve<AnnotationService>();
             await service.Open(_document, 0);
             return service;
-        }
-
-        private async Task<ServerFixture> StartSignedIn()
-        {
-            var app = await ServerFixture.StartAsync();
-            var ioc = Mvx.IoCProvider;
-            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
-            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new RecordingPresenter(_hints)));
-            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
-            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
-            return app;
-        }
-
-        private class RecordingPresenter(List<MvxPresentationHint> hints) : IMvxViewPresenter
-        {
-            public Task<bool> Show(MvxViewModelRequest request) => Task.FromResult(true);
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint)
-            {
-                hints.Add(hint);
-                return Task.FromResult(true);
-            }
         }
     }
 }

@@ -6,10 +6,7 @@ using LannoDor.Core.ViewModels.Browse;
 using LannoDor.Core.ViewModels.Documents.Popovers;
 using LannoDor.Core.ViewModels.Favorites;
 using MvvmCross;
-using MvvmCross.Navigation;
-using MvvmCross.Presenters;
-using MvvmCross.ViewModels;
-using MvvmCross.Views;
+using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
 {
@@ -86,13 +83,7 @@ namespace LannoDor.Core.Tests
 
         private async Task<ServerFixture> Start()
         {
-            var app = await ServerFixture.StartAsync();
-            var ioc = Mvx.IoCProvider;
-            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
-            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new Presenter()));
-            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
-            ioc.RegisterSingleton<IPlatformDownloadService>(_downloads);
-            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
+            var app = await ServerFixture.StartSignedIn(ioc => ioc.RegisterSingleton<IPlatformDownloadService>(_downloads));
             await Put("projects", _project, p => p.Id);
             return app;
         }
@@ -106,18 +97,6 @@ namespace LannoDor.Core.Tests
 
         private static Task<T> Put<T>(string collection, T entity, Func<T, Guid> id) =>
             Mvx.IoCProvider.Resolve<ApiClient>().Put(collection, id(entity).ToString(), entity);
-
-        private static TViewModel Load<TViewModel, TParameter>(TParameter parameter) where TViewModel : IMvxViewModel<TParameter> =>
-            (TViewModel)Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(new MvxViewModelRequest(typeof(TViewModel)), parameter);
-
-        private class Presenter : IMvxViewPresenter
-        {
-            public Task<bool> Show(MvxViewModelRequest request) => Task.FromResult(true);
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(true);
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
-        }
 
         /// <summary>
         /// Stands in for the WPF download session: fetches each queued url with no Authorization

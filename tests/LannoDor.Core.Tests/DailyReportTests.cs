@@ -7,13 +7,7 @@ using LannoDor.Core.ViewModels.DailyReports.Modals;
 using LannoDor.Core.ViewModels.DailyReports.Popovers;
 using LannoDor.Core.ViewModels.DailyReports.Sections;
 using LannoDor.Server;
-using MvvmCross;
-using MvvmCross.Localization;
-using MvvmCross.Navigation;
-using MvvmCross.Plugin.ResxLocalization;
-using MvvmCross.Presenters;
-using MvvmCross.ViewModels;
-using MvvmCross.Views;
+using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
 {
@@ -22,26 +16,24 @@ namespace LannoDor.Core.Tests
     /// </summary>
     public sealed class DailyReportTests : IDisposable
     {
-        private const string Email = "demo@lannodor.test";
         private static readonly DateTime Wednesday = new(2024, 5, 8);
         private readonly Project _project = new() { Id = Guid.NewGuid(), AccountId = "1", Name = "Tower A" };
-        private readonly List<IMvxViewModel> _shown = new();
 
-        public DailyReportTests() => ServerHost.SetPlan(Email, "pro");
+        public DailyReportTests() => ServerHost.SetPlan(ServerFixture.Email, "pro");
 
-        public void Dispose() => ServerHost.SetPlan(Email, null);
+        public void Dispose() => ServerHost.SetPlan(ServerFixture.Email, null);
 
         [Fact]
         public async Task ACreatedReportIsListedUnderItsWeek()
         {
-            await using var app = await Start();
+            await using var app = await ServerFixture.StartSignedIn();
             var create = Load<CreateOrEditDailyReportViewModel, DailyReport>(new DailyReport { ProjectId = _project.Id });
             create.Date = Wednesday.AddHours(15);
             await create.SaveCommand.ExecuteAsync();
 
-            await Mvx.IoCProvider.Resolve<IMvxNavigationService>().ShowDailyReports(app.Resolve<IAccountService>(), _project);
+            await Navigation.ShowDailyReports(app.Resolve<IAccountService>(), _project);
 
-            var week = Assert.Single(Assert.IsType<DailyReportListViewModel>(Assert.Single(_shown)).WeekGroups);
+            var week = Assert.Single(Assert.IsType<DailyReportListViewModel>(Assert.Single(Presenter.ViewModels)).WeekGroups);
             Assert.Equal(new DateTime(2024, 5, 6), week.WeekStart);
             Assert.Equal(Wednesday, Assert.Single(week.DailyReports).Date);
         }
@@ -49,7 +41,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task TheExactDateFilterKeepsOnlyThatDay()
         {
-            await using var app = await Start();
+            await using var app = await ServerFixture.StartSignedIn();
             await app.Resolve<IDailyReportService>().Create(_project.Id, Wednesday);
             await app.Resolve<IDailyReportService>().Create(_project.Id, Wednesday.AddDays(1));
             var list = Load<DailyReportListViewModel, Project>(_project);
@@ -66,7 +58,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task AVisitorLeavingBeforeArrivingIsRefused()
         {
-            await using var app = await Start();
+            await using var app = await ServerFixture.StartSignedIn();
             var report = await app.Resolve<IDailyReportService>().Create(_project.Id, Wednesday);
             var addition = Load<DailyReportAdditionViewModel, (DailyReport, DailyReportSection, Guid?)>((report, DailyReportSection.Visitors, null));
             var visitor = Assert.IsType<VisitorItemViewModel>(addition.Item);
@@ -82,7 +74,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task ADeliveryAddedWithNoTimeGetsTheDefaultTime()
         {
-            await using var app = await Start();
+            await using var app = await ServerFixture.StartSignedIn();
             var report = await app.Resolve<IDailyReportService>().Create(_project.Id, Wednesday);
             var addition = Load<DailyReportAdditionViewModel, (DailyReport, DailyReportSection, Guid?)>((report, DailyReportSection.Deliveries, null));
 
@@ -95,7 +87,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task ApprovingMovesTheReportToApprovedAndRejectingWithoutACommentIsRefused()
         {
-            await using var app = await Start();
+            await using var app = await ServerFixture.StartSignedIn();
             var service = app.Resolve<IDailyReportService>();
             var report = await service.Submit(await service.Create(_project.Id, Wednesday));
 
@@ -111,44 +103,12 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task OnTheFreePlanOpeningDailyReportsShowsTheProAdScreen()
         {
-            ServerHost.SetPlan(Email, null);
-            await using var app = await Start();
+            ServerHost.SetPlan(ServerFixture.Email, null);
+            await using var app = await ServerFixture.StartSignedIn();
 
-            await Mvx.IoCProvider.Resolve<IMvxNavigationService>().ShowDailyReports(app.Resolve<IAccountService>(), _project);
+            await Navigation.ShowDailyReports(app.Resolve<IAccountService>(), _project);
 
-            Assert.IsType<DailyReportsProAdViewModel>(Assert.Single(_shown));
-        }
-
-        /// <summary>
-        /// The app signed in, with the navigation and texts Setup adds and a presenter that
-        /// records the view models shown.
-        /// </summary>
-        private async Task<ServerFixture> Start()
-        {
-            var app = await ServerFixture.StartAsync();
-            var ioc = Mvx.IoCProvider;
-            ioc.RegisterSingleton<IMvxTextProvider>(new MvxResxTextProvider(Strings.ResourceManager));
-            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
-            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new RecordingPresenter(_shown)));
-            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
-            await app.Resolve<IAccountService>().SignIn(Email, "demo");
-            return app;
-        }
-
-        private static TViewModel Load<TViewModel, TParameter>(TParameter parameter) where TViewModel : IMvxViewModel<TParameter> =>
-            (TViewModel)Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(new MvxViewModelRequest(typeof(TViewModel)), parameter);
-
-        private class RecordingPresenter(List<IMvxViewModel> shown) : IMvxViewPresenter
-        {
-            public Task<bool> Show(MvxViewModelRequest request)
-            {
-                shown.Add(((MvxViewModelInstanceRequest)request).ViewModelInstance);
-                return Task.FromResult(true);
-            }
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(true);
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
+            Assert.IsType<DailyReportsProAdViewModel>(Assert.Single(Presenter.ViewModels));
         }
     }
 }

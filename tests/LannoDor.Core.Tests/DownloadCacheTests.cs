@@ -1,6 +1,5 @@
 using LannoDor.Client.Api.Http;
 using LannoDor.Core.DownloadCacheEx;
-using LannoDor.Core.Services;
 
 namespace LannoDor.Core.Tests
 {
@@ -9,8 +8,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task ADownloadedFileStaysCachedWithTheServerStopped()
         {
-            await using var app = await ServerFixture.StartAsync();
-            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
+            await using var app = await ServerFixture.StartSignedIn();
             var client = app.Resolve<ApiClient>();
             await client.PutFile("page-1", [1, 2, 3]);
             var url = client.FileUrl("page-1");

@@ -3,6 +3,7 @@ using LannoDor.Client.Entities;
 using LannoDor.Core.PresentationHints;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels;
+using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
 {
@@ -11,12 +12,11 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task HomeListsTheProjectsTheAccountHasOnTheServerAfterASync()
         {
-            await using var app = await ServerFixture.StartAsync();
-            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
+            await using var app = await ServerFixture.StartSignedIn();
             var project = new Project { Id = Guid.NewGuid(), AccountId = "1", Name = "Tower A" };
             await app.Resolve<ApiClient>().Put("projects", project.Id.ToString(), project);
 
-            var (home, _) = await SignInTests.Open<HomeViewModel>();
+            var (home, _) = await Open<HomeViewModel>();
 
             Assert.Equal(project.Id, Assert.Single(home.Projects).Id);
 
@@ -30,9 +30,8 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task SignOutReturnsToTheSignInScreenAndForgetsTheStoredSession()
         {
-            await using var app = await ServerFixture.StartAsync();
-            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
-            var (menu, shown) = await SignInTests.Open<MenuViewModel>();
+            await using var app = await ServerFixture.StartSignedIn();
+            var (menu, shown) = await Open<MenuViewModel>();
 
             await menu.SignOutCommand.ExecuteAsync();
 

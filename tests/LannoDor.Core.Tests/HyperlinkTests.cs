@@ -1,21 +1,15 @@
 using LannoDor.Client.Api.Http;
 using LannoDor.Client.Entities;
-using LannoDor.Core.PresentationHints;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.Documents.Modals;
 using LannoDor.Core.ViewModels.Viewer;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
-using MvvmCross;
-using MvvmCross.Navigation;
-using MvvmCross.Presenters;
-using MvvmCross.ViewModels;
-using MvvmCross.Views;
+using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
 {
     public class HyperlinkTests
     {
-        private readonly List<IMvxViewModel> _shown = [];
         private readonly Guid _projectId = Guid.NewGuid();
         private Document _plan;
         private Document _details;
@@ -83,10 +77,6 @@ namespace LannoDor.Core.Tests
             Assert.True(comparer.Current.HasTiles && comparer.Previous.HasTiles);
         }
 
-        private static IMvxNavigationService Navigation => Mvx.IoCProvider.Resolve<IMvxNavigationService>();
-
-        private T Shown<T>() => _shown.OfType<T>().Last();
-
         /// <summary>
         /// Draws a new link on the plan's first page and links it through the link-documents modal
         /// to the target's page (no target: none chosen).
@@ -116,16 +106,9 @@ namespace LannoDor.Core.Tests
         /// </summary>
         private async Task<ServerFixture> Start()
         {
-            var app = await ServerFixture.StartAsync();
-            var ioc = Mvx.IoCProvider;
-            new MvvmCross.Plugin.Messenger.Plugin().Load();
-            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
-            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new RecordingPresenter(_shown)));
-            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
-            var accountService = app.Resolve<IAccountService>();
-            await accountService.SignIn("demo@lannodor.test", "demo");
+            var app = await ServerFixture.StartSignedIn();
             var client = app.Resolve<ApiClient>();
-            await client.Put("projects", _projectId.ToString(), new Project { Id = _projectId, AccountId = accountService.Account.Id, Name = "Tower A" });
+            await client.Put("projects", _projectId.ToString(), new Project { Id = _projectId, AccountId = app.Resolve<IAccountService>().Account.Id, Name = "Tower A" });
             _plan = new Document { Id = Guid.NewGuid(), ProjectId = _projectId, Name = "A-101 Plan" };
             _details = new Document { Id = Guid.NewGuid(), ProjectId = _projectId, Name = "A-501 Details" };
             foreach (var document in new[] { _plan, _details })
@@ -140,24 +123,6 @@ namespace LannoDor.Core.Tests
         {
             var page = new DocumentPage { Id = Guid.NewGuid(), DocumentId = documentId, Number = number, ImageFileId = $"{documentId}-{number}", Width = 400, Height = 300 };
             return client.Put("pages", page.Id.ToString(), page);
-        }
-
-        private class RecordingPresenter(List<IMvxViewModel> shown) : IMvxViewPresenter
-        {
-            public Task<bool> Show(MvxViewModelRequest request)
-            {
-                shown.Add(((MvxViewModelInstanceRequest)request).ViewModelInstance);
-                return Task.FromResult(true);
-            }
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint)
-            {
-                if (hint is ShowPopoverViewModelHint { MvxViewModelRequest: MvxViewModelInstanceRequest popover })
-                    shown.Add(popover.ViewModelInstance);
-                return Task.FromResult(true);
-            }
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
         }
     }
 }

@@ -1,24 +1,17 @@
 using LannoDor.Client.Entities.IssueTracking;
-using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.IssueTracking;
 using LannoDor.Core.ViewModels.IssueTracking.Modals;
-using MvvmCross;
 using MvvmCross.Commands;
-using MvvmCross.Navigation;
-using MvvmCross.Presenters;
-using MvvmCross.ViewModels;
-using MvvmCross.Views;
+using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
 {
     public class IssueTests
     {
-        private readonly List<IMvxViewModel> _shown = [];
-
         [Fact]
         public async Task AnIssueCreatedWithATitleAndAPriorityIsSavedAndListsFirstInItsGroup()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var list = await OpenList();
             await Create(list, "Crack in slab");
             await Create(list, "Missing handrail", IssuePriority.High);
@@ -30,7 +23,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task AnIssueWithAnEmptyTitleIsRefusedWithItsMessage()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var list = await OpenList();
             var detail = await Create(list, " ");
 
@@ -42,7 +35,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task ChangingTheAssigneeAddsAHistoryEventNamingTheOldAndNewAssignee()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var detail = await OpenNewIssue();
             await Select<IssueSelectAssigneeViewModel, IssueAssignee>(detail.SelectAssigneeCommand, detail.Lookups.Assignees.Single(a => a.Id == "1"));
             await Select<IssueSelectAssigneeViewModel, IssueAssignee>(detail.SelectAssigneeCommand, detail.Lookups.Assignees.Single(a => a.Id == "2"));
@@ -55,7 +48,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task ClosingAnIssueMovesItOutOfTheOpenFilter()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var detail = await OpenNewIssue();
             await detail.CloseIssueCommand.ExecuteAsync();
             await Shown<IssueCloseViewModel>().CloseIssueCommand.ExecuteAsync();
@@ -69,7 +62,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task ACommentAppearsWithItsAuthorAndDate()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var detail = await OpenNewIssue();
             await detail.CommentsCommand.ExecuteAsync();
             var comments = Shown<IssueCommentViewModel>();
@@ -80,11 +73,9 @@ namespace LannoDor.Core.Tests
             Assert.Equal(("Fixed by Friday", "Dana Demo", DateTime.Today), (comment.Text, comment.AuthorName, comment.Date.LocalDateTime.Date));
         }
 
-        private T Shown<T>() => _shown.OfType<T>().Last();
-
         private async Task<IssuesViewModel> OpenList()
         {
-            await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<IssuesViewModel, Guid>(Guid.NewGuid());
+            await Navigation.Navigate<IssuesViewModel, Guid>(Guid.NewGuid());
             return Shown<IssuesViewModel>();
         }
 
@@ -115,30 +106,6 @@ namespace LannoDor.Core.Tests
         {
             await open.ExecuteAsync();
             await Shown<TModal>().SelectCommand.ExecuteAsync(option);
-        }
-
-        private async Task<ServerFixture> StartSignedIn()
-        {
-            var app = await ServerFixture.StartAsync();
-            var ioc = Mvx.IoCProvider;
-            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
-            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new RecordingPresenter(_shown)));
-            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
-            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
-            return app;
-        }
-
-        private class RecordingPresenter(List<IMvxViewModel> shown) : IMvxViewPresenter
-        {
-            public Task<bool> Show(MvxViewModelRequest request)
-            {
-                shown.Add(((MvxViewModelInstanceRequest)request).ViewModelInstance);
-                return Task.FromResult(true);
-            }
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(true);
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
         }
     }
 }

@@ -7,11 +7,7 @@ using LannoDor.Core.ViewModels.PhotosExplorer;
 using LannoDor.Core.ViewModels.PhotosExplorer.Modals;
 using LannoDor.Core.ViewModels.PhotosExplorer.Popovers;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
-using MvvmCross;
-using MvvmCross.Navigation;
-using MvvmCross.Presenters;
-using MvvmCross.ViewModels;
-using MvvmCross.Views;
+using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
 {
@@ -20,7 +16,7 @@ namespace LannoDor.Core.Tests
         private static readonly byte[] Jpeg = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2 };
         private static readonly byte[] Png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 3 };
         private readonly Project _project = new() { Id = Guid.NewGuid(), AccountId = "1", Name = "Tower A" };
-        private readonly TestPhotoManager _photoManager = new();
+        private readonly ServerFixture.TestPhotoManager _photoManager = new();
 
         [Fact]
         public async Task AddingTwoPhotosUploadsThemAndTheExplorerListsBothNewestFirst()
@@ -87,46 +83,6 @@ namespace LannoDor.Core.Tests
             await Load<AddPhotoMenuViewModel, BasePhotoViewModel>(photos).AddFilesCommand.ExecuteAsync();
         }
 
-        private async Task<ServerFixture> Start()
-        {
-            var app = await ServerFixture.StartAsync();
-            var ioc = Mvx.IoCProvider;
-            ioc.RegisterSingleton<IPhotoManager>(_photoManager);
-            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
-            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new Presenter()));
-            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
-            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
-            return app;
-        }
-
-        private static TViewModel Load<TViewModel, TParameter>(TParameter parameter) where TViewModel : IMvxViewModel<TParameter> =>
-            (TViewModel)Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(new MvxViewModelRequest(typeof(TViewModel)), parameter);
-
-        /// <summary>
-        /// The file dialog and the camera: they give what the test set.
-        /// </summary>
-        private class TestPhotoManager : IPhotoManager
-        {
-            public TakeOrSelectPhotoResult[] Files { get; set; } = [];
-
-            public TakeOrSelectPhotoResult Taken { get; set; }
-
-            public Task<TakeOrSelectPhotoResult[]> TakePhoto() => Task.FromResult(new[] { Taken });
-
-            public Task<TakeOrSelectPhotoResult[]> SelectPhotosFromGallery() => OpenFiles();
-
-            public Task<byte[]> PhotoToBytes(string path) => File.ReadAllBytesAsync(path);
-
-            public Task<TakeOrSelectPhotoResult[]> OpenFiles() => Task.FromResult(Files);
-        }
-
-        private class Presenter : IMvxViewPresenter
-        {
-            public Task<bool> Show(MvxViewModelRequest request) => Task.FromResult(true);
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(true);
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
-        }
+        private Task<ServerFixture> Start() => ServerFixture.StartSignedIn(ioc => ioc.RegisterSingleton<IPhotoManager>(_photoManager));
     }
 }

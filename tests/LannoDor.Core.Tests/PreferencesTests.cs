@@ -7,22 +7,16 @@ using LannoDor.Core.ViewModels;
 using LannoDor.Core.ViewModels.Preferences;
 using MvvmCross;
 using MvvmCross.Localization;
-using MvvmCross.Navigation;
-using MvvmCross.Plugin.ResxLocalization;
-using MvvmCross.Presenters;
-using MvvmCross.ViewModels;
-using MvvmCross.Views;
+using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
 {
     public class PreferencesTests
     {
-        private readonly List<Type> _shown = [];
-
         [Fact]
         public async Task ChangingThePasswordLetsTheAccountSignInWithTheNewOne()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var vm = Create<ChangePasswordViewModel>();
             vm.CurrentPassword = "demo";
             vm.NewPassword = vm.ConfirmPassword = "n3w";
@@ -36,7 +30,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task AWrongCurrentPasswordOrADifferentConfirmationIsRefused()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var vm = Create<ChangePasswordViewModel>();
             vm.CurrentPassword = "wrong";
             vm.NewPassword = vm.ConfirmPassword = "n3w";
@@ -53,7 +47,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task AnEditedProfileNameReadsBackFromTheServer()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var vm = Create<EditProfileViewModel>();
             vm.FirstName = "Dora";
             await vm.SaveCommand.ExecuteAsync();
@@ -64,7 +58,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task ChoosingALanguageChangesTheTextOfTheLanguageBinder()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var binder = app.Resolve<IMvxLanguageBinder>();
 
             await Create<SelectLanguageViewModel>().SelectLanguageCommand.ExecuteAsync(new CultureInfo("en"));
@@ -76,7 +70,7 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task ClearingTheCacheRemovesTheDownloadedFilesAndReportsZero()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             var client = app.Resolve<ApiClient>();
             await client.PutFile("sheet-1", [1, 2, 3]);
             var path = await app.Resolve<ILannoDorFileDownloadCache>().GetOrDownloadFile(client.FileUrl("sheet-1").AbsoluteUri);
@@ -91,41 +85,12 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task OnTheFreePlanCustomFormsShowTheProAdScreen()
         {
-            await using var app = await StartSignedIn();
+            await using var app = await ServerFixture.StartSignedIn();
             await Create<PreferencesViewModel>().CustomFormsCommand.ExecuteAsync();
 
-            Assert.Equal([typeof(CustomFormsProAdViewModel)], _shown);
+            Assert.Equal([typeof(CustomFormsProAdViewModel)], Presenter.ViewModels.Select(v => v.GetType()));
         }
 
         private static T Create<T>() where T : class => Mvx.IoCProvider.IoCConstruct<T>();
-
-        /// <summary>
-        /// Signs the demo account in, with the text provider and navigation Setup registers; the
-        /// presenter records the view models shown.
-        /// </summary>
-        private async Task<ServerFixture> StartSignedIn()
-        {
-            var app = await ServerFixture.StartAsync();
-            var ioc = Mvx.IoCProvider;
-            ioc.RegisterSingleton<IMvxTextProvider>(new MvxResxTextProvider(Strings.ResourceManager));
-            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
-            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new RecordingPresenter(_shown)));
-            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
-            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
-            return app;
-        }
-
-        private class RecordingPresenter(List<Type> shown) : IMvxViewPresenter
-        {
-            public Task<bool> Show(MvxViewModelRequest request)
-            {
-                shown.Add(request.ViewModelType);
-                return Task.FromResult(true);
-            }
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(true);
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
-        }
     }
 }

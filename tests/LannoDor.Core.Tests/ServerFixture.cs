@@ -1,5 +1,6 @@
 using System.Net;
 using LannoDor.Core.PlatformIntegrations;
+using LannoDor.Core.Services;
 using LannoDor.Database;
 using LannoDor.Server;
 using LannoDor.Settings;
@@ -17,10 +18,13 @@ namespace LannoDor.Core.Tests
     /// <summary>
     /// The server stand-in started in-process on 127.0.0.1 (any free port), and the app's
     /// container joined as Setup and Core.App join it, over a temporary data folder. Only the WPF
-    /// platform services are replaced: storage location and connectivity.
+    /// platform services are replaced: storage location, connectivity and, where a test registers
+    /// it, the photo manager.
     /// </summary>
     public sealed class ServerFixture : IAsyncDisposable
     {
+        public const string Email = "demo@lannodor.test";
+
         private readonly string _root = Path.Combine(Path.GetTempPath(), "lannodor-tests", Guid.NewGuid().ToString("N"));
 
         private ServerFixture()
@@ -37,6 +41,19 @@ namespace LannoDor.Core.Tests
             fixture.Server = await ServerHost.StartAsync("http://127.0.0.1:0", Path.Combine(fixture._root, "server"));
             fixture.StartApp();
             return fixture;
+        }
+
+        /// <summary>
+        /// Started with the navigation Setup adds (TestNavigation), then the test's platform doubles
+        /// registered, and the demo account signed in.
+        /// </summary>
+        public static async Task<ServerFixture> StartSignedIn(Action<IMvxIoCProvider> register = null)
+        {
+            var app = await StartAsync();
+            TestNavigation.Register();
+            register?.Invoke(Mvx.IoCProvider);
+            await app.Resolve<IAccountService>().SignIn(Email, "demo");
+            return app;
         }
 
         /// <summary>
@@ -92,6 +109,24 @@ namespace LannoDor.Core.Tests
             public string GetExternalDataPath() => _path;
 
             public ulong GetAvailableSpace(string path) => (ulong)new DriveInfo(Path.GetPathRoot(Path.GetFullPath(path))!).AvailableFreeSpace;
+        }
+
+        /// <summary>
+        /// The file dialog and the camera: they give what the test set.
+        /// </summary>
+        internal class TestPhotoManager : IPhotoManager
+        {
+            public TakeOrSelectPhotoResult[] Files { get; set; } = [];
+
+            public TakeOrSelectPhotoResult Taken { get; set; }
+
+            public Task<TakeOrSelectPhotoResult[]> TakePhoto() => Task.FromResult(new[] { Taken });
+
+            public Task<TakeOrSelectPhotoResult[]> SelectPhotosFromGallery() => OpenFiles();
+
+            public Task<byte[]> PhotoToBytes(string path) => File.ReadAllBytesAsync(path);
+
+            public Task<TakeOrSelectPhotoResult[]> OpenFiles() => Task.FromResult(Files);
         }
 
         internal class TestConnectivity : IConnectivity

@@ -1,13 +1,7 @@
 using LannoDor.Core.PresentationHints;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels;
-using MvvmCross;
-using MvvmCross.Localization;
-using MvvmCross.Navigation;
-using MvvmCross.Plugin.ResxLocalization;
-using MvvmCross.Presenters;
-using MvvmCross.ViewModels;
-using MvvmCross.Views;
+using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
 {
@@ -71,40 +65,6 @@ namespace LannoDor.Core.Tests
             Assert.Single(shown.OfType<PasswordResetEmailSentViewModel>());
             var request = Assert.Single(Directory.GetFiles(Path.Combine(app.DataPath, "..", "server", "password-resets")));
             Assert.Contains("site@lannodor.test", File.ReadAllText(request));
-        }
-
-        /// <summary>
-        /// Navigates to the view model in the app's container, with the navigation Setup adds;
-        /// the list records what the presenter was asked: view models shown and hints.
-        /// </summary>
-        internal static async Task<(TViewModel ViewModel, List<object> Shown)> Open<TViewModel>() where TViewModel : IMvxViewModel
-        {
-            var ioc = Mvx.IoCProvider;
-            var presenter = new RecordingPresenter();
-            ioc.RegisterSingleton<IMvxTextProvider>(new MvxResxTextProvider(Strings.ResourceManager));
-            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
-            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(presenter));
-            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
-
-            await ioc.Resolve<IMvxNavigationService>().Navigate<TViewModel>();
-            return ((TViewModel)presenter.Shown[0], presenter.Shown);
-        }
-
-        private class RecordingPresenter : IMvxViewPresenter
-        {
-            public List<object> Shown { get; } = [];
-
-            public Task<bool> Show(MvxViewModelRequest request) => Record(((MvxViewModelInstanceRequest)request).ViewModelInstance);
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Record(hint);
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
-
-            private Task<bool> Record(object shown)
-            {
-                Shown.Add(shown);
-                return Task.FromResult(true);
-            }
         }
     }
 }

@@ -37,7 +37,7 @@ namespace LannoDor.Core.Tests
             var setup = new TestSetup(fixture);
             setup.Initialize();
             await setup.RunAppStartAsync();
-            return setup.Presenter.Shown;
+            return setup.Presenter.ViewModels.Select(v => v.GetType()).ToList();
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace LannoDor.Core.Tests
 
             public TestSetup(ServerFixture fixture) => _fixture = fixture;
 
-            public RecordingPresenter Presenter { get; } = new();
+            public TestNavigation.RecordingPresenter Presenter { get; } = new();
 
             protected override IMvxApplication CreateApp(IMvxIoCProvider iocProvider)
             {
@@ -67,21 +67,6 @@ namespace LannoDor.Core.Tests
 
             protected override void InitializeLastChance(IMvxIoCProvider iocProvider) =>
                 iocProvider.Resolve<AppSettings>().ServiceBaseAddress = ServerHost.BaseAddress(_fixture.Server).ToString();
-        }
-
-        private class RecordingPresenter : IMvxViewPresenter
-        {
-            public List<Type> Shown { get; } = [];
-
-            public Task<bool> Show(MvxViewModelRequest request)
-            {
-                Shown.Add(request.ViewModelType);
-                return Task.FromResult(true);
-            }
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(false);
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(false);
         }
     }
 }

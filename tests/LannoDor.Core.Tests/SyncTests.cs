@@ -11,11 +11,9 @@ namespace LannoDor.Core.Tests
         [Fact]
         public async Task SyncedItemsStayReadableWithTheServerStopped()
         {
-            await using var app = await ServerFixture.StartAsync();
-            var accountService = app.Resolve<IAccountService>();
-            await accountService.SignIn("demo@lannodor.test", "demo");
+            await using var app = await ServerFixture.StartSignedIn();
             var client = app.Resolve<ApiClient>();
-            var project = new Project { Id = Guid.NewGuid(), AccountId = accountService.Account.Id, Name = "Tower A" };
+            var project = new Project { Id = Guid.NewGuid(), AccountId = app.Resolve<IAccountService>().Account.Id, Name = "Tower A" };
             var otherProject = new Project { Id = Guid.NewGuid(), AccountId = "2", Name = "Not mine" };
             var folder = new Folder { Id = Guid.NewGuid(), ProjectId = project.Id, Name = "Plans" };
             var document = new Document { Id = Guid.NewGuid(), ProjectId = project.Id, FolderId = folder.Id, Name = "A-101" };

@@ -8,12 +8,7 @@ using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.Viewer;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
 using MvvmCross;
-using MvvmCross.Navigation;
-using MvvmCross.Plugin.Messenger;
-using MvvmCross.Presenters;
-using MvvmCross.Presenters.Hints;
-using MvvmCross.ViewModels;
-using MvvmCross.Views;
+using static LannoDor.Core.Tests.TestNavigation;
 using Point = LannoDor.Client.Entities.Annotations.Point;
 
 namespace LannoDor.Core.Tests
@@ -92,11 +87,7 @@ namespace LannoDor.Core.Tests
         public async Task ThePhotosChosenForAPhotoPinAreSavedOnIt()
         {
             await using var app = await Start();
-            var shown = new List<IMvxViewModel>();
-            var ioc = Mvx.IoCProvider;
-            ioc.RegisterSingleton<IPhotoManager>(new NoPhotoManager());
-            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
-            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new Presenter(shown)));
+            Mvx.IoCProvider.RegisterSingleton<IPhotoManager>(new ServerFixture.TestPhotoManager());
             var details = new Document { Id = Guid.NewGuid(), ProjectId = _plan.ProjectId, Name = "A-501 Details" };
             await Open(details);
             var service = app.Resolve<AnnotationService>();
@@ -105,7 +96,7 @@ namespace LannoDor.Core.Tests
             service.SelectTool(AnnotationType.Photo);
             service.ReceiveTouch(new Point(50, 50), TouchState.Started);
             var pin = service.ReceiveTouch(new Point(50, 50), TouchState.Released).ModifiedAnnotations.Single();
-            await ioc.Resolve<IMvxNavigationService>().Close<IReadOnlyList<string>>(shown.OfType<SelectPhotoViewModel>().Single(), ["p1", "p2"]);
+            await Navigation.Close<IReadOnlyList<string>>(Presenter.Shown.OfType<SelectPhotoViewModel>().Single(), ["p1", "p2"]);
             for (var i = 0; i < 100 && pin.Model.PhotoIds.Count == 0; i++)
                 await Task.Delay(20);
             await service.WhenSaved();
@@ -119,10 +110,7 @@ namespace LannoDor.Core.Tests
         /// </summary>
         private async Task<ServerFixture> Start()
         {
-            var app = await ServerFixture.StartAsync();
-            Mvx.IoCProvider.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(Mvx.IoCProvider));
-            Mvx.IoCProvider.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
-            await app.Resolve<IAccountService>().SignIn("demo@lannodor.test", "demo");
+            var app = await ServerFixture.StartSignedIn();
             var client = app.Resolve<ApiClient>();
             for (var number = 1; number <= 2; number++)
             {
@@ -141,30 +129,6 @@ namespace LannoDor.Core.Tests
             viewer.Prepare(document);
             await viewer.Initialize();
             return viewer;
-        }
-
-        private class NoPhotoManager : IPhotoManager
-        {
-            public Task<TakeOrSelectPhotoResult[]> TakePhoto() => null;
-
-            public Task<TakeOrSelectPhotoResult[]> SelectPhotosFromGallery() => null;
-
-            public Task<byte[]> PhotoToBytes(string path) => null;
-
-            public Task<TakeOrSelectPhotoResult[]> OpenFiles() => null;
-        }
-
-        private class Presenter(List<IMvxViewModel> shown) : IMvxViewPresenter
-        {
-            public Task<bool> Show(MvxViewModelRequest request)
-            {
-                shown.Add(((MvxViewModelInstanceRequest)request).ViewModelInstance);
-                return Task.FromResult(true);
-            }
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint) => Task.FromResult(true);
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
         }
     }
 }

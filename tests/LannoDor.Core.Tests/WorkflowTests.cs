@@ -2,29 +2,21 @@ using LannoDor.Client.Api.Http;
 using LannoDor.Client.Entities;
 using LannoDor.Client.Entities.Workflow;
 using LannoDor.Core.Helpers;
-using LannoDor.Core.PresentationHints;
 using LannoDor.Core.Services;
 using LannoDor.Core.Services.Entities;
 using LannoDor.Core.ViewModels.Workflows;
 using LannoDor.Core.ViewModels.Workflows.Modals;
 using LannoDor.Server;
 using MvvmCross;
-using MvvmCross.Localization;
-using MvvmCross.Navigation;
-using MvvmCross.Plugin.ResxLocalization;
-using MvvmCross.Presenters;
-using MvvmCross.ViewModels;
-using MvvmCross.Views;
+using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
 {
     public class WorkflowTests : IDisposable
     {
-        private const string Email = "demo@lannodor.test";
-        private readonly List<IMvxViewModel> _shown = [];
         private readonly Project _project = new() { Id = Guid.NewGuid(), AccountId = "1", Name = "Tower A" };
 
-        public void Dispose() => ServerHost.SetPlan(Email, null);
+        public void Dispose() => ServerHost.SetPlan(ServerFixture.Email, null);
 
         [Fact]
         public async Task WorkflowsGroupedByStatusPutEachUnderItsStatus()
@@ -99,10 +91,8 @@ namespace LannoDor.Core.Tests
 
             await app.Resolve<WorkflowService>().ShowWorkflows(_project);
 
-            Assert.IsType<WorkflowsProAdViewModel>(Assert.Single(_shown));
+            Assert.IsType<WorkflowsProAdViewModel>(Assert.Single(Presenter.ViewModels));
         }
-
-        private T Shown<T>() => _shown.OfType<T>().Last();
 
         private async Task<WorkflowsViewModel> OpenList()
         {
@@ -123,14 +113,8 @@ namespace LannoDor.Core.Tests
         /// </summary>
         private async Task<ServerFixture> Start(string plan)
         {
-            var app = await ServerFixture.StartAsync();
-            var ioc = Mvx.IoCProvider;
-            ioc.RegisterSingleton<IMvxTextProvider>(new MvxResxTextProvider(Strings.ResourceManager));
-            ioc.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader(ioc));
-            ioc.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(new RecordingPresenter(_shown)));
-            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(ioc));
-            ServerHost.SetPlan(Email, plan);
-            await app.Resolve<IAccountService>().SignIn(Email, "demo");
+            ServerHost.SetPlan(ServerFixture.Email, plan);
+            var app = await ServerFixture.StartSignedIn();
 
             var client = app.Resolve<ApiClient>();
             await client.Put("projects", _project.Id.ToString(), _project);
@@ -148,27 +132,6 @@ namespace LannoDor.Core.Tests
             }
 
             return app;
-        }
-
-        private class RecordingPresenter(List<IMvxViewModel> shown) : IMvxViewPresenter
-        {
-            public Task<bool> Show(MvxViewModelRequest request)
-            {
-                shown.Add(((MvxViewModelInstanceRequest)request).ViewModelInstance);
-                return Task.FromResult(true);
-            }
-
-            public Task<bool> ChangePresentation(MvxPresentationHint hint)
-            {
-                if (hint is ShowPopoverViewModelHint popover)
-                {
-                    shown.Add(((MvxViewModelInstanceRequest)popover.MvxViewModelRequest).ViewModelInstance);
-                }
-
-                return Task.FromResult(true);
-            }
-
-            public Task<bool> Close(IMvxViewModel toClose) => Task.FromResult(true);
         }
     }
 }
