@@ -1356,28 +1356,8 @@ namespace LannoDor.Core.Services
         /// The service's items, kept in the local store in place of those stored for the same
         /// filter; the stored ones when the service can't be reached.
         /// </summary>
-        private async Task<List<T>> Fetch<T>(string collection, Func<T, bool> stored, Func<T, Guid> id, params (string Field, object Value)[] filters)
-        {
-            List<T> items;
-            try
-            {
-                items = await _client.GetList<T>(collection, default, filters);
-            }
-            catch (HttpRequestException e) when (e.StatusCode == null)
-            {
-                return _repository.GetAll<T>().Where(stored).ToList();
-            }
-
-            var ids = items.Select(id).ToHashSet();
-            _repository.RunInTransaction(() =>
-            {
-                foreach (var gone in _repository.GetAll<T>().Where(stored).Where(i => !ids.Contains(id(i))))
-                    _repository.Delete<T>(id(gone));
-                foreach (var item in items)
-                    _repository.Save(id(item), item);
-            });
-            return items;
-        }
+        private Task<List<T>> Fetch<T>(string collection, Func<T, bool> stored, Func<T, Guid> id, params (string Field, object Value)[] filters) =>
+            _repository.FetchAndStore(() => _client.GetList<T>(collection, default, filters), stored, i => id(i));
 
         #endregion
     }

@@ -104,26 +104,7 @@ namespace LannoDor.Core.Services
         /// The document's items from the service, stored locally; the stored ones when the
         /// service can't be reached.
         /// </summary>
-        private async Task<List<T>> Fetch<T>(string collection, Guid documentId, Func<T, Guid> documentIdOf, Func<T, Guid> id)
-        {
-            List<T> items;
-            try
-            {
-                items = await _client.GetList<T>(collection, default, ("documentId", documentId));
-            }
-            catch (HttpRequestException e) when (e.StatusCode == null)
-            {
-                return _repository.GetAll<T>().Where(i => documentIdOf(i) == documentId).ToList();
-            }
-
-            _repository.RunInTransaction(() =>
-            {
-                foreach (var old in _repository.GetAll<T>().Where(i => documentIdOf(i) == documentId))
-                    _repository.Delete<T>(id(old));
-                foreach (var item in items)
-                    _repository.Save(id(item), item);
-            });
-            return items;
-        }
+        private Task<List<T>> Fetch<T>(string collection, Guid documentId, Func<T, Guid> documentIdOf, Func<T, Guid> id) =>
+            _repository.FetchAndStore(() => _client.GetList<T>(collection, default, ("documentId", documentId)), i => documentIdOf(i) == documentId, i => id(i));
     }
 }

@@ -29,22 +29,8 @@ namespace LannoDor.Core.Services
         /// </summary>
         public async Task<List<Favorite>> GetFavorites(Guid projectId)
         {
-            List<Favorite> favorites;
-            try
-            {
-                favorites = await _client.GetList<Favorite>(Collection, default, ("projectId", projectId));
-                _repository.RunInTransaction(() =>
-                {
-                    foreach (var old in Stored(projectId))
-                        _repository.Delete<Favorite>(old.Id);
-                    foreach (var favorite in favorites)
-                        _repository.Save(favorite.Id, favorite);
-                });
-            }
-            catch (HttpRequestException e) when (e.StatusCode == null)
-            {
-                favorites = Stored(projectId);
-            }
+            var favorites = await _repository.FetchAndStore(() => _client.GetList<Favorite>(Collection, default, ("projectId", projectId)),
+                f => f.ProjectId == projectId, f => f.Id);
 
             var me = _accountService.Account?.Id;
             return favorites
@@ -87,7 +73,5 @@ namespace LannoDor.Core.Services
         /// </summary>
         public async Task<List<Account>> GetUsers() =>
             (await _client.GetList<Account>("accounts", default)).Where(a => a.Id != _accountService.Account?.Id).ToList();
-
-        private List<Favorite> Stored(Guid projectId) => _repository.GetAll<Favorite>().Where(f => f.ProjectId == projectId).ToList();
     }
 }

@@ -26,28 +26,9 @@ namespace LannoDor.Core.Services
             _messenger = messenger;
         }
 
-        public async Task<List<Hyperlink>> GetHyperlinks(Guid documentId, int pageIndex)
-        {
-            bool OnPage(Hyperlink h) => h.DocumentId == documentId && h.PageIndex == pageIndex;
-            List<Hyperlink> links;
-            try
-            {
-                links = await _client.GetList<Hyperlink>(Collection, default, ("documentId", documentId), ("pageIndex", pageIndex));
-            }
-            catch (HttpRequestException e) when (e.StatusCode == null)
-            {
-                return _repository.GetAll<Hyperlink>().Where(OnPage).ToList();
-            }
-
-            _repository.RunInTransaction(() =>
-            {
-                foreach (var old in _repository.GetAll<Hyperlink>().Where(OnPage))
-                    _repository.Delete<Hyperlink>(old.Id);
-                foreach (var link in links)
-                    _repository.Save(link.Id, link);
-            });
-            return links;
-        }
+        public Task<List<Hyperlink>> GetHyperlinks(Guid documentId, int pageIndex) =>
+            _repository.FetchAndStore(() => _client.GetList<Hyperlink>(Collection, default, ("documentId", documentId), ("pageIndex", pageIndex)),
+                h => h.DocumentId == documentId && h.PageIndex == pageIndex, h => h.Id);
 
         /// <summary>
         /// Saves a new or changed link; a link without a target is refused.

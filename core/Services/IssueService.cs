@@ -38,14 +38,14 @@ namespace LannoDor.Core.Services
         }
 
         public Task<List<Issue>> GetIssues(Guid projectId) =>
-            Fetch(() => _client.GetList<Issue>("issues", default, ("projectId", projectId)), i => i.ProjectId == projectId, i => i.Id);
+            _repository.FetchAndStore(() => _client.GetList<Issue>("issues", default, ("projectId", projectId)), i => i.ProjectId == projectId, i => i.Id);
 
         public async Task<IssueLookups> GetLookups(Guid projectId)
         {
-            var types = Fetch(() => _client.GetList<IssueType>(TypesCollection, default, ("projectId", projectId)), t => t.ProjectId == projectId, t => t.Id);
-            var categories = Fetch(() => _client.GetList<IssueCategory>(CategoriesCollection, default, ("projectId", projectId)), c => c.ProjectId == projectId, c => c.Id);
-            var fields = Fetch(() => _client.GetList<IssueCustomField>("issue-custom-fields", default, ("projectId", projectId)), f => f.ProjectId == projectId, f => f.Id);
-            var assignees = Fetch(async () => (await _client.GetList<Account>("accounts", default)).Select(a => new IssueAssignee { Id = a.Id, Name = NameOf(a) }).ToList(), _ => true, a => a.Id);
+            var types = _repository.FetchAndStore(() => _client.GetList<IssueType>(TypesCollection, default, ("projectId", projectId)), t => t.ProjectId == projectId, t => t.Id);
+            var categories = _repository.FetchAndStore(() => _client.GetList<IssueCategory>(CategoriesCollection, default, ("projectId", projectId)), c => c.ProjectId == projectId, c => c.Id);
+            var fields = _repository.FetchAndStore(() => _client.GetList<IssueCustomField>("issue-custom-fields", default, ("projectId", projectId)), f => f.ProjectId == projectId, f => f.Id);
+            var assignees = _repository.FetchAndStore(async () => (await _client.GetList<Account>("accounts", default)).Select(a => new IssueAssignee { Id = a.Id, Name = NameOf(a) }).ToList(), _ => true, a => a.Id);
             return new IssueLookups
             {
                 Types = (await types).OrderBy(t => t.Name).ToList(),
@@ -56,11 +56,11 @@ namespace LannoDor.Core.Services
         }
 
         public async Task<List<IssueComment>> GetComments(Guid issueId) =>
-            (await Fetch(() => _client.GetList<IssueComment>("issue-comments", default, ("issueId", issueId)), c => c.IssueId == issueId, c => c.Id))
+            (await _repository.FetchAndStore(() => _client.GetList<IssueComment>("issue-comments", default, ("issueId", issueId)), c => c.IssueId == issueId, c => c.Id))
             .OrderBy(c => c.Date).ToList();
 
         public async Task<List<IssueHistoryEntry>> GetHistory(Guid issueId) =>
-            (await Fetch(() => _client.GetList<IssueHistoryEntry>("issue-history", default, ("issueId", issueId)), h => h.IssueId == issueId, h => h.Id))
+            (await _repository.FetchAndStore(() => _client.GetList<IssueHistoryEntry>("issue-history", default, ("issueId", issueId)), h => h.IssueId == issueId, h => h.Id))
             .OrderBy(h => h.Date).ToList();
 
         /// <summary>
@@ -233,32 +233,6 @@ namespace LannoDor.Core.Services
                 await _client.Put("issue-history", entry.Id.ToString(), entry);
                 _repository.Save(entry.Id, entry);
             }
-        }
-
-        /// <summary>
-        /// The service's list, kept in the local store in place of what was stored for it; the
-        /// stored list when the service is out of reach.
-        /// </summary>
-        private async Task<List<T>> Fetch<T>(Func<Task<List<T>>> fetch, Func<T, bool> stored, Func<T, object> id)
-        {
-            List<T> items;
-            try
-            {
-                items = await fetch();
-            }
-            catch (HttpRequestException e) when (e.StatusCode == null)
-            {
-                return _repository.GetAll<T>().Where(stored).ToList();
-            }
-
-            _repository.RunInTransaction(() =>
-            {
-                foreach (var old in _repository.GetAll<T>().Where(stored))
-                    _repository.Delete<T>(id(old));
-                foreach (var item in items)
-                    _repository.Save(id(item), item);
-            });
-            return items;
         }
     }
 }

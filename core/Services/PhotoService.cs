@@ -43,22 +43,8 @@ namespace LannoDor.Core.Services
         public async Task Load(Guid projectId, Func<Photo, bool> keep = null)
         {
             ProjectId = projectId;
-            List<Photo> photos;
-            try
-            {
-                photos = await _client.GetList<Photo>(Collection, default, ("projectId", projectId));
-                _repository.RunInTransaction(() =>
-                {
-                    foreach (var old in Stored(projectId))
-                        _repository.Delete<Photo>(old.Id);
-                    foreach (var photo in photos)
-                        _repository.Save(photo.Id, photo);
-                });
-            }
-            catch (HttpRequestException e) when (e.StatusCode == null)
-            {
-                photos = Stored(projectId);
-            }
+            var photos = await _repository.FetchAndStore(() => _client.GetList<Photo>(Collection, default, ("projectId", projectId)),
+                p => p.ProjectId == projectId, p => p.Id);
 
             PhotoViewModels.Clear();
             foreach (var photo in photos.Where(keep ?? (_ => true)).OrderByDescending(p => p.CreatedAt))
@@ -113,7 +99,5 @@ namespace LannoDor.Core.Services
         }
 
         private static bool StartsWith(byte[] content, byte[] header) => content?.Length >= header.Length && content.AsSpan(0, header.Length).SequenceEqual(header);
-
-        private List<Photo> Stored(Guid projectId) => _repository.GetAll<Photo>().Where(p => p.ProjectId == projectId).ToList();
     }
 }

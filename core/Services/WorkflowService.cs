@@ -154,24 +154,7 @@ namespace LannoDor.Core.Services
         /// The collection's documents matching the filters, replacing those stored that match
         /// isStored; the stored ones when the service can't be reached.
         /// </summary>
-        private async Task<List<T>> Fetch<T>(string collection, Func<T, Guid> id, Func<T, bool> isStored, params (string, object)[] filters)
-        {
-            List<T> items;
-            try
-            {
-                items = await _client.GetList<T>(collection, default, filters);
-            }
-            catch (HttpRequestException e) when (e.StatusCode == null)
-            {
-                return _repository.GetAll<T>().Where(isStored).ToList();
-            }
-
-            _repository.RunInTransaction(() =>
-            {
-                _repository.GetAll<T>().Where(isStored).ToList().ForEach(stale => _repository.Delete<T>(id(stale)));
-                items.ForEach(item => _repository.Save(id(item), item));
-            });
-            return items;
-        }
+        private Task<List<T>> Fetch<T>(string collection, Func<T, Guid> id, Func<T, bool> isStored, params (string, object)[] filters) =>
+            _repository.FetchAndStore(() => _client.GetList<T>(collection, default, filters), isStored, i => id(i));
     }
 }

@@ -70,6 +70,32 @@ namespace LannoDor.Database.Repositories
         }
 
         /// <summary>
+        /// What fetch answers from the service, stored in place of the stored items that stored
+        /// picks; those stored items when the service can't be reached.
+        /// </summary>
+        public async Task<List<T>> FetchAndStore<T>(Func<Task<List<T>>> fetch, Func<T, bool> stored, Func<T, object> id)
+        {
+            List<T> items;
+            try
+            {
+                items = await fetch();
+            }
+            catch (HttpRequestException e) when (e.StatusCode == null)
+            {
+                return GetAll<T>().Where(stored).ToList();
+            }
+
+            RunInTransaction(() =>
+            {
+                foreach (var old in GetAll<T>().Where(stored))
+                    Delete<T>(id(old));
+                foreach (var item in items)
+                    Save(id(item), item);
+            });
+            return items;
+        }
+
+        /// <summary>
         /// Runs the action as one transaction; nested calls become save points.
         /// </summary>
         public void RunInTransaction(Action action)
