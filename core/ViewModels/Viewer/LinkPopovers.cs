@@ -1,7 +1,7 @@
+using LannoDor.Core.Extensions;
 using MvvmCross;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
-using LannoDor.Core.PresentationHints;
 
 namespace LannoDor.Core.ViewModels.Viewer
 {
@@ -12,15 +12,7 @@ namespace LannoDor.Core.ViewModels.Viewer
         /// originatingView.
         /// </summary>
         public static Task<bool> ShowLinkPopover<TViewModel, TParameter>(TParameter parameter, object originatingView, IMvxViewModel caller = null)
-            where TViewModel : IMvxViewModel<TParameter>
-        {
-            var viewModel = Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(new MvxViewModelRequest(typeof(TViewModel)), parameter);
-            return Mvx.IoCProvider.Resolve<IMvxNavigationService>().ChangePresentation(new ShowPopoverViewModelHint
-            {
-                MvxViewModelRequest = new MvxViewModelInstanceRequest(viewModel),
-                CallingViewModel = caller,
-                OriginatingView = originatingView
-            });
-        }
+            where TViewModel : IMvxViewModel<TParameter> =>
+            Mvx.IoCProvider.Resolve<IMvxNavigationService>().ShowPopover<TViewModel, TParameter>(parameter, originatingView, caller);
     }
 }
