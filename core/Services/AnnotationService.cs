@@ -526,11 +526,8 @@ namespace LannoDor.Core.Services
                 if (_drawing is { HasPolylineBehavior: true } poly)
                 {
                     var points = poly.Model.Strokes[0].Points;
-                    if (points.Length > 3 && points[0].DistanceTo(point) <= Tolerance)
-                    {
-                        poly.Model.Strokes[0] = new Stroke(points.Take(points.Length - 1));
+                    if (points.Length > 2 && points[0].DistanceTo(point) <= Tolerance)
                         return Modified(FinishDrawing());
-                    }
 
                     poly.Model.Strokes[0] = new Stroke(points.Append(point));
                     Redraw(poly);
@@ -558,6 +555,9 @@ namespace LannoDor.Core.Services
             if (_drawing != null)
             {
                 UpdateDrawing(_drawing, point);
+                // A click, not a drag, places the first point of a line drawn point by point once.
+                if (_drawing.HasPolylineBehavior && _drawing.Model.Strokes[0].Points is [var start, var end] && start.DistanceTo(end) <= Tolerance)
+                    _drawing.Model.Strokes[0] = new Stroke(new[] { start });
                 return Modified(_drawing.HasPolylineBehavior ? _drawing : FinishDrawing());
             }
 
@@ -1136,9 +1136,9 @@ namespace LannoDor.Core.Services
             {
                 var members = Annotations.Where(a => a.Group == group).ToArray();
                 group.Count = members.Length;
-                var lengths = members.Select(a => a.Measure?.TotalLength).ToArray();
+                var lengths = members.Select(a => a.Measure?.PerimeterLength).ToArray();
                 group.TotalText = group.IsCountGroup || lengths.Length == 0 ? null
-                    : lengths.Any(l => l == null) ? Strings.measure_calibration_required : $"{lengths.Sum():0.00} m";
+                    : MeasureViewModel.FormatLength(lengths.Any(l => l == null) ? null : lengths.Sum(), group.DisplayUnitType);
             }
         }
 

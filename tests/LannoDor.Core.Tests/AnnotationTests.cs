@@ -88,6 +88,41 @@ namespace LannoDor.Core.Tests
             Assert.Equal((3, 1), (service.CountGroups.Single(g => g.IsDefault).Count, doors.Count));
         }
 
+        [Fact]
+        public async Task APolygonClosedByTappingItsStartMeasuresTheAreaOfAllItsCorners()
+        {
+            await using var app = await ServerFixture.StartSignedIn();
+            var service = await Open();
+            await Calibrate(service, "2", isMetric: true);
+            service.SelectTool(AnnotationType.Polygon, true);
+            Tap(service, new Point(0, 0), new Point(400, 0), new Point(400, 200), new Point(0, 200), new Point(0, 0));
+
+            var polygon = service.Annotations.Single(a => a.AnnotationType == AnnotationType.Polygon);
+            Assert.Equal((4, AnnotationState.Complete, $"{8:0.00} m²"), (polygon.Strokes[0].Points.Length, polygon.State, polygon.Measure.Area));
+        }
+
+        [Fact]
+        public async Task AGroupTotalIsInImperialUnits()
+        {
+            await using var app = await ServerFixture.StartSignedIn();
+            var service = await Open();
+            await Calibrate(service, "10", isMetric: false);
+            await service.UpdateGroup(service.CurrentMeasureGroup, g => g.DisplayUnitType = DisplayUnitType.Imperial);
+            Draw(service, AnnotationType.Line, new Point(0, 100), new Point(240, 100), measure: true);
+            Draw(service, AnnotationType.Ellipse, new Point(0, 300), new Point(100, 400), measure: true);
+
+            // 12 ft of line and a 100-unit circle's 15.71 ft perimeter, at 0.05 ft a unit.
+            Assert.Equal("27' 8\"", service.CurrentMeasureGroup.TotalText);
+        }
+
+        private static async Task Calibrate(AnnotationService service, string realLength, bool isMetric)
+        {
+            Draw(service, AnnotationType.Scale, new Point(0, 50), new Point(200, 50));
+            var calibration = (CalibrationAndRatioViewModel)((MvxViewModelInstanceRequest)Presenter.Shown.OfType<ShowPopoverViewModelHint>().Last().MvxViewModelRequest).ViewModelInstance;
+            (calibration.RealLength, calibration.IsMetric) = (realLength, isMetric);
+            await calibration.SaveCommand.ExecuteAsync();
+        }
+
         private static AnnotationViewModel Draw(AnnotationService service, AnnotationType type, Point from, Point to, bool measure = false)
         {
             service.SelectTool(type, measure);

@@ -25,7 +25,7 @@ namespace LannoDor.Core.ViewModels.Annotations
             {
                 var lengthOverride = i < overrides.Count ? overrides[i] : null;
                 var length = line.Length * _metresPerUnit;
-                return new MeasureStrokeViewModel(i, line.Length, length, lengthOverride, FormatLength(lengthOverride ?? length));
+                return new MeasureStrokeViewModel(i, line.Length, length, lengthOverride, FormatLength(lengthOverride ?? length, _display));
             }).ToList();
         }
 
@@ -43,9 +43,14 @@ namespace LannoDor.Core.ViewModels.Annotations
         /// </summary>
         public double? TotalLength => Strokes.Any(s => s.EffectiveLength == null) ? null : Strokes.Sum(s => s.EffectiveLength);
 
-        public string TotalLengthText => FormatLength(TotalLength);
+        public string TotalLengthText => FormatLength(TotalLength, _display);
 
-        public string Perimeter => FormatLength(_annotation.AnnotationType == AnnotationType.Ellipse ? EllipsePerimeter() * _metresPerUnit : TotalLength);
+        /// <summary>
+        /// In metres: an ellipse's perimeter, else the total length; null before calibration.
+        /// </summary>
+        public double? PerimeterLength => _annotation.AnnotationType == AnnotationType.Ellipse ? EllipsePerimeter() * _metresPerUnit : TotalLength;
+
+        public string Perimeter => FormatLength(PerimeterLength, _display);
 
         public string Area => _metresPerUnit is { } m ? FormatArea(ModelArea() * m * m) : Strings.measure_calibration_required;
 
@@ -57,11 +62,11 @@ namespace LannoDor.Core.ViewModels.Annotations
                 ? null
                 : calibration.RealLength * (calibration.Unit == UnitType.Imperial ? MetresPerFoot : 1) / calibration.ModelLength;
 
-        private string FormatLength(double? metres)
+        public static string FormatLength(double? metres, DisplayUnitType display)
         {
             if (metres is not { } m)
                 return Strings.measure_calibration_required;
-            if (_display == DisplayUnitType.Imperial)
+            if (display == DisplayUnitType.Imperial)
             {
                 var inches = (int)Math.Round(m / MetresPerFoot * 12);
                 return $"{inches / 12}' {inches % 12}\"";
