@@ -897,5 +897,7 @@ namespace LannoDor.Core
         public static string favorite_plural => ResourceManager.GetString("favorite_plural", Culture);
 
         public static string daily_report_placeholder_activity => ResourceManager.GetString("daily_report_placeholder_activity", Culture);
+
+        public static string browse_offline_count_one => ResourceManager.GetString("browse_offline_count_one", Culture);
     }
 }

@@ -1,4 +1,5 @@
 using MvvmCross.Commands;
+using MvvmCross.Localization;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using LannoDor.Client;
@@ -384,6 +385,32 @@ namespace LannoDor.Core.ViewModels.Browse
             _thumbnails = new CancellationTokenSource();
             foreach (var item in Documents.Where(d => !d.IsFile))
                 _downloadCache.RequestLocalFilePath(_thumbnails.Token, _documentService.GetThumbnailUrl(item.Document), p => item.ThumbnailPath = p, null);
+        }
+
+        /// <summary>
+        /// The filter as the terms the listed names highlight; each change of the filter lists the
+        /// items again, so the rows read it anew.
+        /// </summary>
+        public IEnumerable<string> FilterTerms => string.IsNullOrWhiteSpace(FilterText) ? [] : [FilterText.Trim()];
+
+        private MvxAsyncCommand<DocumentItemViewModel> _addToFavoritesCommand;
+
+        /// <summary>
+        /// Parameter: the document to add to the favourites, as its menu does.
+        /// </summary>
+        public MvxAsyncCommand<DocumentItemViewModel> AddToFavoritesCommand => _addToFavoritesCommand ??=
+            new MvxAsyncCommand<DocumentItemViewModel>(item => _navigationService.Navigate<AddToFavoriteViewModel, SelectableDownloadableItemViewModel>(item));
+
+        /// <summary>
+        /// Texts by count: the key's "_one" text for one, else the key's text, with the count.
+        /// </summary>
+        public IMvxPluralLanguageBinder PluralTextSource => _pluralTextSource ??= new PluralLanguageBinder(TextSource);
+
+        private IMvxPluralLanguageBinder _pluralTextSource;
+
+        private sealed class PluralLanguageBinder(IMvxLanguageBinder textSource) : IMvxPluralLanguageBinder
+        {
+            public string GetPluralText(string key, int count) => string.Format(textSource.GetText(count == 1 ? key + "_one" : key), count);
         }
     }
 }

@@ -1,25 +1,28 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using LannoDor.Client.Entities.IssueTracking;
+using LannoDor.Core.ViewModels.Browse;
 
 namespace LannoDor.TemplateSelectors.DataTemplateSelector
 {
+    /// <summary>
+    /// Header of a favourites group (grouped by owner): the signed-in account's own favourites, else
+    /// another owner's shared ones.
+    /// </summary>
     public class FavoriteGroupingHeaderTemplateSelector : System.Windows.Controls.DataTemplateSelector
     {
-        public DataTemplate FirstRowTemplate { get; set; }
-        public DataTemplate StatusTemplate { get; set; }
+        public DataTemplate MyFavoritesTemplate { get; set; }
+        public DataTemplate SharedTemplate { get; set; }
 
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            // A group keyed by an IssueStatus gets the status header. Any other group name, a
-            // non-group item or null gets the first-row template.
-            if ((item as CollectionViewGroup)?.Name is IssueStatus status)
+            if ((item as CollectionViewGroup)?.Items.FirstOrDefault() is FavoriteItemViewModel { IsMine: true })
             {
-                return StatusTemplate;
+                return MyFavoritesTemplate;
             }
 
-            return FirstRowTemplate;
+            return SharedTemplate;
         }
     }
 }
