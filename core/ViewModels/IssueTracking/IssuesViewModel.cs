@@ -6,6 +6,7 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using LannoDor.Core.Extensions;
+using System.ComponentModel;
 
 namespace LannoDor.Core.ViewModels.IssueTracking
 {
@@ -128,5 +129,31 @@ namespace LannoDor.Core.ViewModels.IssueTracking
             var ordered = direction == IssueSortDirection.Descending ? sorted.Reverse() : sorted;
             return (grouped ? ordered.OrderBy(i => i.Status) : ordered).ToList();
         }
+
+        /// <summary>
+        /// Whether the view shows this grouped list; the hidden ones stop following their source.
+        /// </summary>
+        public bool IsWithGroupDueDateDescendingShown => IsGroupedShown(IssueSortMethod.DueDate, IssueSortDirection.Descending);
+        public bool IsWithGroupNumberDescendingShown => IsGroupedShown(IssueSortMethod.Number, IssueSortDirection.Descending);
+        public bool IsWithGroupDueDateAscendingShown => IsGroupedShown(IssueSortMethod.DueDate, IssueSortDirection.Ascending);
+        public bool IsWithGroupNumberAscendingShown => IsGroupedShown(IssueSortMethod.Number, IssueSortDirection.Ascending);
+
+        /// <summary>
+        /// A new order or grouping shows another list.
+        /// </summary>
+        public override async Task RaisePropertyChanged(PropertyChangedEventArgs changedArgs)
+        {
+            await base.RaisePropertyChanged(changedArgs);
+            if (changedArgs.PropertyName is nameof(Sorting) or nameof(GroupByStatus))
+            {
+                await RaisePropertyChanged(nameof(IsWithGroupDueDateDescendingShown));
+                await RaisePropertyChanged(nameof(IsWithGroupNumberDescendingShown));
+                await RaisePropertyChanged(nameof(IsWithGroupDueDateAscendingShown));
+                await RaisePropertyChanged(nameof(IsWithGroupNumberAscendingShown));
+            }
+        }
+
+        private bool IsGroupedShown(IssueSortMethod method, IssueSortDirection direction) =>
+            GroupByStatus && Sorting.SortMethod == method && Sorting.SortDirection == direction;
     }
 }
