@@ -31,8 +31,17 @@ namespace LannoDor.Core.ViewModels.IssueTracking.Modals
         public string Text
         {
             get => _text;
-            set => SetProperty(ref _text, value);
+            set
+            {
+                SetProperty(ref _text, value);
+                RaisePropertyChanged(nameof(CanSend));
+            }
         }
+
+        /// <summary>
+        /// There is a comment to send.
+        /// </summary>
+        public bool CanSend => !string.IsNullOrWhiteSpace(Text);
 
         public MvxAsyncCommand SendCommand { get; }
 
