@@ -171,5 +171,10 @@ namespace LannoDor.Core.ViewModels.IssueTracking
 
         private MvxAsyncCommand Modal<TViewModel>() where TViewModel : IMvxViewModel<IssueDetailViewModel> =>
             new(() => _navigationService.Navigate<TViewModel, IssueDetailViewModel>(this));
+
+        /// <summary>
+        /// The document the issue is placed on; null without a location.
+        /// </summary>
+        public string LocationName => Issue.Location?.DocumentName;
     }
 }
