@@ -40,6 +40,23 @@ namespace LannoDor.Core.Services
         public Task<List<Issue>> GetIssues(Guid projectId) =>
             _repository.FetchAndStore(() => _client.GetList<Issue>("issues", default, ("projectId", projectId)), i => i.ProjectId == projectId, i => i.Id);
 
+        /// <summary>
+        /// The issue as the service holds it; the stored copy while the service is out of reach.
+        /// </summary>
+        public async Task<Issue> GetIssue(Guid issueId)
+        {
+            try
+            {
+                var issue = await _client.Get<Issue>($"api/issues/{issueId}");
+                _repository.Save(issue.Id, issue);
+                return issue;
+            }
+            catch (HttpRequestException e) when (e.StatusCode == null)
+            {
+                return _repository.Get<Issue>(issueId);
+            }
+        }
+
         public async Task<IssueLookups> GetLookups(Guid projectId)
         {
             var types = _repository.FetchAndStore(() => _client.GetList<IssueType>(TypesCollection, default, ("projectId", projectId)), t => t.ProjectId == projectId, t => t.Id);

@@ -2,6 +2,7 @@ using LannoDor.Client.Entities.IssueTracking;
 using LannoDor.Core.ViewModels.IssueTracking;
 using LannoDor.Core.ViewModels.IssueTracking.Modals;
 using MvvmCross.Commands;
+using MvvmCross.ViewModels;
 using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
@@ -73,6 +74,16 @@ namespace LannoDor.Core.Tests
             Assert.Equal(("Fixed by Friday", "Dana Demo", DateTime.Today), (comment.Text, comment.AuthorName, comment.Date.LocalDateTime.Date));
         }
 
+        [Fact]
+        public async Task ACreatedIssueIsListedWhenItsDetailCloses()
+        {
+            await using var app = await ServerFixture.StartSignedIn();
+            var list = await OpenList();
+            await Create(list, "Crack in slab");
+
+            Assert.Equal("Crack in slab", Assert.Single(list.AllIssues).Title);
+        }
+
         private async Task<IssuesViewModel> OpenList()
         {
             await Navigation.Navigate<IssuesViewModel, Guid>(Guid.NewGuid());
@@ -80,17 +91,19 @@ namespace LannoDor.Core.Tests
         }
 
         /// <summary>
-        /// Creates an issue through the list's new-issue steps; returns its detail.
+        /// Creates an issue through the list's new-issue steps; once saved, waits for the list's
+        /// command, which ends when the detail closes. Returns the detail.
         /// </summary>
         private async Task<IssueDetailViewModel> Create(IssuesViewModel list, string title, IssuePriority priority = IssuePriority.None)
         {
-            await list.CreateIssueCommand.ExecuteAsync();
-            await Shown<IssueSelectCategoryViewModel>().SelectCommand.ExecuteAsync();
-            var detail = Shown<IssueDetailViewModel>();
+            var creating = list.CreateIssueCommand.ExecuteAsync();
+            _ = Shown<IssueSelectCategoryViewModel>().SelectCommand.ExecuteAsync();
+            var detail = await Ready<IssueDetailViewModel>();
             detail.Title = title;
             await Select<IssueSelectPriorityViewModel, IssuePriority>(detail.SelectPriorityCommand, priority);
             await detail.SaveCommand.ExecuteAsync();
-            await list.RefreshCommand.ExecuteAsync();
+            if (detail.IsSaved)
+                await creating;
             return detail;
         }
 
@@ -98,8 +111,18 @@ namespace LannoDor.Core.Tests
         {
             var list = await OpenList();
             await Create(list, "Leak");
-            await list.OpenIssueCommand.ExecuteAsync(list.AllIssues.Single());
-            return Shown<IssueDetailViewModel>();
+            _ = list.OpenIssueCommand.ExecuteAsync(list.AllIssues.Single());
+            return await Ready<IssueDetailViewModel>();
+        }
+
+        /// <summary>
+        /// The view model last shown, once initialized (its opening command runs until it closes).
+        /// </summary>
+        private static async Task<T> Ready<T>() where T : IMvxViewModel
+        {
+            var viewModel = Shown<T>();
+            await viewModel.InitializeTask;
+            return viewModel;
         }
 
         private async Task Select<TModal, T>(MvxAsyncCommand open, T option) where TModal : IssueSelectModalViewModel<T>

@@ -11,8 +11,9 @@ namespace LannoDor.Core.ViewModels.IssueTracking
     /// <summary>
     /// An issue to create or a saved one. Each field is edited in its modal through Apply: the
     /// change of a saved issue is saved at once, with its history; a new issue is saved by Save.
+    /// The result is the issue as saved, null when it never was.
     /// </summary>
-    public class IssueDetailViewModel : BaseViewModel, IMvxViewModel<Issue>
+    public class IssueDetailViewModel : BaseViewModel, IMvxViewModel<Issue, Issue>
     {
         private readonly IssueService _issueService;
         private readonly IMvxNavigationService _navigationService;
@@ -25,7 +26,7 @@ namespace LannoDor.Core.ViewModels.IssueTracking
             _navigationService = navigationService;
 
             SaveCommand = new MvxAsyncCommand(Save);
-            CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
+            CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this, _saved));
             SelectTypeCommand = Modal<IssueSelectTypeModalViewModel>();
             SelectCategoryCommand = Modal<IssueSelectCategoryModalViewModel>();
             SelectPriorityCommand = Modal<IssueSelectPriorityViewModel>();
@@ -117,6 +118,8 @@ namespace LannoDor.Core.ViewModels.IssueTracking
         public MvxAsyncCommand CompleteCommand { get; }
         public MvxAsyncCommand CloseIssueCommand { get; }
 
+        public TaskCompletionSource<object> CloseCompletionSource { get; set; }
+
         /// <summary>
         /// A new issue has an empty id and the project's id.
         /// </summary>
@@ -126,8 +129,17 @@ namespace LannoDor.Core.ViewModels.IssueTracking
             _saved = issue.Id == Guid.Empty ? null : issue.Copy();
         }
 
+        /// <summary>
+        /// A saved issue is edited as the service holds it, not as the list read it.
+        /// </summary>
         public override async Task Initialize()
         {
+            if (!IsNew)
+            {
+                _saved = await _issueService.GetIssue(Issue.Id);
+                Issue = _saved.Copy();
+            }
+
             Lookups = await _issueService.GetLookups(Issue.ProjectId);
             Photos = await _issueService.GetPhotos(Issue.PhotoIds);
             await RaiseAllPropertiesChanged();
@@ -166,7 +178,7 @@ namespace LannoDor.Core.ViewModels.IssueTracking
             ErrorMessage = null;
             Issue = IsNew ? await _issueService.CreateIssue(Issue) : await _issueService.UpdateIssue(_saved, Issue, Lookups);
             _saved = Issue.Copy();
-            await _navigationService.Close(this);
+            await _navigationService.Close(this, _saved);
         }
 
         private MvxAsyncCommand Modal<TViewModel>() where TViewModel : IMvxViewModel<IssueDetailViewModel> =>

@@ -7,9 +7,10 @@ using MvvmCross.ViewModels;
 namespace LannoDor.Core.ViewModels.IssueTracking
 {
     /// <summary>
-    /// The first step of a new issue: its category (or none), then the issue's detail.
+    /// The first step of a new issue: its category (or none), then the issue's detail. The result
+    /// is the detail's once it closes: the issue as saved, null when none was.
     /// </summary>
-    public class IssueSelectCategoryViewModel : BaseViewModel, IMvxViewModel<Issue>
+    public class IssueSelectCategoryViewModel : BaseViewModel, IMvxViewModel<Issue, Issue>
     {
         private readonly IssueService _issueService;
         private readonly IMvxNavigationService _navigationService;
@@ -23,9 +24,9 @@ namespace LannoDor.Core.ViewModels.IssueTracking
             {
                 _draft.CategoryId = category?.Id;
                 await _navigationService.Close(this);
-                await _navigationService.Navigate<IssueDetailViewModel, Issue>(_draft);
+                CloseCompletionSource?.TrySetResult(await _navigationService.Navigate<IssueDetailViewModel, Issue, Issue>(_draft));
             });
-            CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
+            CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this, null));
         }
 
         public IReadOnlyList<IssueCategory> Categories { get; private set; } = new List<IssueCategory>();
@@ -33,6 +34,8 @@ namespace LannoDor.Core.ViewModels.IssueTracking
         public MvxAsyncCommand<IssueCategory> SelectCommand { get; }
 
         public MvxAsyncCommand CloseCommand { get; }
+
+        public TaskCompletionSource<object> CloseCompletionSource { get; set; }
 
         public void Prepare(Issue draft) => _draft = draft;
 

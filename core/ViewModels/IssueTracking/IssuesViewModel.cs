@@ -28,14 +28,14 @@ namespace LannoDor.Core.ViewModels.IssueTracking
             Filter.Changed += (_, _) => ApplyFilter();
 
             RefreshCommand = new MvxAsyncCommand(Load);
-            CreateIssueCommand = new MvxAsyncCommand(() => _navigationService.Navigate<IssueSelectCategoryViewModel, Issue>(new Issue { ProjectId = ProjectId }));
-            OpenIssueCommand = new MvxAsyncCommand<IssueItemViewModel>(item => _navigationService.Navigate<IssueDetailViewModel, Issue>(item.Issue));
+            CreateIssueCommand = new MvxAsyncCommand(() => LoadWhenSaved(_navigationService.Navigate<IssueSelectCategoryViewModel, Issue, Issue>(new Issue { ProjectId = ProjectId })));
+            OpenIssueCommand = new MvxAsyncCommand<IssueItemViewModel>(item => LoadWhenSaved(_navigationService.Navigate<IssueDetailViewModel, Issue, Issue>(item.Issue)));
             SortByNumberCommand = new MvxCommand(() => Sort(IssueSortMethod.Number));
             SortByDueDateCommand = new MvxCommand(() => Sort(IssueSortMethod.DueDate));
             ShowFilterCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<IssuesListFilterViewModel, IssuesViewModel>(this, view, this));
             ShowSourceFilterCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<IssuesSourceFilterViewModel, IssuesViewModel>(this, view, this));
             ExportCommand = new MvxAsyncCommand(() =>
-                _navigationService.Navigate<IssuesExportViewModel, IssueExportRequest>(new IssueExportRequest(_visible.Select(i => i.Issue).ToList(), Lookups)));
+                _navigationService.Navigate<IssuesExportViewModel, IssueExportRequest>(new IssueExportRequest(Shown.Select(i => i.Issue).ToList(), Lookups)));
             EditListsCommand = new MvxAsyncCommand(() => _navigationService.Navigate<EditIssueListModalViewModel, Guid>(ProjectId));
             CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
         }
@@ -88,7 +88,7 @@ namespace LannoDor.Core.ViewModels.IssueTracking
         public override Task Initialize() => Load();
 
         /// <summary>
-        /// Back on top after an issue was opened or created: the list is read again.
+        /// Back on top after a screen that disabled it closed: the list is read again.
         /// </summary>
         public override void ViewWillAppear(bool isNew = false)
         {
@@ -105,6 +105,15 @@ namespace LannoDor.Core.ViewModels.IssueTracking
             ApplyFilter();
         }
 
+        /// <summary>
+        /// The list is read again once the issue detail opened closes, if it saved the issue.
+        /// </summary>
+        private async Task LoadWhenSaved(Task<Issue> detail)
+        {
+            if (await detail != null)
+                await Load();
+        }
+
         private void ApplyFilter()
         {
             _visible = AllIssues.Where(i => Filter.Matches(i.Issue)).ToList();
@@ -118,6 +127,11 @@ namespace LannoDor.Core.ViewModels.IssueTracking
             Sorting = new IssueSorting(method, Sorting.SortMethod == method && Sorting.SortDirection == IssueSortDirection.Descending
                 ? IssueSortDirection.Ascending
                 : IssueSortDirection.Descending);
+
+        /// <summary>
+        /// The issues as the list shows them, in the order of Sorting and GroupByStatus.
+        /// </summary>
+        private IReadOnlyList<IssueItemViewModel> Shown => Sorted(GroupByStatus, Sorting.SortMethod, Sorting.SortDirection);
 
         private IReadOnlyList<IssueItemViewModel> Sorted(bool grouped, IssueSortMethod method, IssueSortDirection direction)
         {
