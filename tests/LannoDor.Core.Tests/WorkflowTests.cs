@@ -72,7 +72,7 @@ namespace LannoDor.Core.Tests
         {
             await using var app = await Start("pro");
             var detail = await OpenDetail();
-            await detail.AttachFilesCommand.ExecuteAsync();
+            _ = detail.AttachFilesCommand.ExecuteAsync();
             var select = Shown<WorkflowSelectFileViewModel>();
             var path = Path.Combine(app.DataPath, "photo.jpg");
             await File.WriteAllBytesAsync(path, [1, 2, 3]);
@@ -82,6 +82,20 @@ namespace LannoDor.Core.Tests
             await select.UploadCommand.ExecuteAsync();
 
             Assert.Equal("photo.jpg", Assert.Single(Shown<WorkflowFileUploadErrorViewModel>().Files).Filename);
+        }
+
+        [Fact]
+        public async Task HistoryListsAnEditAfterItsPopupCloses()
+        {
+            await using var app = await Start("pro");
+            var detail = await OpenDetail();
+            var editing = detail.EditReferenceNumberCommand.ExecuteAsync();
+            var popup = Shown<ReferenceNumberViewModel>();
+            popup.ReferenceNumber = "RFI-7";
+            popup.SaveCommand.Execute(null);
+            await editing;
+
+            Assert.Equal(HistoryFieldAction.ReferenceNumberChanged, detail.FilteredHistoryItems.First().Action);
         }
 
         [Fact]

@@ -44,15 +44,20 @@ namespace LannoDor.Core.ViewModels.Workflows
             ShowItemMenuCommand = new MvxAsyncCommand<object>(view => _navigationService.ShowPopover<WorkflowItemMenuViewModel, WorkflowDetailViewModel>(this, view, this));
             ShowHistoryFiltersCommand = new MvxAsyncCommand<object>(view =>
                 _navigationService.ShowPopover<WorkflowHistoryItemsFiltersViewModel, List<WorkflowFilterItemViewModel>>(HistoryFilters, view, this));
+            // The history is read again once the popup has closed, when it saved something.
             EditReferenceNumberCommand = new MvxAsyncCommand(async () =>
             {
-                await _navigationService.Navigate<ReferenceNumberViewModel, WorkflowViewModel>(Workflow);
-                await LoadHistory();
+                if (await _navigationService.Navigate<ReferenceNumberViewModel, WorkflowViewModel, bool>(Workflow))
+                {
+                    await LoadHistory();
+                }
             });
             AttachFilesCommand = new MvxAsyncCommand(async () =>
             {
-                await _navigationService.Navigate<WorkflowSelectFileViewModel, WorkflowViewModel>(Workflow);
-                await LoadHistory();
+                if (await _navigationService.Navigate<WorkflowSelectFileViewModel, WorkflowViewModel, bool>(Workflow))
+                {
+                    await LoadHistory();
+                }
             });
         }
 
@@ -128,7 +133,7 @@ namespace LannoDor.Core.ViewModels.Workflows
 
         public MvxAsyncCommand<object> ShowHistoryFiltersCommand { get; }
 
-        public ICommand EditReferenceNumberCommand { get; }
+        public MvxAsyncCommand EditReferenceNumberCommand { get; }
 
         public MvxAsyncCommand AttachFilesCommand { get; }
 

@@ -9,9 +9,9 @@ using LannoDor.Core.ViewModels.Workflows.Entities;
 namespace LannoDor.Core.ViewModels.Workflows.Modals
 {
     /// <summary>
-    /// Edits a workflow's reference number.
+    /// Edits a workflow's reference number; the result tells whether it was saved.
     /// </summary>
-    public class ReferenceNumberViewModel : BaseViewModel, IMvxViewModel<WorkflowViewModel>
+    public class ReferenceNumberViewModel : BaseViewModel, IMvxViewModel<WorkflowViewModel, bool>
     {
         private string _referenceNumber;
 
@@ -29,9 +29,9 @@ namespace LannoDor.Core.ViewModels.Workflows.Modals
                     Workflow.Update(workflow);
                 }
 
-                await navigationService.Close(this);
+                await navigationService.Close(this, value != old);
             });
-            CancelCommand = new MvxAsyncCommand(() => navigationService.Close(this));
+            CancelCommand = new MvxAsyncCommand(() => navigationService.Close(this, false));
         }
 
         public WorkflowViewModel Workflow { get; private set; }
@@ -45,6 +45,8 @@ namespace LannoDor.Core.ViewModels.Workflows.Modals
         public ICommand SaveCommand { get; }
 
         public ICommand CancelCommand { get; }
+
+        public TaskCompletionSource<object> CloseCompletionSource { get; set; }
 
         public void Prepare(WorkflowViewModel parameter)
         {

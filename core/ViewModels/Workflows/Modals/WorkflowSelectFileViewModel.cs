@@ -12,9 +12,10 @@ using LannoDor.Core.ViewModels.Workflows.Entities;
 namespace LannoDor.Core.ViewModels.Workflows.Modals
 {
     /// <summary>
-    /// Chooses files and attaches them to a workflow; the files that fail are shown after.
+    /// Chooses files and attaches them to a workflow; the files that fail are shown after. The
+    /// result tells whether an upload ran.
     /// </summary>
-    public class WorkflowSelectFileViewModel : BaseViewModel, IMvxViewModel<WorkflowViewModel>
+    public class WorkflowSelectFileViewModel : BaseViewModel, IMvxViewModel<WorkflowViewModel, bool>
     {
         public WorkflowSelectFileViewModel(WorkflowService workflowService, IMvxNavigationService navigationService)
         {
@@ -30,13 +31,13 @@ namespace LannoDor.Core.ViewModels.Workflows.Modals
             {
                 var failed = await workflowService.AttachFiles(Workflow.Workflow, Files);
                 Workflow.Update(Workflow.Workflow);
-                await navigationService.Close(this);
+                await navigationService.Close(this, true);
                 if (failed.Count > 0)
                 {
                     await navigationService.Navigate<WorkflowFileUploadErrorViewModel, List<SelectFileResult>>(failed);
                 }
             }, () => Files.Count > 0);
-            CancelCommand = new MvxAsyncCommand(() => navigationService.Close(this));
+            CancelCommand = new MvxAsyncCommand(() => navigationService.Close(this, false));
             Files.CollectionChanged += (_, _) => UploadCommand.RaiseCanExecuteChanged();
         }
 
@@ -51,6 +52,8 @@ namespace LannoDor.Core.ViewModels.Workflows.Modals
         public MvxAsyncCommand UploadCommand { get; }
 
         public ICommand CancelCommand { get; }
+
+        public TaskCompletionSource<object> CloseCompletionSource { get; set; }
 
         public void Prepare(WorkflowViewModel parameter) => Workflow = parameter;
     }
