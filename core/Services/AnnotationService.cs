@@ -15,6 +15,7 @@ using LannoDor.Core.ViewModels.Editor;
 using LannoDor.Core.ViewModels.IssueTracking;
 using LannoDor.Core.ViewModels.Viewer;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
+using LannoDor.Core.ViewModels.Workflows.Popovers;
 using LannoDor.Database.Entities;
 using LannoDor.Database.Repositories;
 using MvvmCross;
@@ -1243,11 +1244,18 @@ namespace LannoDor.Core.Services
                 await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<IssueDetailViewModel, Client.Entities.IssueTracking.Issue>(issue);
         }
 
+        /// <summary>
+        /// A workflow pin's menu next to it, from the menu of the pin one may edit (every pin: it
+        /// has no owner); a tap of one who may not shows its popup.
+        /// </summary>
         public void ShowWorkflow(AnnotationViewModel annotation, bool canEdit)
         {
-            if (annotation.WorkflowPinInfo != null)
-                AnnotationPopovers.Show<WorkflowPinLinkViewModel, Models.Workflows.WorkflowPinInfo>(annotation.WorkflowPinInfo,
-                    Manager?.GetAccessoryPositionRect(annotation)).FireAndForget();
+            if (annotation.WorkflowPinInfo == null)
+                return;
+            var anchor = Manager?.GetAccessoryPositionRect(annotation);
+            (canEdit
+                ? AnnotationPopovers.ShowMenu<WorkflowPinMenuViewModel, Models.Workflows.WorkflowPinInfo>(annotation.WorkflowPinInfo, anchor)
+                : AnnotationPopovers.Show<WorkflowPinLinkViewModel, Models.Workflows.WorkflowPinInfo>(annotation.WorkflowPinInfo, anchor)).FireAndForget();
         }
 
         /// <summary>
