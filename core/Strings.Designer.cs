@@ -255,6 +255,8 @@ namespace LannoDor.Core
 
         public static string workflows_filters => ResourceManager.GetString("workflows_filters", Culture);
 
+        public static string workflows_filter_all => ResourceManager.GetString("workflows_filter_all", Culture);
+
         public static string workflows_filter_pinned => ResourceManager.GetString("workflows_filter_pinned", Culture);
 
         public static string workflows_no_value => ResourceManager.GetString("workflows_no_value", Culture);

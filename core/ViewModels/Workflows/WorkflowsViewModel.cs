@@ -100,7 +100,7 @@ namespace LannoDor.Core.ViewModels.Workflows
             {
                 new(Localize("workflows_group_by_status"), items, w => Field(w, WorkflowGroupBy.Status), v => v),
                 new(Localize("workflows_group_by_type"), items, w => Field(w, WorkflowGroupBy.Type), v => v),
-                new(Localize("workflows_group_by_assignee"), items, w => Field(w, WorkflowGroupBy.Assignee), v => v),
+                new(Localize("workflows_group_by_assignee"), items, w => Field(w, WorkflowGroupBy.Assignee), v => v) { IsAssignee = true },
                 new(Localize("workflows_filter_pinned"), w => ((WorkflowViewModel)w).IsPinned)
             };
             Filters.ForEach(f => f.PropertyChanged += (_, _) => Regroup());

@@ -1,4 +1,6 @@
+using System.Collections.ObjectModel;
 using MvvmCross.ViewModels;
+using LannoDor.Core.Interfaces;
 
 namespace LannoDor.Core.ViewModels.Workflows.Entities
 {
@@ -41,6 +43,20 @@ namespace LannoDor.Core.ViewModels.Workflows.Entities
 
         public List<WorkflowFilterValuesViewModel> Values { get; }
 
+        /// <summary>
+        /// The chosen values, as the filter's dropdown shows and sets them.
+        /// </summary>
+        public ObservableCollection<IDropdownItem> SelectedValues
+        {
+            get => new(Values.Where(v => v.IsSelected));
+            set => Values.ForEach(v => v.IsSelected = value?.Contains(v) == true);
+        }
+
+        /// <summary>
+        /// The values are people: the dropdown shows their badges.
+        /// </summary>
+        public bool IsAssignee { get; init; }
+
         public bool Selected
         {
             get => _selected;
@@ -62,6 +78,7 @@ namespace LannoDor.Core.ViewModels.Workflows.Entities
         {
             Selected = false;
             Values.ForEach(v => v.IsSelected = false);
+            RaisePropertyChanged(nameof(SelectedValues));
         }
 
         internal void RaiseChanged() => RaisePropertyChanged(nameof(IsActive));

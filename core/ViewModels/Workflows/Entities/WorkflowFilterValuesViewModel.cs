@@ -1,11 +1,13 @@
 using MvvmCross.ViewModels;
+using LannoDor.Core.Interfaces;
 
 namespace LannoDor.Core.ViewModels.Workflows.Entities
 {
     /// <summary>
-    /// A value of a filter (a status, an action, ...) that can be chosen.
+    /// A value of a filter (a status, an action, ...) that can be chosen, as an option of the
+    /// filter's dropdown.
     /// </summary>
-    public class WorkflowFilterValuesViewModel : MvxNotifyPropertyChanged
+    public class WorkflowFilterValuesViewModel : MvxNotifyPropertyChanged, IDropdownItem
     {
         private bool _isSelected;
 
@@ -21,6 +23,8 @@ namespace LannoDor.Core.ViewModels.Workflows.Entities
         public string Value { get; }
 
         public string Name { get; }
+
+        public bool IsActive => true;
 
         public bool IsSelected
         {
