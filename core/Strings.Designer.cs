@@ -840,6 +840,10 @@ namespace LannoDor.Core
 
         public static string measure_tape => ResourceManager.GetString("measure_tape", Culture);
 
+        public static string measure_area_rectangle => ResourceManager.GetString("measure_area_rectangle", Culture);
+
+        public static string measure_area_ellipse => ResourceManager.GetString("measure_area_ellipse", Culture);
+
         public static string layers_title => ResourceManager.GetString("layers_title", Culture);
 
         public static string layers_add => ResourceManager.GetString("layers_add", Culture);
