@@ -36,6 +36,12 @@ namespace LannoDor.Core.ViewModels.Viewer.Popovers
         public MvxAsyncCommand<object> AddPhotoCommand { get; }
 
         /// <summary>
+        /// AddPhotoCommand for a pin that has no photos yet, which the add button runs at once;
+        /// null for a pin with photos, which load only after the view shows.
+        /// </summary>
+        public MvxAsyncCommand<object> AutoAddPhotoCommand => _pin.PhotoIds?.Count > 0 ? null : AddPhotoCommand;
+
+        /// <summary>
         /// Takes the photo off the pin; the photo stays in the project.
         /// </summary>
         public MvxCommand<PhotoViewModel> RemovePhotoCommand { get; }
