@@ -29,8 +29,6 @@ namespace LannoDor.Core.ViewModels.Viewer.Popovers
 
         public IEnumerable<LineStyle> LineStyles => Enum.GetValues<LineStyle>();
 
-        public IEnumerable<float> Thicknesses { get; } = new[] { 2f, 4f, 8f, 12f };
-
         public LineStyle CurrentLineStyle => _service.CurrentLineStyle;
 
         public float CurrentThickness => _service.CurrentThickness;
