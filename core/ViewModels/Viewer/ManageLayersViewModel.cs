@@ -35,6 +35,11 @@ namespace LannoDor.Core.ViewModels.Viewer
         /// </summary>
         public bool IsChangingGroupLayers { get; private set; }
 
+        /// <summary>
+        /// MeasureGroups when opened for measures, for the popover's size.
+        /// </summary>
+        public EditionMode EditionMode => IsChangingGroupLayers ? EditionMode.MeasureGroups : EditionMode.Normal;
+
         public bool IsMovingAnnotations => _service.Mode == EditionMode.Layers;
 
         public ObservableList<LayerViewModel> Layers => _service.Layers;
