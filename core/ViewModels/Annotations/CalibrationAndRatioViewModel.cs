@@ -32,7 +32,7 @@ namespace LannoDor.Core.ViewModels.Annotations
             if (calibration != null)
             {
                 IsMetric = calibration.Unit == UnitType.Metric;
-                Ratio = calibration.Ratio?.ToString(CultureInfo.CurrentCulture);
+                Ratio = calibration.Ratio?.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -111,6 +111,6 @@ namespace LannoDor.Core.ViewModels.Annotations
         }
 
         private static double? Parse(string text) =>
-            double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out var value) && value > 0 ? value : null;
+            double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) && value > 0 ? value : null;
     }
 }

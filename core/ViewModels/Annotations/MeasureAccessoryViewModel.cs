@@ -59,12 +59,12 @@ namespace LannoDor.Core.ViewModels.Annotations
             var stroke = parameter.Measure?.Strokes.FirstOrDefault();
             MeasuredText = stroke?.Length is { } metres ? string.Format(CultureInfo.CurrentCulture, "{0:0.00}", IsImperial ? metres / MeasureViewModel.MetresPerFoot : metres) : null;
             var current = stroke?.EffectiveLength;
-            Length = current is { } value ? string.Format(CultureInfo.CurrentCulture, "{0:0.00}", IsImperial ? value / MeasureViewModel.MetresPerFoot : value) : null;
+            Length = current is { } value ? string.Format(CultureInfo.InvariantCulture, "{0:0.00}", IsImperial ? value / MeasureViewModel.MetresPerFoot : value) : null;
         }
 
         private Task Save()
         {
-            if (!double.TryParse(Length, NumberStyles.Float, CultureInfo.CurrentCulture, out var value) || value <= 0)
+            if (!double.TryParse(Length, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) || value <= 0)
             {
                 ErrorMessage = Strings.calibration_error;
                 return Task.CompletedTask;
