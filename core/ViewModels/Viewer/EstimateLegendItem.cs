@@ -2,7 +2,10 @@ using LannoDor.Client.Entities.Annotations;
 
 namespace LannoDor.Core.ViewModels.Viewer
 {
-    public record EstimateLegendItem(string Name, Color Color, int Count)
+    /// <summary>
+    /// SymbolUnicode and DrawingToolId choose the takeoff symbol drawn beside the name.
+    /// </summary>
+    public record EstimateLegendItem(string Name, Color Color, int Count, string SymbolUnicode, int DrawingToolId)
     {
         public string ColorHex => Color.ToHex();
     }

@@ -25,8 +25,8 @@ namespace LannoDor.Core.ViewModels.Viewer
             base.Prepare(parameter);
             Items = _service.Annotations.OfType<SmartPathAnnotationViewModel>()
                 .Where(a => a.SmartPathGeometry != null && a.TakeoffSnapshotId == parameter.TakeoffSnapshotId)
-                .GroupBy(a => (a.SmartPathGeometry.TakeoffTemplateName, a.SmartPathGeometry.LineColor))
-                .Select(g => new EstimateLegendItem(g.Key.TakeoffTemplateName, Color.FromHex(g.Key.LineColor), g.Count()))
+                .GroupBy(a => (a.SmartPathGeometry.TakeoffTemplateName, a.SmartPathGeometry.LineColor, a.SmartPathGeometry.SymbolTypeUnicode, a.SmartPathGeometry.DrawingToolId))
+                .Select(g => new EstimateLegendItem(g.Key.TakeoffTemplateName, Color.FromHex(g.Key.LineColor), g.Count(), g.Key.SymbolTypeUnicode, g.Key.DrawingToolId))
                 .OrderBy(i => i.Name).ToList();
         }
     }
