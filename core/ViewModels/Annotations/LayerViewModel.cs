@@ -37,6 +37,11 @@ namespace LannoDor.Core.ViewModels.Annotations
         /// </summary>
         public bool CanWrite => IsOwner || Model.Permission == LayerPermission.PublicWrite;
 
+        /// <summary>
+        /// The markup tools' state while this is the current layer: locked when it can't be written.
+        /// </summary>
+        public AnnotationToolState ToolState => CanWrite ? AnnotationToolState.Normal : AnnotationToolState.Locked;
+
         public ObservableList<AnnotationViewModel> Annotations { get; } = new();
 
         public bool IsVisible
