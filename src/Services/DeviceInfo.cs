@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reactive.Disposables;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -699,6 +700,12 @@ namespace LannoDor.Services
 
         public void CloseApplication()
         {
+            if (Thread.CurrentThread.IsUIThread())
+            {
+                System.Windows.Application.Current.Shutdown();
+                return;
+            }
+
             // Invoke runs the shutdown on the UI thread, so this may be called from any thread.
             System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
             {

@@ -941,7 +941,7 @@ public class AnnotationManager : IAnnotationManager
 
         // Runs synchronously on the container's dispatcher because the path is a WPF element and
         // must be created and laid out on the UI thread. The cancellation token is not consulted.
-        mainContainer.Dispatcher.Invoke(() =>
+        Action countPixels = () =>
         {
             // The path is generated, measured against an unbounded size and arranged at its
             // desired size so RenderedGeometry is populated; without Arrange the area would be
@@ -958,7 +958,12 @@ public class AnnotationManager : IAnnotationManager
                 // rendered geometry of 250 square units is stored as 1000.
                 item.Model.Measure.AreaInPixels = (decimal)p.RenderedGeometry.GetArea() * 4;
             }
-        });
+        };
+
+        if (Thread.CurrentThread.IsUIThread())
+            countPixels();
+        else
+            mainContainer.Dispatcher.Invoke(countPixels);
     }
 
     private void ToggleSubElementsVisibility(Guid id, bool isVisible)
