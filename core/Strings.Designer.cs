@@ -680,6 +680,8 @@ namespace LannoDor.Core
 
         public static string compare_flip => ResourceManager.GetString("compare_flip", Culture);
 
+        public static string compare_align => ResourceManager.GetString("compare_align", Culture);
+
         public static string compare_color => ResourceManager.GetString("compare_color", Culture);
 
         public static string compare_share => ResourceManager.GetString("compare_share", Culture);

@@ -14,6 +14,8 @@ namespace LannoDor.Core.ViewModels.Viewer
         private readonly DocumentViewerService _viewerService;
         private bool _isSideBySide = true;
         private bool _isFlipped;
+        private bool _isAlignMode;
+        private bool _isCancelRequested;
 
         public ComparerViewViewModel(DocumentViewerService viewerService, IMvxNavigationService navigationService)
         {
@@ -21,6 +23,13 @@ namespace LannoDor.Core.ViewModels.Viewer
             ShowSideBySideCommand = new MvxCommand(() => IsSideBySide = true);
             ShowStackedCommand = new MvxCommand(() => IsSideBySide = false);
             FlipCommand = new MvxCommand(() => IsFlipped = !IsFlipped);
+            CancelAlignCommand = new MvxCommand(() =>
+            {
+                // The stacked viewer puts the layer back as it was when align mode began.
+                IsCancelRequested = true;
+                IsAlignMode = false;
+                IsCancelRequested = false;
+            });
             SelectColorCommand = new MvxAsyncCommand<ComparedSheetViewModel>(sheet =>
                 LinkPopovers.ShowLinkPopover<SelectCompareColorViewModel, ComparedSheetViewModel>(sheet, null, this));
             ShareCommand = new MvxAsyncCommand<DocumentViewerViewModel.ShareParameters>(parameters =>
@@ -53,11 +62,31 @@ namespace LannoDor.Core.ViewModels.Viewer
             set => SetProperty(ref _isFlipped, value);
         }
 
+        /// <summary>
+        /// Stacked: the arrows and zoom buttons nudge and scale the top layer onto the other.
+        /// </summary>
+        public bool IsAlignMode
+        {
+            get => _isAlignMode;
+            set => SetProperty(ref _isAlignMode, value);
+        }
+
+        /// <summary>
+        /// Set for a moment to undo the alignment made since align mode began.
+        /// </summary>
+        public bool IsCancelRequested
+        {
+            get => _isCancelRequested;
+            private set => SetProperty(ref _isCancelRequested, value);
+        }
+
         public MvxCommand ShowSideBySideCommand { get; }
 
         public MvxCommand ShowStackedCommand { get; }
 
         public MvxCommand FlipCommand { get; }
+
+        public MvxCommand CancelAlignCommand { get; }
 
         public MvxAsyncCommand<ComparedSheetViewModel> SelectColorCommand { get; }
 
