@@ -21,6 +21,7 @@ using LannoDor.Core.ViewModels.Workflows;
 using LannoDor.Client.Entities.IssueTracking;
 using LannoDor.Core.ViewModels.Annotations;
 using Point = LannoDor.Client.Entities.Annotations.Point;
+using Rectangle = LannoDor.Client.Entities.Annotations.Rectangle;
 
 namespace LannoDor.Core.ViewModels.Viewer
 {
@@ -72,6 +73,7 @@ namespace LannoDor.Core.ViewModels.Viewer
         private List<Hyperlink> _pageLinks = [];
         private DocumentLinksViewModel _links;
         private bool _isViewReady;
+        private Rectangle _scrollToArea;
 
         public DocumentViewerViewModel(DocumentViewerService viewerService, DocumentService documentService, IConnectivityService connectivityService,
             IMvxNavigationService navigationService, IssueService issueService, WorkflowService workflowService, AnnotationService annotationService,
@@ -130,10 +132,12 @@ namespace LannoDor.Core.ViewModels.Viewer
                 CutCommand.RaiseCanExecuteChanged();
                 DeleteCommand.RaiseCanExecuteChanged();
             }).DisposeWith(_subscriptions);
-            Observable.FromEventPattern<PropertyChangedEventArgs>(_annotationService, nameof(AnnotationService.PropertyChanged)).Subscribe(_ =>
+            Observable.FromEventPattern<PropertyChangedEventArgs>(_annotationService, nameof(AnnotationService.PropertyChanged)).Subscribe(e =>
             {
                 UndoCommand.RaiseCanExecuteChanged();
                 RedoCommand.RaiseCanExecuteChanged();
+                if (e.EventArgs.PropertyName == nameof(AnnotationService.AnnotationSelectedState))
+                    RaisePropertyChanged(nameof(IsToolActive));
             }).DisposeWith(_subscriptions);
 
             // The photo and link markups of the page shown (not those of a viewer it opened) ask for their popups.
@@ -275,10 +279,17 @@ namespace LannoDor.Core.ViewModels.Viewer
 
         public bool IsViewerDisplayed => !IsLoading && Tiles != null;
 
+        /// <summary>
+        /// Emptying it (the search box's clear button) clears the search.
+        /// </summary>
         public string SearchText
         {
             get => _searchText;
-            set => SetProperty(ref _searchText, value);
+            set
+            {
+                if (SetProperty(ref _searchText, value) && string.IsNullOrEmpty(value))
+                    SearchResults = [];
+            }
         }
 
         /// <summary>
@@ -322,6 +333,20 @@ namespace LannoDor.Core.ViewModels.Viewer
         /// Raised (never read) to put the page back at the scale that fits it.
         /// </summary>
         public object ResetZoomScale => null;
+
+        /// <summary>
+        /// The area of the page shown that the viewer scrolls to, in layer units: the first search hit; null for none.
+        /// </summary>
+        public Rectangle ScrollToArea
+        {
+            get => _scrollToArea;
+            private set => SetProperty(ref _scrollToArea, value);
+        }
+
+        /// <summary>
+        /// A markup tool is chosen: touches draw instead of panning the page.
+        /// </summary>
+        public bool IsToolActive => _annotationService.AnnotationSelectedState == AnnotationToolState.Selected;
 
         public bool CanPasteOnFolderDocuments => FolderDocuments.Count > 1;
 
@@ -549,6 +574,7 @@ namespace LannoDor.Core.ViewModels.Viewer
                 return;
             }
 
+            ScrollToArea = null;
             CurrentPageIndex = index;
             var page = Pages[index];
             ImageWidth = page.Width / PixelsPerLayerUnit;
@@ -608,6 +634,10 @@ namespace LannoDor.Core.ViewModels.Viewer
                 ShowToast(string.Format(Strings.viewer_search_results, SearchResults.Count));
                 if (SearchResults.Count > 0 && SearchResults.All(r => r.PageIndex != PageNumber))
                     GoToPage(SearchResults[0].PageIndex - 1);
+                var scale = ImageWidth / Document.Width;
+                ScrollToArea = SearchResults.Where(r => r.PageIndex == PageNumber && Document.Width > 0)
+                    .Select(r => new Rectangle((int)(r.X * scale), (int)(r.Y * scale), (int)((r.X + r.Width) * scale), (int)((r.Y + r.Height) * scale)))
+                    .FirstOrDefault();
             }
         }
 

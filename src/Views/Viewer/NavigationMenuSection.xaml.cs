@@ -9,5 +9,10 @@ namespace LannoDor.Views.Viewer
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The search box, which the viewer's Ctrl+F focuses.
+        /// </summary>
+        public System.Windows.Controls.Control SearchBox => SearchTextBox;
     }
 }
