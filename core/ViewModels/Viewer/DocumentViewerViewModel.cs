@@ -74,6 +74,7 @@ namespace LannoDor.Core.ViewModels.Viewer
         private DocumentLinksViewModel _links;
         private bool _isViewReady;
         private Rectangle _scrollToArea;
+        private HyperlinkViewModel _zoomedOnHyperlink;
 
         public DocumentViewerViewModel(DocumentViewerService viewerService, DocumentService documentService, IConnectivityService connectivityService,
             IMvxNavigationService navigationService, IssueService issueService, WorkflowService workflowService, AnnotationService annotationService,
@@ -344,6 +345,15 @@ namespace LannoDor.Core.ViewModels.Viewer
         }
 
         /// <summary>
+        /// The link of the page shown that the viewer zooms on (it clears this once done): the link followed, back from its target.
+        /// </summary>
+        public HyperlinkViewModel ZoomedOnHyperlink
+        {
+            get => _zoomedOnHyperlink;
+            set => SetProperty(ref _zoomedOnHyperlink, value);
+        }
+
+        /// <summary>
         /// A markup tool is chosen: touches draw instead of panning the page.
         /// </summary>
         public bool IsToolActive => _annotationService.AnnotationSelectedState == AnnotationToolState.Selected;
@@ -552,6 +562,7 @@ namespace LannoDor.Core.ViewModels.Viewer
         {
             if (!isNew && IsPage(CurrentPageIndex))
             {
+                ZoomedOnHyperlink = Hyperlinks.FirstOrDefault(l => l.IsFollowed);
                 _pageLayers = OpenPageLayers(_pageLayers, Document, CurrentPageIndex);
                 _pageLayers.FireAndForget();
             }

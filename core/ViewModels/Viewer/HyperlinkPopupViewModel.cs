@@ -29,6 +29,7 @@ namespace LannoDor.Core.ViewModels.Viewer
                 }
 
                 await navigationService.Close(this);
+                Link.IsFollowed = true;
                 if (Target.IsRestricted)
                 {
                     await navigationService.Navigate<RestrictedAccessViewModel, Document>(Target);

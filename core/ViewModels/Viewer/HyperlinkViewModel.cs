@@ -51,6 +51,11 @@ namespace LannoDor.Core.ViewModels.Viewer
         }
 
         /// <summary>
+        /// Its popup opened its target: the viewer zooms on it when it shows again.
+        /// </summary>
+        public bool IsFollowed { get; set; }
+
+        /// <summary>
         /// The link has no target, or its target document is not in the project any more.
         /// </summary>
         public bool ShowWarningIcon => Target == null;
