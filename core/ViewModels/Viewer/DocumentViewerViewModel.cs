@@ -645,9 +645,10 @@ namespace LannoDor.Core.ViewModels.Viewer
                 ShowToast(string.Format(Strings.viewer_search_results, SearchResults.Count));
                 if (SearchResults.Count > 0 && SearchResults.All(r => r.PageIndex != PageNumber))
                     GoToPage(SearchResults[0].PageIndex - 1);
-                var scale = ImageWidth / Document.Width;
-                ScrollToArea = SearchResults.Where(r => r.PageIndex == PageNumber && Document.Width > 0)
-                    .Select(r => new Rectangle((int)(r.X * scale), (int)(r.Y * scale), (int)((r.X + r.Width) * scale), (int)((r.Y + r.Height) * scale)))
+                // The hits are in document units, the viewer's layer in ImageWidth × ImageHeight.
+                float scaleX = ImageWidth / Document.Width, scaleY = ImageHeight / Document.Height;
+                ScrollToArea = SearchResults.Where(r => r.PageIndex == PageNumber && Document.Width > 0 && Document.Height > 0)
+                    .Select(r => new Rectangle((int)(r.X * scaleX), (int)(r.Y * scaleY), (int)((r.X + r.Width) * scaleX), (int)((r.Y + r.Height) * scaleY)))
                     .FirstOrDefault();
             }
         }
