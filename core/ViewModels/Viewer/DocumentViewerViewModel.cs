@@ -21,6 +21,7 @@ using LannoDor.Core.ViewModels.Workflows;
 using LannoDor.Client.Entities.IssueTracking;
 using LannoDor.Core.ViewModels.Annotations;
 using Point = LannoDor.Client.Entities.Annotations.Point;
+using Rectangle = LannoDor.Client.Entities.Annotations.Rectangle;
 
 namespace LannoDor.Core.ViewModels.Viewer
 {
@@ -72,6 +73,8 @@ namespace LannoDor.Core.ViewModels.Viewer
         private List<Hyperlink> _pageLinks = [];
         private DocumentLinksViewModel _links;
         private bool _isViewReady;
+        private Rectangle _scrollToArea;
+        private HyperlinkViewModel _zoomedOnHyperlink;
 
         public DocumentViewerViewModel(DocumentViewerService viewerService, DocumentService documentService, IConnectivityService connectivityService,
             IMvxNavigationService navigationService, IssueService issueService, WorkflowService workflowService, AnnotationService annotationService,
@@ -130,10 +133,12 @@ namespace LannoDor.Core.ViewModels.Viewer
                 CutCommand.RaiseCanExecuteChanged();
                 DeleteCommand.RaiseCanExecuteChanged();
             }).DisposeWith(_subscriptions);
-            Observable.FromEventPattern<PropertyChangedEventArgs>(_annotationService, nameof(AnnotationService.PropertyChanged)).Subscribe(_ =>
+            Observable.FromEventPattern<PropertyChangedEventArgs>(_annotationService, nameof(AnnotationService.PropertyChanged)).Subscribe(e =>
             {
                 UndoCommand.RaiseCanExecuteChanged();
                 RedoCommand.RaiseCanExecuteChanged();
+                if (e.EventArgs.PropertyName == nameof(AnnotationService.AnnotationSelectedState))
+                    RaisePropertyChanged(nameof(IsToolActive));
             }).DisposeWith(_subscriptions);
 
             // The photo and link markups of the page shown (not those of a viewer it opened) ask for their popups.
@@ -275,10 +280,17 @@ namespace LannoDor.Core.ViewModels.Viewer
 
         public bool IsViewerDisplayed => !IsLoading && Tiles != null;
 
+        /// <summary>
+        /// Emptying it (the search box's clear button) clears the search.
+        /// </summary>
         public string SearchText
         {
             get => _searchText;
-            set => SetProperty(ref _searchText, value);
+            set
+            {
+                if (SetProperty(ref _searchText, value) && string.IsNullOrEmpty(value))
+                    SearchResults = [];
+            }
         }
 
         /// <summary>
@@ -322,6 +334,29 @@ namespace LannoDor.Core.ViewModels.Viewer
         /// Raised (never read) to put the page back at the scale that fits it.
         /// </summary>
         public object ResetZoomScale => null;
+
+        /// <summary>
+        /// The area of the page shown that the viewer scrolls to, in layer units: the first search hit; null for none.
+        /// </summary>
+        public Rectangle ScrollToArea
+        {
+            get => _scrollToArea;
+            private set => SetProperty(ref _scrollToArea, value);
+        }
+
+        /// <summary>
+        /// The link of the page shown that the viewer zooms on (it clears this once done): the link followed, back from its target.
+        /// </summary>
+        public HyperlinkViewModel ZoomedOnHyperlink
+        {
+            get => _zoomedOnHyperlink;
+            set => SetProperty(ref _zoomedOnHyperlink, value);
+        }
+
+        /// <summary>
+        /// A markup tool is chosen: touches draw instead of panning the page.
+        /// </summary>
+        public bool IsToolActive => _annotationService.AnnotationSelectedState == AnnotationToolState.Selected;
 
         public bool CanPasteOnFolderDocuments => FolderDocuments.Count > 1;
 
@@ -527,6 +562,7 @@ namespace LannoDor.Core.ViewModels.Viewer
         {
             if (!isNew && IsPage(CurrentPageIndex))
             {
+                ZoomedOnHyperlink = Hyperlinks.FirstOrDefault(l => l.IsFollowed);
                 _pageLayers = OpenPageLayers(_pageLayers, Document, CurrentPageIndex);
                 _pageLayers.FireAndForget();
             }
@@ -549,6 +585,7 @@ namespace LannoDor.Core.ViewModels.Viewer
                 return;
             }
 
+            ScrollToArea = null;
             CurrentPageIndex = index;
             var page = Pages[index];
             ImageWidth = page.Width / PixelsPerLayerUnit;
@@ -608,6 +645,11 @@ namespace LannoDor.Core.ViewModels.Viewer
                 ShowToast(string.Format(Strings.viewer_search_results, SearchResults.Count));
                 if (SearchResults.Count > 0 && SearchResults.All(r => r.PageIndex != PageNumber))
                     GoToPage(SearchResults[0].PageIndex - 1);
+                // The hits are in document units, the viewer's layer in ImageWidth × ImageHeight.
+                float scaleX = ImageWidth / Document.Width, scaleY = ImageHeight / Document.Height;
+                ScrollToArea = SearchResults.Where(r => r.PageIndex == PageNumber && Document.Width > 0 && Document.Height > 0)
+                    .Select(r => new Rectangle((int)(r.X * scaleX), (int)(r.Y * scaleY), (int)((r.X + r.Width) * scaleX), (int)((r.Y + r.Height) * scaleY)))
+                    .FirstOrDefault();
             }
         }
 
