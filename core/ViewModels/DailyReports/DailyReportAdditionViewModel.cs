@@ -39,6 +39,18 @@ namespace LannoDor.Core.ViewModels.DailyReports
 
         public bool IsNew { get; private set; }
 
+        /// <summary>
+        /// The values of the section's other rows, offered while typing the same field: Company and
+        /// Trade (workforce), Name (equipment), Supplier (deliveries); null for other sections.
+        /// </summary>
+        public SuggestionsViewModel CompanySuggestions { get; private set; }
+
+        public SuggestionsViewModel TradeSuggestions { get; private set; }
+
+        public SuggestionsViewModel NameSuggestions { get; private set; }
+
+        public SuggestionsViewModel SupplierSuggestions { get; private set; }
+
         public string Error
         {
             get => _error;
@@ -66,6 +78,33 @@ namespace LannoDor.Core.ViewModels.DailyReports
             }
 
             Item = SectionViewModel.CreateItemViewModel(item, _report.Date);
+            switch (item)
+            {
+                case WorkforceItem workforce:
+                    CompanySuggestions = Suggestions(workforce, i => i.Company, (i, value) => i.Company = value);
+                    TradeSuggestions = Suggestions(workforce, i => i.Trade, (i, value) => i.Trade = value);
+                    break;
+                case EquipmentItem equipment:
+                    NameSuggestions = Suggestions(equipment, i => i.Name, (i, value) => i.Name = value);
+                    break;
+                case DeliveryItem delivery:
+                    SupplierSuggestions = Suggestions(delivery, i => i.Supplier, (i, value) => i.Supplier = value);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The field's distinct values among the section's other rows; the chosen one (null when
+        /// cleared) is written to the row edited.
+        /// </summary>
+        private SuggestionsViewModel Suggestions<TItem>(TItem item, Func<TItem, string> field, Action<TItem, string> setField) where TItem : ReportItem
+        {
+            var earlier = _report.Items(Section).OfType<TItem>().Where(i => i != item)
+                .Select(i => new NewItemFromSuggestionViewModel { Id = i.Id, Text = field(i) })
+                .Where(s => !string.IsNullOrWhiteSpace(s.Text))
+                .DistinctBy(s => s.Text, StringComparer.CurrentCultureIgnoreCase);
+            var current = string.IsNullOrEmpty(field(item)) ? null : new NewItemFromSuggestionViewModel { Id = item.Id, Text = field(item) };
+            return new SuggestionsViewModel(earlier, current, chosen => setField(item, chosen?.Text));
         }
 
         private async Task Save()
