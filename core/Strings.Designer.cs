@@ -343,6 +343,8 @@ namespace LannoDor.Core
 
         public static string daily_report_list_title => ResourceManager.GetString("daily_report_list_title", Culture);
 
+        public static string daily_report_list_empty => ResourceManager.GetString("daily_report_list_empty", Culture);
+
         public static string daily_report_add => ResourceManager.GetString("daily_report_add", Culture);
 
         public static string daily_report_filter => ResourceManager.GetString("daily_report_filter", Culture);
