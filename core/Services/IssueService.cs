@@ -43,19 +43,8 @@ namespace LannoDor.Core.Services
         /// <summary>
         /// The issue as the service holds it; the stored copy while the service is out of reach.
         /// </summary>
-        public async Task<Issue> GetIssue(Guid issueId)
-        {
-            try
-            {
-                var issue = await _client.Get<Issue>($"api/issues/{issueId}");
-                _repository.Save(issue.Id, issue);
-                return issue;
-            }
-            catch (HttpRequestException e) when (e.StatusCode == null)
-            {
-                return _repository.Get<Issue>(issueId);
-            }
-        }
+        public Task<Issue> GetIssue(Guid issueId) =>
+            _repository.FetchAndStore(() => _client.Get<Issue>($"api/issues/{issueId}"), issueId);
 
         public async Task<IssueLookups> GetLookups(Guid projectId)
         {

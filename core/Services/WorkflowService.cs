@@ -56,19 +56,8 @@ namespace LannoDor.Core.Services
         public Task<List<WorkflowHistoryItem>> GetHistory(Guid workflowId) =>
             Fetch<WorkflowHistoryItem>("workflow-history", h => h.Id, h => h.WorkflowId == workflowId, ("workflowId", workflowId));
 
-        public async Task<Workflow> GetWorkflow(Guid workflowId)
-        {
-            try
-            {
-                var workflow = await _client.Get<Workflow>($"api/workflows/{workflowId}");
-                _repository.Save(workflow.Id, workflow);
-                return workflow;
-            }
-            catch (HttpRequestException e) when (e.StatusCode == null)
-            {
-                return _repository.Get<Workflow>(workflowId);
-            }
-        }
+        public Task<Workflow> GetWorkflow(Guid workflowId) =>
+            _repository.FetchAndStore(() => _client.Get<Workflow>($"api/workflows/{workflowId}"), workflowId);
 
         /// <summary>
         /// The pins of workflows on the document; none on the free plan.

@@ -96,6 +96,24 @@ namespace LannoDor.Database.Repositories
         }
 
         /// <summary>
+        /// The item fetch answers from the service, stored under id; the stored item when the
+        /// service can't be reached.
+        /// </summary>
+        public async Task<T> FetchAndStore<T>(Func<Task<T>> fetch, Guid id)
+        {
+            try
+            {
+                var item = await fetch();
+                Save(id, item);
+                return item;
+            }
+            catch (HttpRequestException e) when (e.StatusCode == null)
+            {
+                return Get<T>(id);
+            }
+        }
+
+        /// <summary>
         /// Runs the action as one transaction; nested calls become save points.
         /// </summary>
         public void RunInTransaction(Action action)
