@@ -5,6 +5,7 @@ using LannoDor.Client;
 using LannoDor.Client.Api.Http;
 using LannoDor.Client.Entities;
 using LannoDor.Database.Repositories;
+using Newtonsoft.Json.Linq;
 
 namespace LannoDor.Core.ViewModels
 {
@@ -60,10 +61,13 @@ namespace LannoDor.Core.ViewModels
                 return;
             }
 
-            var project = new Project { Id = _project.Id, AccountId = _project.AccountId, Name = Name.Trim() };
+            Project project;
             try
             {
-                await _client.Put("projects", project.Id.ToString(), project);
+                // The project as the service keeps it, so that the PUT keeps the fields this app doesn't know.
+                var document = await _client.Get<JObject>("api/projects/" + _project.Id);
+                document["name"] = Name.Trim();
+                project = (await _client.Put("projects", _project.Id.ToString(), document)).ToObject<Project>();
             }
             catch (HttpRequestException e)
             {

@@ -7,6 +7,7 @@ using LannoDor.Core.ViewModels;
 using LannoDor.Core.ViewModels.Preferences;
 using MvvmCross;
 using MvvmCross.Localization;
+using Newtonsoft.Json.Linq;
 using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
@@ -89,6 +90,22 @@ namespace LannoDor.Core.Tests
             await Create<PreferencesViewModel>().CustomFormsCommand.ExecuteAsync();
 
             Assert.Equal([typeof(CustomFormsProAdViewModel)], Presenter.ViewModels.Select(v => v.GetType()));
+        }
+
+        [Fact]
+        public async Task ProjectSettingsKeepFieldsTheAppDoesntKnow()
+        {
+            await using var app = await ServerFixture.StartSignedIn();
+            var client = app.Resolve<ApiClient>();
+            var id = Guid.NewGuid();
+            await client.Put("projects", id.ToString(), new JObject { ["id"] = id, ["name"] = "Tower A", ["region"] = "eu" });
+
+            var vm = Load<ProjectSettingsViewModel, Project>(new Project { Id = id, Name = "Tower A" });
+            vm.Name = "Tower B";
+            await vm.SaveCommand.ExecuteAsync();
+
+            var stored = await client.Get<JObject>("api/projects/" + id);
+            Assert.Equal(("Tower B", "eu"), ((string)stored["name"], (string)stored["region"]));
         }
 
         private static T Create<T>() where T : class => Mvx.IoCProvider.IoCConstruct<T>();
