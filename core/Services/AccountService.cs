@@ -87,15 +87,18 @@ namespace LannoDor.Core.Services
 
         public async Task<bool> ChangePassword(string currentPassword, string newPassword)
         {
-            // The service checks the current password as a sign-in does.
+            // The service checks the current password as a sign-in does; the session it opens is ended.
+            AccountSession check;
             try
             {
-                await _client.Post<AccountSession>("api/session", new { email = Account.Email, password = currentPassword });
+                check = await _client.Post<AccountSession>("api/session", new { email = Account.Email, password = currentPassword });
             }
             catch (HttpRequestException e) when (e.StatusCode == HttpStatusCode.Unauthorized)
             {
                 return false;
             }
+
+            await _client.EndSession(check.Token);
 
             var account = await GetAccountDocument();
             account["password"] = newPassword;

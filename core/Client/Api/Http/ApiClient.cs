@@ -62,6 +62,17 @@ namespace LannoDor.Client.Api.Http
 
         public Task Delete(string path, CancellationToken ct = default) => Send<object>(HttpMethod.Delete, path, null, ct);
 
+        /// <summary>
+        /// Ends the session of the given token, one other than the signed-in account's.
+        /// </summary>
+        public async Task EndSession(string token, CancellationToken ct = default)
+        {
+            using var request = new HttpRequestMessage(HttpMethod.Delete, new Uri(BaseAddress, "api/session"));
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            using var response = await _httpClient.SendAsync(request, ct);
+            response.EnsureSuccessStatusCode();
+        }
+
         public async Task PutFile(string fileId, byte[] content, CancellationToken ct = default)
         {
             using var request = CreateRequest(HttpMethod.Put, FileUrl(fileId));
