@@ -28,13 +28,16 @@ namespace LannoDor.Core.Services
         private readonly EntityRepository _repository;
         private readonly IAccountService _accountService;
         private readonly ILannoDorFileDownloadCache _downloadCache;
+        private readonly PreferencesService _preferences;
 
-        public IssueService(ApiClient client, EntityRepository repository, IAccountService accountService, ILannoDorFileDownloadCache downloadCache)
+        public IssueService(ApiClient client, EntityRepository repository, IAccountService accountService, ILannoDorFileDownloadCache downloadCache,
+            PreferencesService preferences)
         {
             _client = client;
             _repository = repository;
             _accountService = accountService;
             _downloadCache = downloadCache;
+            _preferences = preferences;
         }
 
         public Task<List<Issue>> GetIssues(Guid projectId) =>
@@ -191,9 +194,9 @@ namespace LannoDor.Core.Services
                 lines.Add($"#{issue.Number} {issue.Title}");
                 lines.AddRange(Enumerable.Range(2, Columns.Length - 2).Where(c => !string.IsNullOrEmpty(values[c])).Select(c => $"    {Columns[c]}: {values[c]}"));
                 if (includeComments)
-                    lines.AddRange((await GetComments(issue.Id)).Select(c => $"    {c.Date.LocalDateTime:g} {c.AuthorName}: {c.Text}"));
+                    lines.AddRange((await GetComments(issue.Id)).Select(c => $"    {_preferences.ShownTime(c.Date):g} {c.AuthorName}: {c.Text}"));
                 if (includeHistory)
-                    lines.AddRange((await GetHistory(issue.Id)).Select(h => $"    {h.Date.LocalDateTime:g} {h.AuthorName}: {h.Field} {h.OldValue} -> {h.NewValue}"));
+                    lines.AddRange((await GetHistory(issue.Id)).Select(h => $"    {_preferences.ShownTime(h.Date):g} {h.AuthorName}: {h.Field} {h.OldValue} -> {h.NewValue}"));
                 lines.Add("");
             }
             return PdfTextWriter.Write(lines);

@@ -60,6 +60,11 @@ namespace LannoDor.Core.Services
             !AutomaticTimeZone && TimeZoneId != null && TimeZoneInfo.TryFindSystemTimeZoneById(TimeZoneId, out var zone) ? zone : TimeZoneInfo.Local;
 
         /// <summary>
+        /// A time as the app shows it: in TimeZone. Every time shown goes through here.
+        /// </summary>
+        public DateTime ShownTime(DateTimeOffset time) => TimeZoneInfo.ConvertTime(time, TimeZone).DateTime;
+
+        /// <summary>
         /// The download cache deletes its least recently used files past this size.
         /// </summary>
         public int CacheLimitGb

@@ -108,6 +108,20 @@ namespace LannoDor.Core.Tests
             Assert.Equal(("Tower B", "eu"), ((string)stored["name"], (string)stored["region"]));
         }
 
+        [Fact]
+        public async Task TimesShowInTheChosenZone()
+        {
+            await using var app = await ServerFixture.StartSignedIn();
+            var tokyo = TimeZoneInfo.FindSystemTimeZoneById("Asia/Tokyo");
+            await Create<SelectTimezoneViewModel>().SelectTimeZoneCommand.ExecuteAsync(tokyo);
+            var sync = app.Resolve<GlobalSyncService>();
+            await sync.Sync(true, true);
+
+            var vm = Create<SyncStatusPopupViewModel>();
+            var shown = TimeZoneInfo.ConvertTime(sync.LastSyncedAt!.Value, tokyo).ToString("g", vm.CurrentLanguage);
+            Assert.Equal(vm.TextSource.GetText("sync_status_synced", shown), vm.Status);
+        }
+
         private static T Create<T>() where T : class => Mvx.IoCProvider.IoCConstruct<T>();
     }
 }
