@@ -1,3 +1,5 @@
+using System.Reflection;
+
 namespace LannoDor.Services
 {
     /// <summary>
@@ -13,5 +15,10 @@ namespace LannoDor.Services
         public static AppInfo App { get; } = new AppInfo("LannoDor");
 
         public string AppName { get; }
+
+        /// <summary>
+        /// The running app's version: its start assembly's.
+        /// </summary>
+        public Version Version { get; } = Assembly.GetEntryAssembly()?.GetName().Version;
     }
 }
