@@ -1,13 +1,14 @@
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using LannoDor.Client.Entities.CustomForms;
+using LannoDor.Core.Models;
 using LannoDor.Core.Services;
 
 namespace LannoDor.Core.ViewModels.Preferences
 {
     /// <summary>
-    /// The form templates of the service; the chosen one is filled in on this screen, in the forms
-    /// engine's page, and saved when submitted.
+    /// The form templates of the service; the chosen one opens on its own screen (CustomFormViewModel),
+    /// in the forms engine's page, and is saved when submitted.
     /// </summary>
     public class CustomFormSelectionViewModel : BaseViewModel
     {
@@ -72,8 +73,8 @@ namespace LannoDor.Core.ViewModels.Preferences
             Message = null;
             try
             {
-                var result = await _customForms.Fill(form);
-                Message = result.IsSubmitted ? Localize("custom_forms_saved") : result.FailureReason;
+                var result = await _navigationService.Navigate<CustomFormViewModel, CustomForm, CustomFormShowResult>(form);
+                Message = result == null ? null : result.IsSubmitted ? Localize("custom_forms_saved") : result.FailureReason;
             }
             finally
             {

@@ -2,15 +2,16 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using LannoDor.Client.Entities.CustomForms;
+using LannoDor.Core.Models;
 using LannoDor.Core.Services;
 
 namespace LannoDor.Core.ViewModels.Preferences
 {
     /// <summary>
-    /// One form, filled in on its own screen once the view shows; closes when it is saved or
-    /// cancelled, and stays to tell why it failed.
+    /// One form, filled in on its own screen once the view shows; closes with how it ended when it
+    /// is saved or cancelled, and stays to tell why it failed.
     /// </summary>
-    public class CustomFormViewModel : BaseViewModel, IMvxViewModel<CustomForm>
+    public class CustomFormViewModel : BaseViewModel, IMvxViewModel<CustomForm, CustomFormShowResult>
     {
         private readonly IMvxNavigationService _navigationService;
         private readonly CustomFormDataService _customForms;
@@ -22,7 +23,7 @@ namespace LannoDor.Core.ViewModels.Preferences
             _customForms = customForms;
 
             // Cancelling the form ends Fill, which closes the screen; a failed form has ended already.
-            CancelCommand = new MvxAsyncCommand(() => Message != null ? _navigationService.Close(this) : _customForms.Cancel());
+            CancelCommand = new MvxAsyncCommand(() => Message != null ? _navigationService.Close(this, CustomFormShowResult.Failed(Message)) : _customForms.Cancel());
         }
 
         public CustomForm Form { get; private set; }
@@ -38,6 +39,8 @@ namespace LannoDor.Core.ViewModels.Preferences
 
         public MvxAsyncCommand CancelCommand { get; }
 
+        public TaskCompletionSource<object> CloseCompletionSource { get; set; }
+
         public void Prepare(CustomForm parameter) => Form = parameter;
 
         public override async Task ReadyAsync()
@@ -49,7 +52,7 @@ namespace LannoDor.Core.ViewModels.Preferences
                 return;
             }
 
-            await _navigationService.Close(this);
+            await _navigationService.Close(this, result);
         }
     }
 }
