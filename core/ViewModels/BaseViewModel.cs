@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Threading.Tasks;
 using MvvmCross;
 using MvvmCross.Localization;
+using MvvmCross.Navigation;
 using MvvmCross.Plugin.ResxLocalization;
 using MvvmCross.ViewModels;
 
@@ -26,6 +27,17 @@ namespace LannoDor.Core.ViewModels
         public IMvxViewModel CallingViewModel { get; set; }
 
         public string Localize(string key) => TextSource.GetText(key);
+
+        /// <summary>
+        /// Shows this screen again: a new view model of its type takes this one's place, so that
+        /// its view reads the texts anew (after the language changed).
+        /// </summary>
+        public async Task ShowAgain()
+        {
+            var navigationService = Mvx.IoCProvider.Resolve<IMvxNavigationService>();
+            await navigationService.Navigate(GetType());
+            await navigationService.Close(this);
+        }
 
         /// <summary>
         /// The view comes on top of the stack (isNew) or is on top again after the views above it

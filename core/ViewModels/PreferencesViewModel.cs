@@ -1,4 +1,5 @@
 using System.Globalization;
+using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using LannoDor.Client.Entities;
@@ -26,7 +27,7 @@ namespace LannoDor.Core.ViewModels
 
             EditProfileCommand = new MvxAsyncCommand(() => _navigationService.Navigate<EditProfileViewModel>());
             ChangePasswordCommand = new MvxAsyncCommand(() => _navigationService.Navigate<ChangePasswordViewModel>());
-            SelectLanguageCommand = new MvxAsyncCommand(() => _navigationService.Navigate<SelectLanguageViewModel>());
+            SelectLanguageCommand = new MvxAsyncCommand(SelectLanguage);
             SelectTimezoneCommand = new MvxAsyncCommand(() => _navigationService.Navigate<SelectTimezoneViewModel>());
             CacheSettingsCommand = new MvxAsyncCommand(() => _navigationService.Navigate<CacheSettingsViewModel>());
             OSSLicensesCommand = new MvxAsyncCommand(() => _navigationService.Navigate<OSSLicensesViewModel>());
@@ -97,6 +98,16 @@ namespace LannoDor.Core.ViewModels
             RaisePropertyChanged(nameof(Account));
             RaisePropertyChanged(nameof(Language));
             RaisePropertyChanged(nameof(TimeZone));
+        }
+
+        /// <summary>
+        /// The language screen, with this screen to show again once a language is chosen.
+        /// </summary>
+        private Task SelectLanguage()
+        {
+            var selectLanguage = Mvx.IoCProvider.IoCConstruct<SelectLanguageViewModel>();
+            selectLanguage.CallingViewModel = this;
+            return _navigationService.Navigate(selectLanguage);
         }
 
         private async Task ShowCustomForms()

@@ -6,7 +6,8 @@ using LannoDor.Core.Services;
 namespace LannoDor.Core.ViewModels.Preferences
 {
     /// <summary>
-    /// Popover choosing the language of the app's texts, kept in the preferences.
+    /// Popover choosing the language of the app's texts, kept in the preferences; the calling
+    /// screen is then shown again.
     /// </summary>
     public class LanguageMenuViewModel : BaseViewModel
     {
@@ -34,6 +35,9 @@ namespace LannoDor.Core.ViewModels.Preferences
             _preferences.SetLanguage(language);
             await RaisePropertyChanged(nameof(SelectedLanguage));
             await _navigationService.Close(this);
+            // The screen the user is on is shown again, its texts in the new language.
+            if (CallingViewModel is BaseViewModel screen)
+                await screen.ShowAgain();
         }
     }
 }
