@@ -1,9 +1,11 @@
 using System.IO.Compression;
 using LannoDor.Client.Entities;
+using LannoDor.Core.Messages.Documents;
 using LannoDor.Core.PlatformIntegrations;
 using LannoDor.Database.Entities;
 using LannoDor.Database.Repositories;
 using MvvmCross;
+using MvvmCross.Plugin.Messenger;
 
 namespace LannoDor.Core.Services
 {
@@ -19,19 +21,28 @@ namespace LannoDor.Core.Services
         private readonly IStorageLocationService _storageLocationService;
         private readonly IAccountService _accountService;
         private readonly EntityRepository _repository;
+        private readonly IMvxMessenger _messenger;
 
-        public DocumentDownloadService(IStorageLocationService storageLocationService, IAccountService accountService, EntityRepository repository)
+        public DocumentDownloadService(IStorageLocationService storageLocationService, IAccountService accountService, EntityRepository repository, IMvxMessenger messenger)
         {
             _storageLocationService = storageLocationService;
             _accountService = accountService;
             _repository = repository;
+            _messenger = messenger;
         }
 
         public string GetOfflineFolder(Account account, Guid documentId) =>
             Path.Combine(_storageLocationService.GetPersistentDataPath(), "Offline", account.Id, documentId.ToString());
 
+        /// <summary>
+        /// The platform session asks for the path as the file's transfer starts: the document is
+        /// in progress from then.
+        /// </summary>
         public string GetOfflineFilePathFromUrl(Account account, Guid documentId, string url)
         {
+            var offlineDocument = _repository.Get<OfflineDocument>(documentId) ?? new OfflineDocument { DocumentId = documentId };
+            offlineDocument.Status = DownloadStatus.IsDownloadInProgress;
+            SaveOfflineDocument(documentId, offlineDocument);
             var folder = GetOfflineFolder(account, documentId);
             Directory.CreateDirectory(folder);
             var fileName = Path.GetFileName(new Uri(url).AbsolutePath);
@@ -45,7 +56,7 @@ namespace LannoDor.Core.Services
                 ZipFile.ExtractToDirectory(filePath, Path.GetDirectoryName(filePath)!, true);
             }
 
-            _repository.Save(documentId, new OfflineDocument { DocumentId = documentId, FilePath = filePath, Status = DownloadStatus.IsDownloaded });
+            SaveOfflineDocument(documentId, new OfflineDocument { DocumentId = documentId, FilePath = filePath, Status = DownloadStatus.IsDownloaded });
             return Task.CompletedTask;
         }
 
@@ -58,7 +69,7 @@ namespace LannoDor.Core.Services
             var offlineDocument = _repository.Get<OfflineDocument>(documentId) ?? new OfflineDocument { DocumentId = documentId };
             offlineDocument.Retries++;
             offlineDocument.Status = offlineDocument.Retries > MaxRetries ? DownloadStatus.IsDownloadInError : DownloadStatus.IsDownloadPending;
-            _repository.Save(documentId, offlineDocument);
+            SaveOfflineDocument(documentId, offlineDocument);
             if (offlineDocument.Status == DownloadStatus.IsDownloadInError)
             {
                 return;
@@ -68,6 +79,24 @@ namespace LannoDor.Core.Services
             var downloadService = Mvx.IoCProvider.Resolve<IPlatformDownloadService>();
             await downloadService.QueueFileToDownload(url, documentId, account);
             await downloadService.StartOrResumeSession();
+        }
+
+        /// <summary>
+        /// Stores the state of the document's offline copy (null forgets it) and tells the screens
+        /// listing the document.
+        /// </summary>
+        public void SaveOfflineDocument(Guid documentId, OfflineDocument offlineDocument)
+        {
+            if (offlineDocument == null)
+            {
+                _repository.Delete<OfflineDocument>(documentId);
+            }
+            else
+            {
+                _repository.Save(documentId, offlineDocument);
+            }
+
+            _messenger.Publish(new DocumentDownloadStatusChangedMessage(this, documentId, offlineDocument?.Status ?? DownloadStatus.Unknown));
         }
 
         /// <summary>

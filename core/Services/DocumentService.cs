@@ -53,7 +53,7 @@ namespace LannoDor.Core.Services
         public async Task MakeAvailableOffline(Document document)
         {
             await _viewerService.GetPages(document.Id);
-            _repository.Save(document.Id, new OfflineDocument { DocumentId = document.Id, Status = DownloadStatus.IsDownloadPending });
+            _documentDownloadService.SaveOfflineDocument(document.Id, new OfflineDocument { DocumentId = document.Id, Status = DownloadStatus.IsDownloadPending });
             var downloadService = Mvx.IoCProvider.Resolve<IPlatformDownloadService>();
             await downloadService.QueueFileToDownload(_client.AuthorizedFileUrl(document.Id.ToString()).AbsoluteUri, document.Id);
             await downloadService.StartOrResumeSession();
@@ -62,7 +62,7 @@ namespace LannoDor.Core.Services
         public async Task RemoveOffline(Document document)
         {
             await Mvx.IoCProvider.Resolve<IPlatformDownloadService>().CancelDownload(document.Id);
-            _repository.Delete<OfflineDocument>(document.Id);
+            _documentDownloadService.SaveOfflineDocument(document.Id, null);
             var folder = _accountService.Account == null ? null : _documentDownloadService.GetOfflineFolder(_accountService.Account, document.Id);
             if (Directory.Exists(folder))
             {

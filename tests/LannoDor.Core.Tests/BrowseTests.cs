@@ -52,6 +52,29 @@ namespace LannoDor.Core.Tests
         }
 
         [Fact]
+        public async Task TheListedDocumentAndFolderFollowTheDownload()
+        {
+            await using var app = await Start();
+            var plans = await Put("folders", new Folder { Id = Guid.NewGuid(), ProjectId = _project.Id, Name = "Plans" }, f => f.Id);
+            var site = await Put("documents", new Document { Id = Guid.NewGuid(), ProjectId = _project.Id, Name = "Site", FileExtension = ".pdf" }, d => d.Id);
+            var plan = await Put("documents", new Document { Id = Guid.NewGuid(), ProjectId = _project.Id, FolderId = plans.Id, Name = "A-101", FileExtension = ".pdf" }, d => d.Id);
+            await app.Resolve<ApiClient>().PutFile(site.Id.ToString(), [1]);
+            await app.Resolve<ApiClient>().PutFile(plan.Id.ToString(), [2]);
+            var browser = await Open();
+            _downloads.Held = true;
+
+            await Load<DocumentMenuViewModel, DocumentItemViewModel>(browser.Documents[0]).MakeAvailableOfflineCommand.ExecuteAsync();
+            await app.Resolve<DocumentService>().MakeAvailableOffline(plan);
+            Assert.Equal(DownloadStatus.IsDownloadPending, browser.Documents[0].DownloadStatus);
+            Assert.Equal(DownloadStatus.IsDownloadInProgress, browser.Folders[0].DownloadStatus);
+
+            _downloads.Held = false;
+            await _downloads.StartOrResumeSession();
+            Assert.Equal(1, browser.Documents[0].DownloadProgress);
+            Assert.Equal(DownloadStatus.IsDownloaded, browser.Folders[0].DownloadStatus);
+        }
+
+        [Fact]
         public async Task AFavoriteIsAddedThenRemoved()
         {
             await using var app = await Start();
@@ -106,6 +129,11 @@ namespace LannoDor.Core.Tests
         {
             public List<(string Url, Guid DocumentId)> Queued { get; } = [];
 
+            /// <summary>
+            /// Queued files wait until the session is started again.
+            /// </summary>
+            public bool Held { get; set; }
+
             public Task QueueFileToDownload(string url, Guid documentId, Account account = null)
             {
                 Queued.Add((url, documentId));
@@ -114,6 +142,8 @@ namespace LannoDor.Core.Tests
 
             public async Task StartOrResumeSession()
             {
+                if (Held)
+                    return;
                 var account = Mvx.IoCProvider.Resolve<IAccountService>().Account;
                 var documents = Mvx.IoCProvider.Resolve<IDocumentDownloadService>();
                 foreach (var (url, documentId) in Queued)

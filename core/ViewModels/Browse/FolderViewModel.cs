@@ -1,12 +1,14 @@
 using MvvmCross.Commands;
 using MvvmCross.Localization;
 using MvvmCross.Navigation;
+using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using LannoDor.Client;
 using LannoDor.Client.Entities;
 using LannoDor.Core.DownloadCacheEx;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Interfaces;
+using LannoDor.Core.Messages.Documents;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.DailyReports;
 using LannoDor.Core.ViewModels.Documents.Modals;
@@ -45,10 +47,11 @@ namespace LannoDor.Core.ViewModels.Browse
         private bool _offlineOnly;
         private bool _isListMode = true;
         private string _errorMessage;
+        private readonly MvxSubscriptionToken _downloadToken;
 
         public FolderViewModel(DocumentService documentService, FavoritesService favoritesService, GlobalSyncService globalSyncService,
             IConnectivityService connectivityService, IAccountService accountService, ILannoDorFileDownloadCache downloadCache,
-            IMvxNavigationService navigationService, WorkflowService workflowService)
+            IMvxNavigationService navigationService, WorkflowService workflowService, IMvxMessenger messenger)
         {
             _documentService = documentService;
             _favoritesService = favoritesService;
@@ -75,6 +78,7 @@ namespace LannoDor.Core.ViewModels.Browse
             RemoveFavoriteCommand = new MvxAsyncCommand<FavoriteItemViewModel>(RemoveFavorite);
             ShareFavoriteCommand = new MvxAsyncCommand<FavoriteItemViewModel>(item =>
                 _navigationService.Navigate<SelectUsersForSharedFavoriteViewModel, Favorite>(item.Favorite));
+            _downloadToken = messenger.SubscribeOnMainThread<DocumentDownloadStatusChangedMessage>(OnDownloadStatusChanged);
         }
 
         public Project Project { get; private set; }
@@ -368,6 +372,8 @@ namespace LannoDor.Core.ViewModels.Browse
             Folders = folders.Where(f => f.ParentId == here && Shown(f.Name)).OrderBy(f => f.Name, StringComparer.CurrentCultureIgnoreCase)
                 .Select(f => !OfflineOnly ? new FolderItemViewModel(f) : OfflineCount(f.Id) is > 0 and var n ? new OfflineFolderItemViewModel(f, n) : null)
                 .Where(f => f != null).ToList();
+            foreach (var folder in Folders)
+                folder.DownloadStatus = FolderStatus(folder.Id, folders, documents, status);
             Documents = documents.Where(d => d.FolderId == here && Shown(d.Name) && (!OfflineOnly || status[d.Id] != DownloadStatus.Unknown))
                 .OrderBy(d => d.Name, StringComparer.CurrentCultureIgnoreCase)
                 .Select(d => OfflineOnly ? new OfflineDocumentItemViewModel(d, status[d.Id], ShowDocumentMenu) : new DocumentItemViewModel(d, status[d.Id], ShowDocumentMenu))
@@ -385,6 +391,34 @@ namespace LannoDor.Core.ViewModels.Browse
             _thumbnails = new CancellationTokenSource();
             foreach (var item in Documents.Where(d => !d.IsFile))
                 _downloadCache.RequestLocalFilePath(_thumbnails.Token, _documentService.GetThumbnailUrl(item.Document), p => item.ThumbnailPath = p, null);
+        }
+
+        /// <summary>
+        /// A folder's offline state from its documents and subfolders made available offline: in
+        /// progress while one of them is queued, loading or in error, downloaded once all are.
+        /// </summary>
+        private static DownloadStatus FolderStatus(Guid folderId, List<Folder> folders, List<Document> documents, Dictionary<Guid, DownloadStatus> status)
+        {
+            var states = documents.Where(d => d.FolderId == folderId).Select(d => status[d.Id])
+                .Concat(folders.Where(f => f.ParentId == folderId).Select(f => FolderStatus(f.Id, folders, documents, status)))
+                .Where(s => s != DownloadStatus.Unknown).ToList();
+            return states.Count == 0 ? DownloadStatus.Unknown
+                : states.All(s => s == DownloadStatus.IsDownloaded) ? DownloadStatus.IsDownloaded : DownloadStatus.IsDownloadInProgress;
+        }
+
+        /// <summary>
+        /// The listed document and the listed folders follow the download as the platform
+        /// session reports it.
+        /// </summary>
+        private void OnDownloadStatusChanged(DocumentDownloadStatusChangedMessage message)
+        {
+            foreach (var item in Documents.Where(d => d.Id == message.DocumentId))
+                item.DownloadStatus = message.Status;
+            var folders = _documentService.GetFolders(Project.Id);
+            var documents = _documentService.GetDocuments(Project.Id);
+            var status = documents.ToDictionary(d => d.Id, d => _documentService.GetDownloadStatus(d.Id));
+            foreach (var folder in Folders)
+                folder.DownloadStatus = FolderStatus(folder.Id, folders, documents, status);
         }
 
         /// <summary>

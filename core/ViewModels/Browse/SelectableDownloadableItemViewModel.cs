@@ -21,7 +21,17 @@ namespace LannoDor.Core.ViewModels.Browse
         public DownloadStatus DownloadStatus
         {
             get => _downloadStatus;
-            set => SetProperty(ref _downloadStatus, value);
+            set
+            {
+                if (SetProperty(ref _downloadStatus, value))
+                    RaisePropertyChanged(nameof(DownloadProgress));
+            }
         }
+
+        /// <summary>
+        /// The download's progress, 0 to 1. The platform session reports no progress within a
+        /// file, so it is 0 until the file is downloaded.
+        /// </summary>
+        public double DownloadProgress => DownloadStatus == DownloadStatus.IsDownloaded ? 1 : 0;
     }
 }
