@@ -1,8 +1,10 @@
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
+using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using LannoDor.Client;
 using LannoDor.Client.Entities;
+using LannoDor.Core.Messages;
 using LannoDor.Core.Services;
 
 namespace LannoDor.Core.ViewModels.Browse
@@ -14,15 +16,17 @@ namespace LannoDor.Core.ViewModels.Browse
     {
         private readonly FavoritesService _favoritesService;
         private readonly IMvxNavigationService _navigationService;
+        private readonly IMvxMessenger _messenger;
         private SelectableDownloadableItemViewModel _item;
         private string _name;
         private bool _isPublic;
         private string _errorMessage;
 
-        public AddToFavoriteViewModel(FavoritesService favoritesService, IMvxNavigationService navigationService)
+        public AddToFavoriteViewModel(FavoritesService favoritesService, IMvxNavigationService navigationService, IMvxMessenger messenger)
         {
             _favoritesService = favoritesService;
             _navigationService = navigationService;
+            _messenger = messenger;
             AddCommand = new MvxAsyncCommand(Add);
             CloseCommand = new MvxAsyncCommand(() => _navigationService.Close(this));
         }
@@ -58,6 +62,10 @@ namespace LannoDor.Core.ViewModels.Browse
             Name = item.Name;
         }
 
+        /// <summary>
+        /// The screen below stays enabled (its ViewWillAppear doesn't run), so the new favourite is
+        /// announced for its favourites pane.
+        /// </summary>
         private async Task Add()
         {
             var type = _item.ItemType == ItemType.Folder ? Client.Entities.FavoriteItem.ItemType.Folder : Client.Entities.FavoriteItem.ItemType.Document;
@@ -73,6 +81,7 @@ namespace LannoDor.Core.ViewModels.Browse
                 return;
             }
 
+            _messenger.Publish(new FavoriteAddedMessage(this));
             await CloseCommand.ExecuteAsync();
         }
     }

@@ -8,6 +8,7 @@ using LannoDor.Client.Entities;
 using LannoDor.Core.DownloadCacheEx;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Interfaces;
+using LannoDor.Core.Messages;
 using LannoDor.Core.Messages.Documents;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.DailyReports;
@@ -48,6 +49,7 @@ namespace LannoDor.Core.ViewModels.Browse
         private bool _isListMode = true;
         private string _errorMessage;
         private readonly MvxSubscriptionToken _downloadToken;
+        private readonly MvxSubscriptionToken _favoriteToken;
 
         public FolderViewModel(DocumentService documentService, FavoritesService favoritesService, GlobalSyncService globalSyncService,
             IConnectivityService connectivityService, IAccountService accountService, ILannoDorFileDownloadCache downloadCache,
@@ -79,6 +81,7 @@ namespace LannoDor.Core.ViewModels.Browse
             ShareFavoriteCommand = new MvxAsyncCommand<FavoriteItemViewModel>(item =>
                 _navigationService.Navigate<SelectUsersForSharedFavoriteViewModel, Favorite>(item.Favorite));
             _downloadToken = messenger.SubscribeOnMainThread<DocumentDownloadStatusChangedMessage>(OnDownloadStatusChanged);
+            _favoriteToken = messenger.SubscribeOnMainThread<FavoriteAddedMessage>(_ => LoadFavorites().FireAndForget());
         }
 
         public Project Project { get; private set; }
