@@ -6,9 +6,10 @@ namespace LannoDor.Core.DownloadCacheEx
     public interface ILannoDorFileDownloadCache
     {
         /// <summary>
-        /// The cached file's path, downloading it first when needed.
+        /// The cached file's path, downloading it first when needed. A file first downloaded with a
+        /// fileExtension keeps it (for a url naming none), so the system can choose its program.
         /// </summary>
-        Task<string> GetOrDownloadFile(string url, CancellationToken ct = default);
+        Task<string> GetOrDownloadFile(string url, CancellationToken ct = default, string fileExtension = null);
 
         /// <summary>
         /// Like GetOrDownloadFile, with callbacks on a pool thread. It waits while thumbnail

@@ -43,7 +43,7 @@ namespace LannoDor.Core.DownloadCacheEx
             _thumbnailsResumed.SetResult();
         }
 
-        public async Task<string> GetOrDownloadFile(string url, CancellationToken ct = default)
+        public async Task<string> GetOrDownloadFile(string url, CancellationToken ct = default, string fileExtension = null)
         {
             var path = GetLocalPath(url);
             if (path != null)
@@ -52,7 +52,7 @@ namespace LannoDor.Core.DownloadCacheEx
             }
 
             // Concurrent requests for one url share a download.
-            var download = _downloads.GetOrAdd(url, key => new Lazy<Task<string>>(() => Download(key)));
+            var download = _downloads.GetOrAdd(url, key => new Lazy<Task<string>>(() => Download(key, fileExtension)));
             return await download.Value.WaitAsync(ct);
         }
 
@@ -171,13 +171,13 @@ namespace LannoDor.Core.DownloadCacheEx
             return path;
         }
 
-        private async Task<string> Download(string url)
+        private async Task<string> Download(string url, string fileExtension)
         {
             try
             {
                 var uri = new Uri(url);
                 var hash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(url)))[..32];
-                var fileName = hash + Path.GetExtension(uri.AbsolutePath);
+                var fileName = hash + (fileExtension ?? Path.GetExtension(uri.AbsolutePath));
                 var path = Path.Combine(_folder, fileName);
                 await _client.DownloadFile(uri, path);
                 _index[url] = new CacheEntry { FileName = fileName, Size = new FileInfo(path).Length, LastUsed = DateTimeOffset.UtcNow };

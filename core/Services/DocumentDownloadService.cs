@@ -36,7 +36,8 @@ namespace LannoDor.Core.Services
 
         /// <summary>
         /// The platform session asks for the path as the file's transfer starts: the document is
-        /// in progress from then.
+        /// in progress from then. The file keeps the document's extension, so the system can choose
+        /// its program.
         /// </summary>
         public string GetOfflineFilePathFromUrl(Account account, Guid documentId, string url)
         {
@@ -46,7 +47,9 @@ namespace LannoDor.Core.Services
             var folder = GetOfflineFolder(account, documentId);
             Directory.CreateDirectory(folder);
             var fileName = Path.GetFileName(new Uri(url).AbsolutePath);
-            return Path.Combine(folder, string.IsNullOrEmpty(fileName) ? documentId.ToString() : fileName);
+            fileName = string.IsNullOrEmpty(fileName) ? documentId.ToString() : fileName;
+            // A url naming no extension (the service's files) gets the document's.
+            return Path.Combine(folder, Path.HasExtension(fileName) ? fileName : fileName + _repository.Get<Document>(documentId)?.FileExtension);
         }
 
         public Task HandleFileDownloaded(Account account, Guid documentId, string filePath)

@@ -81,7 +81,8 @@ namespace LannoDor.Core.Services
         public async Task OpenFile(Document document) => Mvx.IoCProvider.Resolve<IFileManager>().OpenWith(await GetFile(document));
 
         /// <summary>
-        /// The document's file on this machine: its offline copy, else the cached download.
+        /// The document's file on this machine, named with its extension: its offline copy, else the
+        /// cached download.
         /// </summary>
         public async Task<string> GetFile(Document document)
         {
@@ -91,7 +92,7 @@ namespace LannoDor.Core.Services
                 return offline.FilePath;
             }
 
-            return await _downloadCache.GetOrDownloadFile(_client.FileUrl(document.Id.ToString()).AbsoluteUri);
+            return await _downloadCache.GetOrDownloadFile(_client.FileUrl(document.Id.ToString()).AbsoluteUri, fileExtension: document.FileExtension);
         }
     }
 }
