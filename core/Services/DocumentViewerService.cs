@@ -40,6 +40,13 @@ namespace LannoDor.Core.Services
         public async Task<List<DocumentRevision>> GetRevisions(Guid documentId) =>
             (await Fetch<DocumentRevision>("revisions", documentId, r => r.DocumentId, r => r.Id)).OrderByDescending(r => r.Number).ToList();
 
+        /// <summary>
+        /// The document that the given one is a revision of; the given one when it is none.
+        /// </summary>
+        public async Task<Guid> GetRevisedDocumentId(Guid documentId) =>
+            (await _repository.FetchAndStore(() => _client.GetList<DocumentRevision>("revisions", default, ("revisionDocumentId", documentId)),
+                r => r.RevisionDocumentId == documentId, r => r.Id)).FirstOrDefault()?.DocumentId ?? documentId;
+
         public Uri GetPageImageUrl(DocumentPage page) => _client.FileUrl(page.ImageFileId);
 
         /// <summary>

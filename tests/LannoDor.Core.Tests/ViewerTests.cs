@@ -84,6 +84,25 @@ namespace LannoDor.Core.Tests
         }
 
         [Fact]
+        public async Task OnAnOlderRevisionTheRevisionsAreThoseOfItsDocument()
+        {
+            await using var app = await Start();
+            var older = new Document { Id = Guid.NewGuid(), ProjectId = _plan.ProjectId, Name = "A-101 rev 1" };
+            foreach (var (number, document) in new[] { (1, older), (2, _plan) })
+            {
+                var revision = new DocumentRevision { Id = Guid.NewGuid(), DocumentId = _plan.Id, RevisionDocumentId = document.Id, Number = number };
+                await app.Resolve<ApiClient>().Put("revisions", revision.Id.ToString(), revision);
+            }
+
+            var revisions = Mvx.IoCProvider.IoCConstruct<DocumentRevisionsViewModel>();
+            revisions.Prepare(await Open(older));
+            await revisions.Initialize();
+
+            Assert.Equal([_plan.Id, older.Id], revisions.Revisions.Select(r => r.RevisionDocumentId));
+            Assert.True(revisions.OpenRevisionCommand.CanExecute(revisions.Revisions[0]));
+        }
+
+        [Fact]
         public async Task ThePhotosChosenForAPhotoPinAreSavedOnIt()
         {
             await using var app = await Start();

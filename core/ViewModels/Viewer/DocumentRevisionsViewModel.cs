@@ -40,6 +40,10 @@ namespace LannoDor.Core.ViewModels.Viewer
 
         public void Prepare(DocumentViewerViewModel parameter) => _viewer = parameter;
 
-        public override async Task Initialize() => Revisions = await _viewerService.GetRevisions(_viewer.DocumentId);
+        /// <summary>
+        /// Shown on an older revision: the revisions of the document it is a revision of.
+        /// </summary>
+        public override async Task Initialize() =>
+            Revisions = await _viewerService.GetRevisions(await _viewerService.GetRevisedDocumentId(_viewer.DocumentId));
     }
 }
