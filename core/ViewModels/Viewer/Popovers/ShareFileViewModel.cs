@@ -12,10 +12,13 @@ namespace LannoDor.Core.ViewModels.Viewer.Popovers
     /// </summary>
     public abstract class ShareFileViewModel : BaseViewModel
     {
+        private readonly IDeviceInfo _deviceInfo;
         private readonly IMvxNavigationService _navigationService;
+        private bool _canEmail;
 
         protected ShareFileViewModel(IDeviceInfo deviceInfo, IMvxNavigationService navigationService)
         {
+            _deviceInfo = deviceInfo;
             _navigationService = navigationService;
             EmailCommand = new MvxAsyncCommand(async () =>
             {
@@ -47,11 +50,22 @@ namespace LannoDor.Core.ViewModels.Viewer.Popovers
         /// </summary>
         public abstract string FileName { get; }
 
+        /// <summary>
+        /// A mail program that takes attachments is set up: only then is e-mail offered.
+        /// </summary>
+        public bool CanEmail
+        {
+            get => _canEmail;
+            private set => SetProperty(ref _canEmail, value);
+        }
+
         public MvxAsyncCommand EmailCommand { get; }
 
         public MvxAsyncCommand SaveCommand { get; }
 
         public MvxAsyncCommand PrintCommand { get; }
+
+        public override async Task Initialize() => CanEmail = await _deviceInfo.IsMailClientConfigured(withAttachmentSupport: true);
 
         /// <summary>
         /// The local file to share.
