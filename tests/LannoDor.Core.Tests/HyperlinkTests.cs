@@ -1,9 +1,12 @@
 using LannoDor.Client.Api.Http;
 using LannoDor.Client.Entities;
+using LannoDor.Core.PlatformIntegrations;
 using LannoDor.Core.Services;
+using LannoDor.Core.Services.Entities;
 using LannoDor.Core.ViewModels.Documents.Modals;
 using LannoDor.Core.ViewModels.Viewer;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
+using MvvmCross;
 using static LannoDor.Core.Tests.TestNavigation;
 
 namespace LannoDor.Core.Tests
@@ -28,6 +31,26 @@ namespace LannoDor.Core.Tests
 
             var viewer = Shown<DocumentViewerViewModel>();
             Assert.Equal((_details.Id, 2), (viewer.DocumentId, viewer.PageNumber));
+        }
+
+        [Fact]
+        public async Task AHyperlinkToAFileOpensTheFileUnderItsExtensionNotTheViewer()
+        {
+            await using var app = await Start();
+            var files = new TestFileManager();
+            Mvx.IoCProvider.RegisterSingleton<IFileManager>(files);
+            var sheet = new Document { Id = Guid.NewGuid(), ProjectId = _projectId, Name = "Quantities", FileExtension = ".xlsx" };
+            await app.Resolve<ApiClient>().Put("documents", sheet.Id.ToString(), sheet);
+            await app.Resolve<ApiClient>().PutFile(sheet.Id.ToString(), [7]);
+
+            await new HyperlinkViewModel(new Hyperlink { ProjectId = _projectId, DocumentId = _plan.Id, TargetDocumentId = sheet.Id }).ShowPopup.ExecuteAsync();
+            var popup = Shown<HyperlinkPopupViewModel>();
+            await popup.InitializeTask;
+            await popup.OpenCommand.ExecuteAsync();
+
+            Assert.Equal(".xlsx", Path.GetExtension(files.Opened));
+            Assert.Equal([7], await File.ReadAllBytesAsync(files.Opened));
+            Assert.Empty(Presenter.ViewModels.OfType<DocumentViewerViewModel>());
         }
 
         [Fact]
@@ -109,14 +132,40 @@ namespace LannoDor.Core.Tests
             var app = await ServerFixture.StartSignedIn();
             var client = app.Resolve<ApiClient>();
             await client.Put("projects", _projectId.ToString(), new Project { Id = _projectId, AccountId = app.Resolve<IAccountService>().Account.Id, Name = "Tower A" });
-            _plan = new Document { Id = Guid.NewGuid(), ProjectId = _projectId, Name = "A-101 Plan" };
-            _details = new Document { Id = Guid.NewGuid(), ProjectId = _projectId, Name = "A-501 Details" };
+            _plan = new Document { Id = Guid.NewGuid(), ProjectId = _projectId, Name = "A-101 Plan", FileExtension = ".pdf" };
+            _details = new Document { Id = Guid.NewGuid(), ProjectId = _projectId, Name = "A-501 Details", FileExtension = ".pdf" };
             foreach (var document in new[] { _plan, _details })
                 await client.Put("documents", document.Id.ToString(), document);
             await AddPage(client, _details.Id, 1);
             await AddPage(client, _details.Id, 2);
             await app.Resolve<GlobalSyncService>().Sync(true, true, true);
             return app;
+        }
+
+        /// <summary>
+        /// The system's "open with": records the file it was given.
+        /// </summary>
+        private class TestFileManager : IFileManager
+        {
+            public string Opened { get; private set; }
+
+            public IDisposable OpenWith(string path, object originatingView = null)
+            {
+                Opened = path;
+                return null;
+            }
+
+            public Task<SelectFileResult[]> SelectFiles(string filter = null, bool multiselect = true) => throw new NotSupportedException();
+
+            public bool FileExists(string path) => File.Exists(path);
+
+            public void SaveFile(string path, byte[] data) => throw new NotSupportedException();
+
+            public Task CopyFile(string source, string destination) => throw new NotSupportedException();
+
+            public bool DeleteFile(string path) => throw new NotSupportedException();
+
+            public Task DownloadFileTo(string filename, Func<Stream, Task> contentProvider) => throw new NotSupportedException();
         }
 
         private static Task AddPage(ApiClient client, Guid documentId, int number)

@@ -2,8 +2,10 @@ using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
+using LannoDor.Client;
 using LannoDor.Client.Entities;
 using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels.Browse;
 using LannoDor.Core.ViewModels.Documents.Modals;
 
 namespace LannoDor.Core.ViewModels.Viewer
@@ -17,7 +19,7 @@ namespace LannoDor.Core.ViewModels.Viewer
         private Document _target;
         private string _errorMessage;
 
-        public HyperlinkPopupViewModel(HyperlinkService hyperlinkService, IMvxNavigationService navigationService)
+        public HyperlinkPopupViewModel(HyperlinkService hyperlinkService, DocumentService documentService, IMvxNavigationService navigationService)
         {
             _hyperlinkService = hyperlinkService;
             OpenCommand = new MvxAsyncCommand(async () =>
@@ -25,6 +27,25 @@ namespace LannoDor.Core.ViewModels.Viewer
                 if (Target == null)
                 {
                     ErrorMessage = Strings.hyperlink_target_missing;
+                    return;
+                }
+
+                // A file opens as the browser opens it, with the system's program; the popup stays
+                // with the error when the file can't be read.
+                if (!Target.IsRestricted && DocumentItemViewModel.IsFileDocument(Target))
+                {
+                    try
+                    {
+                        await documentService.OpenFile(Target);
+                    }
+                    catch (HttpRequestException e)
+                    {
+                        e.LogException("The file could not be opened");
+                        ErrorMessage = Strings.browse_error_file_unavailable;
+                        return;
+                    }
+
+                    await navigationService.Close(this);
                     return;
                 }
 
