@@ -44,5 +44,35 @@ namespace LannoDor.Core.Extensions
                 CallingViewModel = callingViewModel
             });
         }
+
+        /// <summary>
+        /// Shows TViewModel, prepared with parameter, as a popover in the context, placed over the
+        /// view below it in that context; returns once it shows.
+        /// </summary>
+        public static Task<bool> ShowInPopoverContext<TViewModel, TParameter>(this IMvxNavigationService navigationService, TParameter parameter,
+            string context) where TViewModel : IMvxViewModel<TParameter> =>
+            navigationService.ChangePresentation(new ShowInPopoverContextHint
+            {
+                MvxViewModelRequest = new MvxViewModelInstanceRequest(
+                    Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(new MvxViewModelRequest(typeof(TViewModel)), parameter)),
+                Context = context
+            });
+
+        /// <summary>
+        /// Like ShowInPopoverContext, returning the result TViewModel closes with.
+        /// </summary>
+        public static async Task<TResult> ShowInPopoverContext<TViewModel, TParameter, TResult>(this IMvxNavigationService navigationService,
+            TParameter parameter, string context) where TViewModel : IMvxViewModel<TParameter, TResult>
+        {
+            var viewModel = Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(new MvxViewModelRequest(typeof(TViewModel)), parameter);
+            var completion = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
+            ((TViewModel)viewModel).CloseCompletionSource = completion;
+            await navigationService.ChangePresentation(new ShowInPopoverContextHint
+            {
+                MvxViewModelRequest = new MvxViewModelInstanceRequest(viewModel),
+                Context = context
+            });
+            return await completion.Task is TResult result ? result : default;
+        }
     }
 }

@@ -90,13 +90,14 @@ namespace LannoDor.Core.Tests
                 await client.Put("revisions", revision.Id.ToString(), revision);
             }
 
-            await Navigation.Navigate<CompareSelectionViewModel, Document>(_plan);
+            await Navigation.Navigate<CompareSelectionViewModel, (Document, Folder)>((_plan, null));
             var selection = Shown<CompareSelectionViewModel>();
-            Assert.Equal(["Revision 2", "Revision 1"], selection.Items.Select(i => i.Name));
-            await selection.CompareCommand.ExecuteAsync(selection.Items[0]);
+            var revisions = selection.Items.OfType<CompareItemViewModel>().ToList();
+            Assert.Equal(["Revision 2", "Revision 1"], revisions.Select(i => i.Name));
+            await selection.CompareCommand.ExecuteAsync(revisions[0]);
 
             var comparer = Shown<ComparerViewViewModel>();
-            Assert.Equal((_plan.Id, selection.Items[0].Revision.RevisionDocumentId), (comparer.Current.DocumentId, comparer.Previous.DocumentId));
+            Assert.Equal((_plan.Id, revisions[0].Revision.RevisionDocumentId), (comparer.Current.DocumentId, comparer.Previous.DocumentId));
             Assert.True(comparer.Current.HasTiles && comparer.Previous.HasTiles);
         }
 

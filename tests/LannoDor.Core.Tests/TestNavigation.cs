@@ -64,7 +64,12 @@ namespace LannoDor.Core.Tests
             /// The view models shown, as screens or in popover hints.
             /// </summary>
             public IEnumerable<IMvxViewModel> ViewModels => Shown
-                .Select(s => s is ShowPopoverViewModelHint { MvxViewModelRequest: MvxViewModelInstanceRequest popover } ? popover.ViewModelInstance : s)
+                .Select(s => s switch
+                {
+                    ShowPopoverViewModelHint { MvxViewModelRequest: MvxViewModelInstanceRequest popover } => popover.ViewModelInstance,
+                    ShowInPopoverContextHint { MvxViewModelRequest: MvxViewModelInstanceRequest inContext } => inContext.ViewModelInstance,
+                    _ => s
+                })
                 .OfType<IMvxViewModel>();
 
             public Task<bool> Show(MvxViewModelRequest request) => Record(((MvxViewModelInstanceRequest)request).ViewModelInstance);

@@ -4,6 +4,7 @@ using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using LannoDor.Client.Entities;
+using LannoDor.Core.Extensions;
 using LannoDor.Core.Messages;
 using LannoDor.Core.ViewModels.Viewer.Popovers;
 
@@ -35,7 +36,8 @@ namespace LannoDor.Core.ViewModels.Viewer
                 LinkPopovers.ShowLinkPopover<SelectSmartLinkOptionViewModel, DocumentLinksViewModel>(this, view, viewer));
             ManageSmartLinksCommand = new MvxAsyncCommand(() =>
                 LinkPopovers.ShowLinkPopover<ManageSmartLinksViewModel, IEnumerable<HyperlinkViewModel>>(viewer.Hyperlinks, null, viewer));
-            CompareCommand = new MvxAsyncCommand(() => navigationService.Navigate<CompareSelectionViewModel, Document>(viewer.Document));
+            CompareCommand = new MvxAsyncCommand(() =>
+                navigationService.ShowInPopoverContext<CompareSelectionViewModel, (Document, Folder)>((viewer.Document, null), LinkPopovers.CompareContext));
             _changedToken = Mvx.IoCProvider.Resolve<IMvxMessenger>().Subscribe<HyperlinkChangedMessage>(message =>
             {
                 if (message.Deleted)
@@ -73,7 +75,8 @@ namespace LannoDor.Core.ViewModels.Viewer
 
         /// <summary>
         /// Puts a temporary link on the page shown, which the viewer centres, until it is linked
-        /// and saved or given up.
+        /// and saved or given up. A hyperlink's editor is a popover, so the viewer stays enabled
+        /// and the new link can be moved and sized.
         /// </summary>
         private async Task Place(HyperlinkType type)
         {
@@ -95,7 +98,7 @@ namespace LannoDor.Core.ViewModels.Viewer
                 var navigationService = Mvx.IoCProvider.Resolve<IMvxNavigationService>();
                 var saved = smartLink
                     ? await navigationService.Navigate<CreateSmartLinkViewModel, HyperlinkViewModel, bool>(link)
-                    : await navigationService.Navigate<CreateHyperlinkViewModel, HyperlinkViewModel, bool>(link);
+                    : await navigationService.ShowInPopoverContext<CreateHyperlinkViewModel, HyperlinkViewModel, bool>(link, LinkPopovers.HyperlinkContext);
                 if (saved)
                     _viewer.Hyperlinks.Add(new HyperlinkViewModel(link.Hyperlink));
             }

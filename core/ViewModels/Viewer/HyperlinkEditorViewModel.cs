@@ -2,6 +2,7 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using LannoDor.Client.Entities;
+using LannoDor.Core.Extensions;
 using LannoDor.Core.Services;
 using LannoDor.Core.ViewModels.Documents.Modals;
 
@@ -23,7 +24,7 @@ namespace LannoDor.Core.ViewModels.Viewer
             NavigationService = navigationService;
             ChooseTargetCommand = new MvxAsyncCommand(async () =>
             {
-                var id = await NavigationService.Navigate<LinkDocumentsRootViewModel, Guid, string>(Link.Hyperlink.ProjectId);
+                var id = await NavigationService.ShowInPopoverContext<LinkDocumentsRootViewModel, Guid, string>(Link.Hyperlink.ProjectId, LinkPopovers.HyperlinkContext);
                 if (id != null)
                     TargetDocument = await HyperlinkService.GetDocument(Guid.Parse(id));
             });

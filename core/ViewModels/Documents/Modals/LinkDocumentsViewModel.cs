@@ -3,7 +3,9 @@ using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using LannoDor.Client.Entities;
+using LannoDor.Core.Extensions;
 using LannoDor.Core.Messages.Documents;
+using LannoDor.Core.ViewModels.Viewer;
 using LannoDor.Database.Repositories;
 
 namespace LannoDor.Core.ViewModels.Documents.Modals
@@ -11,7 +13,8 @@ namespace LannoDor.Core.ViewModels.Documents.Modals
     /// <summary>
     /// One level of the link-documents modal: the folders and documents of a project folder, as
     /// synced into the local store. Picking a document closes every level with its id; a
-    /// sub-folder opens the next level; closing the modal publishes CloseLinkDocumentsModalMessage.
+    /// sub-folder opens the next level over it, in the link editor's popover context; closing the
+    /// modal publishes CloseLinkDocumentsModalMessage.
     /// </summary>
     public abstract class LinkDocumentsViewModel<TParameter> : BaseViewModel, IMvxViewModel<TParameter, string>
     {
@@ -21,7 +24,7 @@ namespace LannoDor.Core.ViewModels.Documents.Modals
             NavigationService = navigationService;
             OpenFolderCommand = new MvxAsyncCommand<Folder>(async folder =>
             {
-                var documentId = await NavigationService.Navigate<LinkDocumentsChildViewModel, Folder, string>(folder);
+                var documentId = await NavigationService.ShowInPopoverContext<LinkDocumentsChildViewModel, Folder, string>(folder, LinkPopovers.HyperlinkContext);
                 if (documentId != null)
                     await Close(documentId);
             });
