@@ -1,4 +1,5 @@
 using System.Windows.Input;
+using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -7,6 +8,7 @@ using LannoDor.Core.Enums.Workflow;
 using LannoDor.Core.Extensions;
 using LannoDor.Core.Helpers;
 using LannoDor.Core.Services;
+using LannoDor.Core.ViewModels.Viewer;
 using LannoDor.Core.ViewModels.Workflows.Entities;
 using LannoDor.Core.ViewModels.Workflows.Groups;
 using LannoDor.Core.ViewModels.Workflows.Modals;
@@ -26,7 +28,7 @@ namespace LannoDor.Core.ViewModels.Workflows
         private List<WorkflowHistoryItem> _historyItems = new();
         private List<WorkflowFilterItemViewModel> _historyFilters = new();
 
-        public WorkflowDetailViewModel(WorkflowService workflowService, IMvxNavigationService navigationService)
+        public WorkflowDetailViewModel(WorkflowService workflowService, DocumentService documentService, IMvxNavigationService navigationService)
         {
             _workflowService = workflowService;
             _navigationService = navigationService;
@@ -58,6 +60,16 @@ namespace LannoDor.Core.ViewModels.Workflows
                 {
                     await LoadHistory();
                 }
+            });
+            // The pin's plan opens in the viewer at the pin's page.
+            OpenPinCommand = new MvxAsyncCommand(async () =>
+            {
+                var document = documentService.GetDocument(Workflow.Workflow.PinDocumentId.Value);
+                if (document == null)
+                    return;
+                var viewer = Mvx.IoCProvider.IoCConstruct<DocumentViewerViewModel>();
+                await _navigationService.Navigate(viewer, document);
+                viewer.ChangeOnSwipePage.Execute(Workflow.Workflow.PinPageIndex);
             });
         }
 
@@ -136,6 +148,8 @@ namespace LannoDor.Core.ViewModels.Workflows
         public MvxAsyncCommand EditReferenceNumberCommand { get; }
 
         public MvxAsyncCommand AttachFilesCommand { get; }
+
+        public ICommand OpenPinCommand { get; }
 
         public ICommand CloseCommand { get; }
 
