@@ -357,9 +357,7 @@ namespace LannoDor.Core.ViewModels.Browse
         /// </summary>
         private void Load()
         {
-            var folders = _documentService.GetFolders(Project.Id);
-            var documents = _documentService.GetDocuments(Project.Id);
-            var status = documents.ToDictionary(d => d.Id, d => _documentService.GetDownloadStatus(d.Id));
+            var (folders, documents, status) = ReadProject();
             var here = CurrentFolder?.Id;
             var me = _accountService.Account?.Id;
 
@@ -397,6 +395,15 @@ namespace LannoDor.Core.ViewModels.Browse
         }
 
         /// <summary>
+        /// The project's folders and documents from the local store, with each document's offline state.
+        /// </summary>
+        private (List<Folder>, List<Document>, Dictionary<Guid, DownloadStatus>) ReadProject()
+        {
+            var documents = _documentService.GetDocuments(Project.Id);
+            return (_documentService.GetFolders(Project.Id), documents, documents.ToDictionary(d => d.Id, d => _documentService.GetDownloadStatus(d.Id)));
+        }
+
+        /// <summary>
         /// A folder's offline state from its documents and subfolders made available offline: in
         /// progress while one of them is queued, loading or in error, downloaded once all are.
         /// </summary>
@@ -417,9 +424,7 @@ namespace LannoDor.Core.ViewModels.Browse
         {
             foreach (var item in Documents.Where(d => d.Id == message.DocumentId))
                 item.DownloadStatus = message.Status;
-            var folders = _documentService.GetFolders(Project.Id);
-            var documents = _documentService.GetDocuments(Project.Id);
-            var status = documents.ToDictionary(d => d.Id, d => _documentService.GetDownloadStatus(d.Id));
+            var (folders, documents, status) = ReadProject();
             foreach (var folder in Folders)
                 folder.DownloadStatus = FolderStatus(folder.Id, folders, documents, status);
         }
