@@ -57,7 +57,10 @@ namespace LannoDor.Behaviors
 
         private void AssociatedObject_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            // Marked handled before any check, so even an ignored release never reaches the
+            if (e.ChangedButton != MouseButton.Left)
+                return;
+
+            // Marked handled before the press check, so even an ignored release never reaches the
             // element's default handling.
             e.Handled = true;
 
@@ -82,6 +85,9 @@ namespace LannoDor.Behaviors
 
         private void AssociatedObject_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
+            if (e.ChangedButton != MouseButton.Left)
+                return;
+
             e.Handled = true;
 
             // A second press while already pressed is ignored, so a mouse press and a touch press
