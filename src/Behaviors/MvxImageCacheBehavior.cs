@@ -137,6 +137,16 @@ namespace LannoDor.Behaviors
         /// </summary>
         private bool _isFromImageUrl;
 
+        /// <summary>
+        /// Counts requests so a cache callback from an older request is ignored.
+        /// </summary>
+        private int _loadVersion;
+
+        /// <summary>
+        /// Local path of the latest request; only a load of this path may set the image.
+        /// </summary>
+        private volatile string _currentFilePath;
+
         #region PropertyChanges
 
         private static void ImageUrlChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
@@ -227,6 +237,9 @@ namespace LannoDor.Behaviors
 
         private void FetchImageInCacheOrDownload(CancellationToken ct, string url, bool errorNullImage = false)
         {
+            var version = Interlocked.Increment(ref _loadVersion);
+            _currentFilePath = null;
+
             // An empty ImageUrl falls back to DefaultImageUrl; an empty default shows the error
             // image, which ends the recursion after one step.
             if (string.IsNullOrWhiteSpace(url))
@@ -248,12 +261,19 @@ namespace LannoDor.Behaviors
             // cache.
             if (!url.StartsWith("http://") && !url.StartsWith("https://"))
             {
+                _currentFilePath = url;
                 FileDownloaded(url).FireAndForget();
                 return;
             }
 
             _cache.RequestLocalFilePath(ct, url, localUrl =>
             {
+                if (version != Volatile.Read(ref _loadVersion))
+                {
+                    return;
+                }
+
+                _currentFilePath = localUrl;
                 FileDownloaded(localUrl).FireAndForget();
 
             }, ex => ex.LogException());
@@ -317,7 +337,10 @@ namespace LannoDor.Behaviors
                 var image = await LoadImageSource(url, alwaysRefreshCache, decodePixelWidth, decodePixelHeight);
                 await Dispatcher.InvokeAsync(() =>
 				{
-					SetImageSource(image);
+					if (url == _currentFilePath)
+					{
+						SetImageSource(image);
+					}
 				});
             }
             catch (Exception e)
