@@ -137,6 +137,7 @@ namespace LannoDor.Behaviors
 
 		private void AssociatedObject_ManipulationCompleted(object sender, ManipulationCompletedEventArgs args)
 		{
+			_lastPosition = null;
 			AssociatedObject.ReleaseAllTouchCaptures();
 
 			args.Handled = true;
