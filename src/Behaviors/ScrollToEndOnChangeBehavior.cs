@@ -108,7 +108,7 @@ namespace LannoDor.Behaviors
             {
                 AssociatedObject.Dispatcher.BeginInvoke(
                     System.Windows.Threading.DispatcherPriority.Loaded,
-                    new System.Action(() => AssociatedObject.ScrollToEnd()));
+                    new System.Action(() => AssociatedObject?.ScrollToEnd()));
             }
         }
     }
