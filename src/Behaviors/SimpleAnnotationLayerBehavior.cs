@@ -122,6 +122,7 @@ namespace LannoDor.Behaviors
             // even when the touch ends on a child element.
             AssociatedObject.ReleaseTouchCapture(e.TouchDevice);
             e.Handled = true;
+            _annotationManager.SetContainersAnimationState(false, AssociatedObject.AnnotationManagerContextId);
 
             if (e.OriginalSource is not SimpleAnnotationLayer)
             {
@@ -132,7 +133,6 @@ namespace LannoDor.Behaviors
 
             // A touch counts as a long press when it is held for at least 0.4 s.
             var longPress = DateTime.Now - _timeForLongPress >= TimeSpan.FromSeconds(0.4);
-            _annotationManager.SetContainersAnimationState(false, AssociatedObject.AnnotationManagerContextId);
 
             // LengthSquared < 30 allows less than about 5.5 px of travel, since √30 ≈ 5.48.
             var distance = touchPoint.Position - _origin;
