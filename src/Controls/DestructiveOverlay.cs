@@ -31,10 +31,10 @@ public class DestructiveOverlay : Overlay
         DependencyProperty.Register("Title", typeof(string), typeof(DestructiveOverlay), new PropertyMetadata(null));
 
     public static readonly DependencyProperty MessageProperty =
-        DependencyProperty.Register("Message", typeof(string), typeof(DestructiveOverlay), new PropertyMetadata(null));
+        DependencyProperty.Register("Message", typeof(string), typeof(DestructiveOverlay), new PropertyMetadata(null, OnMessageChanged));
 
     public static readonly DependencyProperty WarningMessageProperty =
-        DependencyProperty.Register("WarningMessage", typeof(string), typeof(DestructiveOverlay), new PropertyMetadata(null));
+        DependencyProperty.Register("WarningMessage", typeof(string), typeof(DestructiveOverlay), new PropertyMetadata(null, OnMessageChanged));
 
     public static readonly DependencyProperty PositiveButtonTextProperty =
         DependencyProperty.Register("PositiveButtonText", typeof(string), typeof(DestructiveOverlay), new PropertyMetadata(null));
@@ -68,9 +68,12 @@ public class DestructiveOverlay : Overlay
 
     /// <summary>
     /// Starts at null so GetResult waits for a real answer; being a BehaviorSubject, a caller that
-    /// subscribes after the answer still receives the latest value.
+    /// subscribes after the answer still receives it until a GetResult has read it.
     /// </summary>
     private readonly ISubject<bool?> _promptResultSubject = new BehaviorSubject<bool?>(null);
+
+    private TextBlock _message;
+    private TextBlock _warningMessage;
 
     public string Title
     {
@@ -166,19 +169,13 @@ public class DestructiveOverlay : Overlay
         var negativeButton = this.FindChildControl<ButtonBase>(NegativeButtonPart).ValidateNotNull(NegativeButtonPart);
         var positiveButton = this.FindChildControl<ButtonBase>(PositiveButtonPart).ValidateNotNull(PositiveButtonPart);
         this.FindChildControl<FrameworkElement>(TitlePart).ValidateNotNull(TitlePart);
-        var message = this.FindChildControl<TextBlock>(MessagePart).ValidateNotNull(MessagePart);
-        // Collapses the height of an empty message so it takes no space; this reads the text only
-        // once, at template time, so text set later stays at zero height.
-        if (string.IsNullOrWhiteSpace(message.Text))
-        {
-            message.Height = 0;
-        }
+        _message = this.FindChildControl<TextBlock>(MessagePart).ValidateNotNull(MessagePart);
+        // Collapses the height of an empty message so it takes no space; the height follows the
+        // text as it changes later.
+        CollapseWhenEmpty(_message, _message.Text);
 
-        var warningMessage = this.FindChildControl<TextBlock>(WarningMessagePart).ValidateNotNull(WarningMessagePart);
-        if (string.IsNullOrWhiteSpace(warningMessage.Text))
-        {
-            warningMessage.Height = 0;
-        }
+        _warningMessage = this.FindChildControl<TextBlock>(WarningMessagePart).ValidateNotNull(WarningMessagePart);
+        CollapseWhenEmpty(_warningMessage, _warningMessage.Text);
 
         // Handlers are added each time a template is applied and never removed, so applying a
         // template twice would run a click twice.
@@ -213,16 +210,41 @@ public class DestructiveOverlay : Overlay
     }
 
     /// <summary>
-    /// Completes with the first non-null answer; because the subject keeps the last value, a second
-    /// prompt on the same instance returns the earlier answer at once.
+    /// Completes with the first non-null answer; the answer is then cleared so a second prompt on
+    /// the same instance waits for a new choice.
     /// </summary>
     public async Task<bool> GetResult()
     {
-        return (await _promptResultSubject
+        var result = (await _promptResultSubject
             .Where(it => it != null)
             .Take(1)
             .ToTask())
             .Value;
+        _promptResultSubject.OnNext(null);
+        return result;
+    }
+
+    private static void OnMessageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        var overlay = (DestructiveOverlay)d;
+        CollapseWhenEmpty(e.Property == MessageProperty ? overlay._message : overlay._warningMessage, (string)e.NewValue);
+    }
+
+    internal static void CollapseWhenEmpty(TextBlock block, string text)
+    {
+        if (block == null)
+        {
+            return;
+        }
+
+        if (string.IsNullOrWhiteSpace(text))
+        {
+            block.Height = 0;
+        }
+        else
+        {
+            block.ClearValue(FrameworkElement.HeightProperty);
+        }
     }
 
     private void SetResult(bool result)
