@@ -180,7 +180,7 @@ namespace LannoDor.Controls
                // The template is copied once, here, so it must be set before the template is
                // applied.
                _loadingControl.ContentTemplate = LoadingTemplate;
-               _loadingControl.Visibility = Visibility.Collapsed;
+               _loadingControl.Visibility = IsLoading ? Visibility.Visible : Visibility.Collapsed;
 
                // The pull-to-refresh part is moved down by this transform as it is pulled. Pull
                // input is only seen while the pointer is over this part.
@@ -356,6 +356,9 @@ namespace LannoDor.Controls
 
           private void LoadingStateChanged()
           {
+               if (_loadingControl is null)
+                    return;
+
                _loadingControl.Visibility = IsLoading ? Visibility.Visible : Visibility.Collapsed;
           }
 
