@@ -62,6 +62,9 @@ namespace LannoDor.Controls
             MouseUp += OnMouseUp;
             // Applies the starting value here because the change callback does not run for a
             // property left at its default of false.
+            SelectionMode = IsMultipleSelectionEnabled
+                ? DataGridSelectionMode.Extended
+                : DataGridSelectionMode.Single;
             ToggleSelectionColumn(this, IsMultipleSelectionEnabled);
         }
 
