@@ -44,6 +44,8 @@ namespace LannoDor.Controls.Sections
         public ItemTilesPanel()
         {
             InitializeComponent();
+            Loaded += OnPanelLoaded;
+            Unloaded += OnPanelUnloaded;
         }
 
         public IEnumerable ItemsSource
@@ -122,6 +124,25 @@ namespace LannoDor.Controls.Sections
         private static void OnIsReadOnlyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ((ItemTilesPanel)d).ApplyReadOnlyToItems();
+        }
+
+        private void OnPanelLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_observedItems != null)
+            {
+                _observedItems.CollectionChanged -= OnItemsChanged;
+                _observedItems.CollectionChanged += OnItemsChanged;
+            }
+
+            ApplyReadOnlyToItems();
+        }
+
+        private void OnPanelUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (_observedItems != null)
+            {
+                _observedItems.CollectionChanged -= OnItemsChanged;
+            }
         }
 
         /// <summary>
