@@ -27,22 +27,29 @@ namespace LannoDor.Controls
             "SymbolUnicode",
             typeof (string),
             typeof (TakeoffIconView),
-            new PropertyMetadata(default(string)));
+            new PropertyMetadata(default(string), OnVisualPropertyChanged));
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(
             "LineColor",
             typeof(string),
             typeof(TakeoffIconView),
-            new PropertyMetadata(default(string)));
+            new PropertyMetadata(default(string), OnVisualPropertyChanged));
         public static readonly DependencyProperty DrawingToolIdProperty = DependencyProperty.Register(
             "DrawingToolId",
             typeof(int),
             typeof(TakeoffIconView),
-            new PropertyMetadata(default(int)));
+            new PropertyMetadata(default(int), OnVisualPropertyChanged));
         public static readonly DependencyProperty FillColorProperty = DependencyProperty.Register(
             "FillColor",
             typeof(string),
             typeof(TakeoffIconView),
-            new PropertyMetadata(default(string)));
+            new PropertyMetadata(default(string), OnVisualPropertyChanged));
+
+        private static void OnVisualPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = (TakeoffIconView)d;
+            if (view._borderContainer != null)
+                view.UpdateVisuals();
+        }
 
         private Border _borderContainer;
         private Border _linearWithDropBorderContainer;
@@ -90,6 +97,11 @@ namespace LannoDor.Controls
             _iconContainer = this.FindChildControl<TextBlock>(IconPart)
                 .ValidateNotNull(IconPart);
 
+            UpdateVisuals();
+        }
+
+        private void UpdateVisuals()
+        {
             // Blank or "trans" means transparent; anything else must parse as an HTML color or
             // ColorTranslator throws.
             var lineColor = string.IsNullOrWhiteSpace(LineColor) || LineColor == "trans" ? Color.Transparent : ColorTranslator.FromHtml(LineColor);
@@ -108,12 +120,20 @@ namespace LannoDor.Controls
             if (DrawingToolId == 26)
             {
                 _borderContainer.Padding = new Thickness(2, 4, 2, 4);
-                // Runs on every template application, so reapplying the template shrinks the font
-                // again.
+                // Shrinks from the unset size, so updating again does not shrink the font twice.
+                _iconContainer.ClearValue(TextBlock.FontSizeProperty);
                 _iconContainer.FontSize -= 1;
                 _linearWithDropBorderContainer.BorderBrush = lineColor.ToBrush();
                 _linearWithDropBorderContainer.BorderThickness = new Thickness(2, 0, 0, 0);
                 _linearWithDropBorderContainer.Padding = new Thickness(2, 0, 0, 0);
+            }
+            else
+            {
+                _borderContainer.ClearValue(Border.PaddingProperty);
+                _iconContainer.ClearValue(TextBlock.FontSizeProperty);
+                _linearWithDropBorderContainer.ClearValue(Border.BorderBrushProperty);
+                _linearWithDropBorderContainer.ClearValue(Border.BorderThicknessProperty);
+                _linearWithDropBorderContainer.ClearValue(Border.PaddingProperty);
             }
         }
     }
