@@ -373,6 +373,11 @@ public class AnnotationLayer : Control
                             .DisposeWith(navigationSubscriptions);
 
             _navigationSubscriptions.Disposable = navigationSubscriptions;
+
+            if (_annotationInfoSubscriptions.Disposable == null && AnnotationViewModels != null)
+            {
+                AnnotationViewModelsChanged(this, new DependencyPropertyChangedEventArgs(AnnotationViewModelsProperty, null, AnnotationViewModels));
+            }
         }
 
         Loaded += OnLoad;
