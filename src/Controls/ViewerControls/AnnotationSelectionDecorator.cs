@@ -88,6 +88,10 @@ namespace LannoDor.Controls.ViewerControls
             Loaded += (sender, args) =>
             {
                 _documentViewerRoot = this.FindParentControl<Grid>("PART_RootLayer");
+                if (_closeContextMenuMessageToken == null)
+                {
+                    _closeContextMenuMessageToken = _messenger.SubscribeOnMainThread<CloseContextMenuMessage>(_ => CloseContextMenu());
+                }
                 ResetView();
                 SetupTakeOffContextPlacementIfNeeded();
 
@@ -115,12 +119,13 @@ namespace LannoDor.Controls.ViewerControls
                     ContextMenu.MouseWheel -= HandleMouseWheel;
                 }
 
-                // The Unloaded handler disposes the subscription but does not resubscribe, so
-                // after a later reload this decorator no longer receives CloseContextMenuMessage.
+                // The Unloaded handler disposes the subscription, and the Loaded handler
+                // subscribes again to CloseContextMenuMessage after a later reload.
                 if (_closeContextMenuMessageToken != null)
                 {
                     _messenger.Unsubscribe<CloseContextMenuMessage>(_closeContextMenuMessageToken);
                     _closeContextMenuMessageToken.Dispose();
+                    _closeContextMenuMessageToken = null;
                 }
             };
         }
