@@ -544,6 +544,18 @@ namespace LannoDor.Controls.ViewerControls
                 MouseHelpers.PressedScrollHandler.RegisterPressedScroll(this).DisposeWith(Subscriptions);
                 ObserveSizeChanged(this).Subscribe().DisposeWith(Subscriptions);
 
+                // The hyperlink markers and their subscription are rebuilt from the current list,
+                // since unload cleared them.
+                if (Hyperlinks != null)
+                {
+                    ObserveHyperlinks();
+                    if (HyperlinksContainer != null)
+                    {
+                        HyperlinksCollection_CollectionChanged(
+                            new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                    }
+                }
+
                 // Without annotation support there is no context menu and there are no copy, paste
                 // or delete shortcuts.
                 if (!EnableAnnotationSupport)
@@ -597,8 +609,8 @@ namespace LannoDor.Controls.ViewerControls
             // Clearing disposes the manipulation, wheel, size and pressed-scroll subscriptions, so
             // a later Loaded does not stack duplicates.
             Subscriptions.Clear();
-            // The hyperlink collection is no longer observed after unload. A new Hyperlinks value
-            // subscribes again through HyperlinksChanged.
+            // The hyperlink collection is no longer observed after unload. Loaded observes the
+            // current Hyperlinks value again.
             _hyperlinksSubscription.Disposable = null;
 
             ContextMenu?.InputBindings.Clear();
@@ -1340,6 +1352,11 @@ namespace LannoDor.Controls.ViewerControls
 
             if (!IsAnnotationReadOnly && !hadManipulations && rightClicked && !SimpleAnnotationLayer.IsDeviceCaptured)
             {
+                if (EnableAnnotationSupport)
+                {
+                    _annotationManager.SetContainersAnimationState(false, SimpleAnnotationLayer.AnnotationManagerContextId);
+                }
+
                 ShowContextMenu(relativePoint);
                 return;
             }
@@ -1429,11 +1446,11 @@ namespace LannoDor.Controls.ViewerControls
                 return;
             }
             
-            // With toggling on, the thumbnail stands in for the tiles while manipulating and the
-            // tiles come back when it stops.
+            // With toggling on in a 64-bit process, the thumbnail stands in for the tiles while
+            // manipulating and the tiles come back when it stops. A 32-bit process keeps the thumbnail.
             if (ToggleBetweenThumbnailAndTiles)
             {
-                TileLayer.ShowThumbnailView = isManipulating;
+                TileLayer.ShowThumbnailView = isManipulating || !Environment.Is64BitProcess;
             }
 
             // This is performance fix: On 32 bit only show image and only update the tiles after manipulation.
@@ -1539,6 +1556,7 @@ namespace LannoDor.Controls.ViewerControls
             rotate.Angle = rotation;
             ImageWidthChanged();
             ImageHeightChanged();
+            ResetToMinimumScale();
         }
 
         private void SetScale(double scale)
