@@ -21,7 +21,7 @@ public class SmartLinkSelectionDecorator : SelectionDecorator
     private ResizeHandle _resizeHandle;
     private int? _deviceId;
     /// <summary>
-    /// The smallest side length that the TopRight, BottomRight and BottomLeft handles allow.
+    /// The smallest side length that the resize handles allow.
     /// </summary>
     private const double MinSize = 20;
     private FrameworkElement _capturedElement;
@@ -158,10 +158,10 @@ public class SmartLinkSelectionDecorator : SelectionDecorator
     private void HandleTopLeft(Vector movementVector)
     {
         // Allow negative so it can be expanded outside the page
-        double change = (movementVector.X + movementVector.Y) / 2;
+        double change = Math.Min((movementVector.X + movementVector.Y) / 2, ActualWidth - MinSize);
         // Averaging X and Y keeps the frame square, and the bottom-right corner stays fixed. For
         // example, a drag of (10, 6) gives change 8: left and top move by 8 and the side shrinks
-        // by 8. This handle applies no MinSize clamp.
+        // by 8. The side never shrinks below MinSize.
         var width = ActualWidth - change;
 
         double dimension = change;
