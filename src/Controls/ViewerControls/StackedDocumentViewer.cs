@@ -188,11 +188,15 @@ namespace LannoDor.Controls.ViewerControls
                     // z-indexes, so the alignment target in GetTargetPlanForAlignment is always
                     // the layer drawn on top.
                     var stackViewer = (StackedDocumentViewer)o;
+                    // Before the template is applied the layers are missing, and OnApplyTemplate
+                    // applies the flipped order instead.
+                    if (stackViewer.TileLayer == null || stackViewer._foregroundLayer == null)
+                    {
+                        return;
+                    }
                     var tilesZIndex = (bool)args.NewValue ? 2 : 1;
                     var foregroundZIndex = (bool)args.NewValue ? 1 : 2;
                     Panel.SetZIndex(stackViewer.TileLayer, tilesZIndex);
-                    // Unlike the other callbacks here, this one does not check for a missing
-                    // foreground layer, so it relies on the template already being applied.
                     Panel.SetZIndex(stackViewer._foregroundLayer, foregroundZIndex);
                 })
             );
@@ -240,6 +244,12 @@ namespace LannoDor.Controls.ViewerControls
                 // cancel apply the old snapshot to the other layer.
                 var viewer = (StackedDocumentViewer)o;
                 var isAlignMode = (bool)args.NewValue;
+                // These template parts are only assigned in OnApplyTemplate, which repeats this
+                // step when IsAlignMode was set before the template was applied.
+                if (viewer._alignControl == null || viewer._zoomControl == null)
+                {
+                    return;
+                }
                 if (!isAlignMode)
                 {
                     viewer._oldTransformations = null;
@@ -248,8 +258,6 @@ namespace LannoDor.Controls.ViewerControls
                 }
                 else
                 {
-                    // These template parts are only assigned in OnApplyTemplate. Setting
-                    // IsAlignMode before the template is applied dereferences null fields.
                     viewer._alignControl.Visibility = Visibility.Visible;
                     viewer._zoomControl.Visibility = Visibility.Visible;
                     var transformations = viewer.GetTargetPlanForAlignment().Transformations;
@@ -491,6 +499,20 @@ namespace LannoDor.Controls.ViewerControls
             _foregroundLayer.BackgroundImage = ForegroundBackImage;
             ImageWidthChanged();
             ImageHeightChanged();
+            if (IsFlipped && TileLayer != null)
+            {
+                Panel.SetZIndex(TileLayer, 2);
+                Panel.SetZIndex(_foregroundLayer, 1);
+            }
+            if (IsAlignMode)
+            {
+                _alignControl.Visibility = Visibility.Visible;
+                _zoomControl.Visibility = Visibility.Visible;
+                var transformations = GetTargetPlanForAlignment()?.Transformations;
+                _oldTransformations = transformations == null
+                    ? new TransformGroup()
+                    : transformations.Clone();
+            }
 
             // The subscriptions are created on every Loaded event. They rely on the base class
             // disposing Subscriptions on unload, so that reloading does not double the button
