@@ -763,7 +763,8 @@ public class TileLayer : Control
         
         // This check stops a tile from being loaded and added twice when several layout passes
         // overlap.
-        if (_displayedTiles.Contains(tile))
+        var displayedTiles = _displayedTiles;
+        if (displayedTiles.Contains(tile))
         {
             //Tile is already displayed.
             return;
@@ -793,7 +794,7 @@ public class TileLayer : Control
         token.ThrowIfCancellationRequested();
 
         AddTileInImageControl(bitmapImage, tile.HorizontalIndex, tile.VerticalIndex, tileSize, tileparams.UseCustomColor, tileparams.CustomColor);
-        _displayedTiles.Add(tile);
+        displayedTiles.Add(tile);
     }
 
     private readonly PixelColor _transparentPixelColor = Colors.Transparent.ToPixelColor();
