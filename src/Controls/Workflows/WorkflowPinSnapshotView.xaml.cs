@@ -29,10 +29,26 @@ namespace LannoDor.Controls.Workflows
             DataContextChanged += OnDataContextChanged;
 
             // The page image can arrive (or be swapped) after PinX/PinY already changed; re-position when it lands.
-            DependencyPropertyDescriptor.FromProperty(Image.SourceProperty, typeof(Image))
-                .AddValueChanged(PageImage, (_, _) => Layout());
+            var sourceDescriptor = DependencyPropertyDescriptor.FromProperty(Image.SourceProperty, typeof(Image));
+            EventHandler onSourceChanged = (_, _) => Layout();
 
-            Unloaded += (_, _) => Detach();
+            Loaded += (_, _) =>
+            {
+                sourceDescriptor.RemoveValueChanged(PageImage, onSourceChanged);
+                sourceDescriptor.AddValueChanged(PageImage, onSourceChanged);
+                Detach();
+                if (_viewModel != null)
+                {
+                    _viewModel.PropertyChanged += OnViewModelPropertyChanged;
+                }
+                Layout();
+            };
+
+            Unloaded += (_, _) =>
+            {
+                sourceDescriptor.RemoveValueChanged(PageImage, onSourceChanged);
+                Detach();
+            };
         }
 
         private void OnDataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
