@@ -19,7 +19,7 @@ namespace LannoDor.Converters
         {
             // The value is parsed from its string form in the current culture, so anything
             // unparseable gives an empty string.
-            if (DateTime.TryParse(value.ToString(), out DateTime date))
+            if (DateTime.TryParse(value?.ToString(), out DateTime date))
             {
                 // Any time on today's date counts as today and shows the localized "today" text.
                 if (date.Date == DateTime.Today)
