@@ -134,8 +134,6 @@ public class MouseTouchDevice : TouchDevice, ITouchDevice
         // element and a source are both available.
         if (relativeTo is not null && ActiveSource is not null)
         {
-            pt = ActiveSource.RootVisual.TransformToAncestor(Application.Current.MainWindow)
-                .Transform(Position);
             pt = ActiveSource.RootVisual.TransformToDescendant((Visual)relativeTo)
                 .Transform(pt);
         }
