@@ -51,7 +51,7 @@ public class PressedScrollHandler
     private void ToggleScroll(MouseButtonEventArgs e, bool? forcedState = null)
     {
         _scrollToggled = forcedState ?? !_scrollToggled;
-        e.MouseDevice.OverrideCursor = _scrollToggled ? Cursors.ScrollAll : Cursors.Arrow;
+        e.MouseDevice.OverrideCursor = _scrollToggled ? Cursors.ScrollAll : null;
         // The service and the attached property always reflect either mode being on, so both
         // setters share this expression.
         _annotationService.InScrollMode = _scrollToggled || _scrollPressed;
@@ -61,7 +61,7 @@ public class PressedScrollHandler
     private void PressScroll(MouseButtonEventArgs e, bool? forcedState = null)
     {
         _scrollPressed = forcedState ?? !_scrollPressed;
-        e.MouseDevice.OverrideCursor = _scrollPressed ? Cursors.ScrollAll : Cursors.Arrow;
+        e.MouseDevice.OverrideCursor = _scrollPressed ? Cursors.ScrollAll : null;
         _annotationService.InScrollMode = _scrollToggled || _scrollPressed;
         GetTarget()?.SetValue(IsInScrollModeProperty, _scrollToggled || _scrollPressed);
     }
