@@ -61,8 +61,8 @@ namespace LannoDor.PlatformIntegrations.Annotations
                         var points = lineString.GetPoints();
                         var suPts = points.Select(p => p.ToSuPoint()).ToArray();
                         // The figure starts at the first point of the first line string. If the
-                        // collection holds no line strings, this stays null while a figure is
-                        // still added below.
+                        // collection holds no line strings, this stays null and no figure is
+                        // added below.
                         figurePoint ??= suPts.First();
 
                         if (smartGeometry is CircularCurve)
@@ -75,7 +75,7 @@ namespace LannoDor.PlatformIntegrations.Annotations
                             segments.Add(
                                 new ArcSegment(
                                     arc.End.ToWindowsPoint(),
-                                    new Size((double)circle.Radius * 0.5, (double)circle.Radius * 0.5),
+                                    new Size((double)circle.Radius, (double)circle.Radius),
                                     (double)arc.Angle() * (180 / Math.PI),
                                     arc.IsMajor(),
                                     arc.IsCounterClockwise() ? SweepDirection.Counterclockwise : SweepDirection.Clockwise,
@@ -95,7 +95,8 @@ namespace LannoDor.PlatformIntegrations.Annotations
                     }
                 }
 
-                path.Add(new PathFigure(figurePoint.ToWindowsPoint(), segments, false));
+                if (figurePoint != null)
+                    path.Add(new PathFigure(figurePoint.ToWindowsPoint(), segments, false));
             }
 
             if (path.Any())
