@@ -137,9 +137,9 @@ public static partial class AnnotationHelpers
         // Points in local space (arrow runs horizontally left-to-right), then transformed.
         Point[] transformedPoints = new Point[]
         {
-            new Point(headWidth / 2, headLength),
+            new Point(headLength, headWidth / 2),
             new Point(0,  0),
-            new Point(headWidth / 2, -headLength),
+            new Point(headLength, -headWidth / 2),
             new Point(headBase, headWidth / 2),
             new Point(length,    0),
             new Point(headBase, -headWidth / 2)
