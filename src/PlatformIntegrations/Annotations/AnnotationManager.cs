@@ -439,6 +439,12 @@ public class AnnotationManager : IAnnotationManager
                     }
 
                     GetContext(manager).EditionContainer.Children.Remove(annotation.View);
+                    var decorator = GetContext(manager).EditionContainer.Children.OfType<AnnotationSelectionDecorator>()
+                        .FirstOrDefault(asd => asd.Name == $"_{annotation.Model.Id:N}");
+                    if (decorator != null)
+                    {
+                        GetContext(manager).EditionContainer.Children.Remove(decorator);
+                    }
                     RemoveAllSubElements(annotation.Model.Id);
 
                     Layers.Remove(annotation);
@@ -527,7 +533,7 @@ public class AnnotationManager : IAnnotationManager
     {
         var mainContainer = GetContext(annotationData.Model.AnnotationManagerContextId).MainContainer;
 
-        if (annotationData.TextViewForArrow == null)
+        if (annotationData.TextViewForArrow == null || mainContainer == null)
         {
             return;
         }
