@@ -8,7 +8,7 @@ namespace LannoDor.PlatformIntegrations.Connectivity
 {
     public class ConnectivityImplementation : BaseConnectivity
     {
-        private readonly IList<ConnectionProfile> _connectionProfiles = new List<ConnectionProfile>();
+        private volatile IList<ConnectionProfile> _connectionProfiles = new List<ConnectionProfile>();
 
         /// <summary>
         /// Subscribes to static NetworkChange events, which keep this instance alive until Dispose
@@ -44,15 +44,17 @@ namespace LannoDor.PlatformIntegrations.Connectivity
 
         private void ResetConnections()
         {
-            // Rebuilt in place; ConnectionProfiles exposes this same list.
-            _connectionProfiles.Clear();
+            // Built aside and swapped in whole; ConnectionProfiles exposes the current list.
+            var profiles = new List<ConnectionProfile>();
 
             foreach (var networkInterface in Adapters)
             {
                 // One profile per adapter, duplicates kept. Two Ethernet adapters give two
                 // Ethernet entries.
-                _connectionProfiles.Add(ToConnectionTypes(networkInterface));
+                profiles.Add(ToConnectionTypes(networkInterface));
             }
+
+            _connectionProfiles = profiles;
 
             UpdateNetWorkAccess();
         }
