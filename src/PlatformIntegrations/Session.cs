@@ -174,7 +174,19 @@ namespace LannoDor.PlatformIntegrations
         public void Cancel()
         {
             Suspend();
-            _downloadTasks.Clear();
+            _runningDownloadTasksLock.Wait();
+            try
+            {
+                foreach (var item in _runningDownloadTasks.Keys)
+                {
+                    item.MarkAsRemoved();
+                }
+                _downloadTasks.Clear();
+            }
+            finally
+            {
+                _runningDownloadTasksLock.Release();
+            }
         }
 
         public void AddNewDownloadTask(Account account, string url, Guid documentId)
@@ -190,7 +202,7 @@ namespace LannoDor.PlatformIntegrations
 
         private bool IsDocumentAlreadyInDownloadQueue(Guid documentId)
         {
-            return _downloadTasks.Any(item => item.DocumentId == documentId);
+            return _downloadTasks.Any(item => item.DocumentId == documentId && !item.IsRemoved);
         }
 
         /// <summary>
