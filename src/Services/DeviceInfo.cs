@@ -192,6 +192,8 @@ namespace LannoDor.Services
                             return false;
 
                         eMail.Subject = subject;
+                        if (recipients != null)
+                            eMail.To = string.Join(";", recipients);
                         // The format is always HTML, even when isHtml is false, and HTMLBody is
                         // set below in every branch.
                         eMail.BodyFormat = NetOffice.OutlookApi.Enums.OlBodyFormat.olFormatHTML;

@@ -7,6 +7,8 @@ namespace NetOffice.OutlookApi
 	{
 		public string Subject { get; set; }
 
+		public string To { get; set; }
+
 		public OlBodyFormat BodyFormat { get; set; }
 
 		public string HTMLBody { get; set; }
