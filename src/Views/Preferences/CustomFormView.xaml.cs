@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using MvvmCross;
 using MvvmCross.Platforms.Wpf.Views;
 using LannoDor.Core.Interfaces;
@@ -31,6 +32,11 @@ namespace LannoDor.Views.Preferences
             // If the service is not the concrete type, the host stays empty.
             if (Mvx.IoCProvider.Resolve<ICustomFormsService>() is CustomFormsService customFormsService)
             {
+                // The browser is shared, so take it out of any other host before attaching it here.
+                if (customFormsService.Browser is FrameworkElement browser && browser.Parent is ContentControl previousHost && previousHost != BrowserHost)
+                {
+                    previousHost.Content = null;
+                }
                 BrowserHost.Content = customFormsService.Browser;
             }
         }
