@@ -50,7 +50,7 @@ public class PromptOverlay : Overlay
         "Message",
         typeof(string),
         typeof(PromptOverlay),
-        new PropertyMetadata(default(string)));
+        new PropertyMetadata(default(string), (d, e) => DestructiveOverlay.CollapseWhenEmpty(((PromptOverlay)d)._message, (string)e.NewValue)));
     public static readonly DependencyProperty PositiveButtonTextProperty = DependencyProperty.Register(
         "PositiveButtonText",
         typeof(string),
@@ -159,6 +159,7 @@ public class PromptOverlay : Overlay
     /// </summary>
     private readonly ISubject<PromptOverlayResult> _promptResultSubject = new BehaviorSubject<PromptOverlayResult>(null);
     private CheckBox _checkBox;
+    private System.Windows.Controls.TextBlock _message;
 
     static PromptOverlay()
     {
@@ -310,13 +311,9 @@ public class PromptOverlay : Overlay
         textArea.Visibility = !IsPassword && DisplayTextArea ? Visibility.Visible : Visibility.Collapsed;
         var title = this.FindChildControl<FrameworkElement>(TitlePart).ValidateNotNull(TitlePart);
         _checkBox = this.FindChildControl<CheckBox>(CheckboxPart).ValidateNotNull(CheckboxPart);
-        var message = this.FindChildControl<System.Windows.Controls.TextBlock>(MessagePart).ValidateNotNull(MessagePart);
-        // A blank message gets zero height so it takes no room. This is checked only here, so text
-        // that arrives after the template is applied stays at zero height.
-        if (string.IsNullOrWhiteSpace(message.Text))
-        {
-            message.Height = 0;
-        }
+        _message = this.FindChildControl<System.Windows.Controls.TextBlock>(MessagePart).ValidateNotNull(MessagePart);
+        // A blank message gets zero height so it takes no room; the height follows later text.
+        DestructiveOverlay.CollapseWhenEmpty(_message, _message.Text);
 
         // Only the single-line box is filtered; the text area and the password box accept any
         // character.
