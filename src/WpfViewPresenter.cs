@@ -581,7 +581,7 @@ namespace LannoDor
 
 			if (popup is IRelativeBelowOf && refreshPosY)
 			{
-				// Update desired height on first load. BLE-9617
+				// Update desired height on first load.
 				if (popup is not IAutoAjustHeight || double.IsPositiveInfinity(translatableView.MaxHeight) || !_popupNaturalHeights.ContainsKey(popup))
 				{
 					_popupNaturalHeights[popup] = translatableView.DesiredSize.Height;

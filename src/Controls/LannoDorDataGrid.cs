@@ -89,8 +89,8 @@ namespace LannoDor.Controls
 
         private void HandleSelection(FrameworkElement item)
         {
-            // As part of INPC 1238, the SelectedItem and SelectedItems is getting 
-            // cleared at some point between mouse over and mouseUp.  
+            // The SelectedItem and SelectedItems get cleared at some point between mouse over
+            // and mouseUp.
             // TemplatedParent will indicate the item the mouse is currently over
 
             var itemTemplateParent = item.TemplatedParent as FrameworkElement;
