@@ -13,11 +13,11 @@ public class MultiSourceAnyVisibleToVisiblityConverter : IMultiValueConverter
     {
         // Values of any other type are ignored, so an empty array, null or an array of unset
         // values yields Collapsed.
-        var visiblity = values?.OfType<Visibility>();
-        var boolVisiblity = values?.OfType<bool>().Select(val => val ? Visibility.Visible : Visibility.Collapsed);
+        var visibility = values?.OfType<Visibility>();
+        var boolVisibility = values?.OfType<bool>().Select(val => val ? Visibility.Visible : Visibility.Collapsed);
         // Bool sources count as Visible when true, so one true bool or one Visible value is enough
         // to show the element.
-        return visiblity.Safe().Concat(boolVisiblity.Safe()).Any(v => v == Visibility.Visible) ? Visibility.Visible : Visibility.Collapsed;
+        return visibility.Safe().Concat(boolVisibility.Safe()).Any(v => v == Visibility.Visible) ? Visibility.Visible : Visibility.Collapsed;
     }
 
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) =>

@@ -51,7 +51,7 @@ namespace LannoDor.Controls.ViewerControls
         private Grid _documentViewerRoot;
         private readonly AnnotationService _annotationService;
         private readonly IMvxMessenger _messenger;
-        private bool _refresHandlesWhenLoaded;
+        private bool _refreshHandlesWhenLoaded;
         private MvxSubscriptionToken _closeContextMenuMessageToken;
 
         public AnnotationViewModel ViewModel => (AnnotationViewModel) DataContext;
@@ -102,9 +102,9 @@ namespace LannoDor.Controls.ViewerControls
                     ContextMenu.MouseWheel += HandleMouseWheel;
                 }
 
-                if (_refresHandlesWhenLoaded)
+                if (_refreshHandlesWhenLoaded)
                 {
-                    _refresHandlesWhenLoaded = false;
+                    _refreshHandlesWhenLoaded = false;
                     RefreshHandles();
                 }
             };
@@ -761,7 +761,7 @@ namespace LannoDor.Controls.ViewerControls
             // handler checks this flag and runs it once.
             if (OverlayContainer == null || _documentViewerRoot == null)
             {
-                _refresHandlesWhenLoaded = true;
+                _refreshHandlesWhenLoaded = true;
                 return;
             }
             var viewModel = ViewModel;

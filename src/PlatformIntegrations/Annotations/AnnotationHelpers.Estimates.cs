@@ -326,11 +326,11 @@ namespace LannoDor.PlatformIntegrations.Annotations
                     Opacity = 1,
                     IsHitTestVisible = false
                 };
-                var strokeCalor = System.Drawing.ColorTranslator.FromHtml(annotation.SmartPathAnnotation.LineColor);
+                var strokeColor = System.Drawing.ColorTranslator.FromHtml(annotation.SmartPathAnnotation.LineColor);
                 float opacity = 0.7f;
                 // Only the EstimateDimension type gets a 0.7-opacity stroke. Other types calling
                 // this draw fully opaque lines.
-                path.Stroke = annotation.AnnotationType == AnnotationType.EstimateDimension ? strokeCalor.ToBrush(opacity) : strokeCalor.ToBrush();
+                path.Stroke = annotation.AnnotationType == AnnotationType.EstimateDimension ? strokeColor.ToBrush(opacity) : strokeColor.ToBrush();
 
                 path.StrokeLineJoin = System.Windows.Media.PenLineJoin.Round;
                 path.StrokeDashCap = System.Windows.Media.PenLineCap.Round;
@@ -414,8 +414,8 @@ namespace LannoDor.PlatformIntegrations.Annotations
                     IsHitTestVisible = false
                 };
 
-                var strokeCalor = System.Drawing.ColorTranslator.FromHtml(annotation.SmartPathAnnotation.LineColor);
-                path.Stroke = strokeCalor.ToBrush();
+                var strokeColor = System.Drawing.ColorTranslator.FromHtml(annotation.SmartPathAnnotation.LineColor);
+                path.Stroke = strokeColor.ToBrush();
                 path.StrokeLineJoin = System.Windows.Media.PenLineJoin.Round;
                 path.StrokeDashCap = System.Windows.Media.PenLineCap.Round;
                 path.StrokeStartLineCap = System.Windows.Media.PenLineCap.Round;
