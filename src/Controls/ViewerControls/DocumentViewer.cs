@@ -625,6 +625,12 @@ namespace LannoDor.Controls.ViewerControls
                     .Subscribe()
                     .DisposeWith(_subscriptions);
 
+                // Unload drops the hyperlink subscription, so the current list is observed again.
+                if (Hyperlinks != null)
+                {
+                    ObserveHyperlinks();
+                }
+
                 // The same bindings are added both to the context menu and to the main window. The
                 // shortcuts then work while the menu has focus as well as elsewhere in the window.
                 var pasteKeyGesture = new KeyGesture(Key.V, ModifierKeys.Control);
