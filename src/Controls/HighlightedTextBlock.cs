@@ -92,18 +92,13 @@ namespace LannoDor.Controls
         private static void HighlightedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             HighlightedTextBlock sender = d as HighlightedTextBlock;
+            // The base Text shows the plain text; it stays that way when UpdateInlines finds no
+            // brush or no terms.
             ((TextBlock)sender).Text = sender.Text;
 
             if (!string.IsNullOrEmpty(sender.Text))
             {
-                TextBlock tmp = sender;
-                if (tmp != null)
-                {
-                    // tmp is typed as TextBlock, so this writes the base Text and shows the plain
-                    // text. It stays that way when UpdateInlines finds no brush or no terms.
-                    tmp.Text = sender.Text;
-                    sender.UpdateInlines();
-                }
+                sender.UpdateInlines();
             }
         }
 
