@@ -138,14 +138,9 @@ namespace LannoDor.Behaviors
         private bool _isFromImageUrl;
 
         /// <summary>
-        /// Counts requests so a cache callback from an older request is ignored.
+        /// Counts requests; only a load of the latest request may set the image.
         /// </summary>
         private int _loadVersion;
-
-        /// <summary>
-        /// Local path of the latest request; only a load of this path may set the image.
-        /// </summary>
-        private volatile string _currentFilePath;
 
         #region PropertyChanges
 
@@ -238,7 +233,6 @@ namespace LannoDor.Behaviors
         private void FetchImageInCacheOrDownload(CancellationToken ct, string url, bool errorNullImage = false)
         {
             var version = Interlocked.Increment(ref _loadVersion);
-            _currentFilePath = null;
 
             // An empty ImageUrl falls back to DefaultImageUrl; an empty default shows the error
             // image, which ends the recursion after one step.
@@ -261,8 +255,7 @@ namespace LannoDor.Behaviors
             // cache.
             if (!url.StartsWith("http://") && !url.StartsWith("https://"))
             {
-                _currentFilePath = url;
-                FileDownloaded(url).FireAndForget();
+                FileDownloaded(url, version).FireAndForget();
                 return;
             }
 
@@ -273,13 +266,12 @@ namespace LannoDor.Behaviors
                     return;
                 }
 
-                _currentFilePath = localUrl;
-                FileDownloaded(localUrl).FireAndForget();
+                FileDownloaded(localUrl, version).FireAndForget();
 
             }, ex => ex.LogException());
         }
 
-        private async Task FileDownloaded(string url)
+        private async Task FileDownloaded(string url, int version)
         {
             try
             {
@@ -337,7 +329,7 @@ namespace LannoDor.Behaviors
                 var image = await LoadImageSource(url, alwaysRefreshCache, decodePixelWidth, decodePixelHeight);
                 await Dispatcher.InvokeAsync(() =>
 				{
-					if (url == _currentFilePath)
+					if (version == _loadVersion)
 					{
 						SetImageSource(image);
 					}
