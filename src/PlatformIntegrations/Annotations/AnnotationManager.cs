@@ -240,12 +240,7 @@ public class AnnotationManager : IAnnotationManager
 
             if (annotation.IsEditing)
             {
-                var decorator = editionContainer.Children.OfType<AnnotationSelectionDecorator>()
-                    .FirstOrDefault(asd => asd.Name == $"_{annotation.Model.Id:N}");
-                if (decorator != null)
-                {
-                    context.EditionContainer.Children.Remove(decorator);
-                }
+                RemoveSelectionDecorator(editionContainer, annotation.Model.Id);
             }
 
             mainContainer.Children.Remove(annotation.View);
@@ -295,12 +290,7 @@ public class AnnotationManager : IAnnotationManager
                 {
                     if (annotation.IsEditing)
                     {
-                        var decorator = editionContainer.Children.OfType<AnnotationSelectionDecorator>()
-                            .FirstOrDefault(asd => asd.Name == $"_{annotation.Model.Id:N}");
-                        if (decorator != null)
-                        {
-                            GetContext(context).EditionContainer.Children.Remove(decorator);
-                        }
+                        RemoveSelectionDecorator(editionContainer, annotation.Model.Id);
                     }
 
                     Layers.Remove(annotation);
@@ -321,6 +311,16 @@ public class AnnotationManager : IAnnotationManager
             mainContainer.Children.Clear();
             RedrawAll(context);
         }, $"AnnotationManager.Remove off-dispatcher for layer {layerId}").FireAndForget();
+    }
+
+    private static void RemoveSelectionDecorator(Canvas editionContainer, Guid annotationId)
+    {
+        var decorator = editionContainer.Children.OfType<AnnotationSelectionDecorator>()
+            .FirstOrDefault(asd => asd.Name == $"_{annotationId:N}");
+        if (decorator != null)
+        {
+            editionContainer.Children.Remove(decorator);
+        }
     }
 
     private void RemoveAllSubElements(Guid id)
@@ -439,12 +439,7 @@ public class AnnotationManager : IAnnotationManager
                     }
 
                     GetContext(manager).EditionContainer.Children.Remove(annotation.View);
-                    var decorator = GetContext(manager).EditionContainer.Children.OfType<AnnotationSelectionDecorator>()
-                        .FirstOrDefault(asd => asd.Name == $"_{annotation.Model.Id:N}");
-                    if (decorator != null)
-                    {
-                        GetContext(manager).EditionContainer.Children.Remove(decorator);
-                    }
+                    RemoveSelectionDecorator(GetContext(manager).EditionContainer, annotation.Model.Id);
                     RemoveAllSubElements(annotation.Model.Id);
 
                     Layers.Remove(annotation);
