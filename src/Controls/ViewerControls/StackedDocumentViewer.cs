@@ -182,29 +182,31 @@ namespace LannoDor.Controls.ViewerControls
                 "IsFlipped",
                 typeof(bool),
                 typeof(StackedDocumentViewer),
-                new PropertyMetadata(false, (o, args) =>
-                {
-                    // The layer with z-index 2 is drawn on top. Flipping only swaps the two
-                    // z-indexes, so the alignment target in GetTargetPlanForAlignment is always
-                    // the layer drawn on top.
-                    var stackViewer = (StackedDocumentViewer)o;
-                    // Before the template is applied the layers are missing, and OnApplyTemplate
-                    // applies the flipped order instead.
-                    if (stackViewer.TileLayer == null || stackViewer._foregroundLayer == null)
-                    {
-                        return;
-                    }
-                    var tilesZIndex = (bool)args.NewValue ? 2 : 1;
-                    var foregroundZIndex = (bool)args.NewValue ? 1 : 2;
-                    Panel.SetZIndex(stackViewer.TileLayer, tilesZIndex);
-                    Panel.SetZIndex(stackViewer._foregroundLayer, foregroundZIndex);
-                })
+                new PropertyMetadata(false, IsFlippedChanged)
             );
 
         public bool IsFlipped
         {
             get => (bool)GetValue(IsFlippedProperty);
             set => SetValue(IsFlippedProperty, value);
+        }
+
+        private static void IsFlippedChanged(DependencyObject o, DependencyPropertyChangedEventArgs args)
+        {
+            // The layer with z-index 2 is drawn on top. Flipping only swaps the two
+            // z-indexes, so the alignment target in GetTargetPlanForAlignment is always
+            // the layer drawn on top.
+            var stackViewer = (StackedDocumentViewer)o;
+            // Before the template is applied the layers are missing; OnApplyTemplate calls this
+            // again once they exist.
+            if (stackViewer.TileLayer == null || stackViewer._foregroundLayer == null)
+            {
+                return;
+            }
+            var tilesZIndex = (bool)args.NewValue ? 2 : 1;
+            var foregroundZIndex = (bool)args.NewValue ? 1 : 2;
+            Panel.SetZIndex(stackViewer.TileLayer, tilesZIndex);
+            Panel.SetZIndex(stackViewer._foregroundLayer, foregroundZIndex);
         }
 
         public static readonly DependencyProperty ForegroundDocumentIdProperty = DependencyProperty.Register(
@@ -235,43 +237,45 @@ namespace LannoDor.Controls.ViewerControls
             nameof(IsAlignMode),
             typeof(bool),
             typeof(StackedDocumentViewer),
-            new PropertyMetadata(false, (o, args) =>
-            {
-                // Entering align mode snapshots a clone of the target layer's transforms, so later
-                // nudges and scales do not change the snapshot. A layer without transforms saves
-                // an empty group, so cancel then clears all alignment. The snapshot follows
-                // whichever layer is on top at entry time. Flipping while in align mode makes
-                // cancel apply the old snapshot to the other layer.
-                var viewer = (StackedDocumentViewer)o;
-                var isAlignMode = (bool)args.NewValue;
-                // These template parts are only assigned in OnApplyTemplate, which repeats this
-                // step when IsAlignMode was set before the template was applied.
-                if (viewer._alignControl == null || viewer._zoomControl == null)
-                {
-                    return;
-                }
-                if (!isAlignMode)
-                {
-                    viewer._oldTransformations = null;
-                    viewer._alignControl.Visibility = Visibility.Collapsed;
-                    viewer._zoomControl.Visibility = Visibility.Collapsed;
-                }
-                else
-                {
-                    viewer._alignControl.Visibility = Visibility.Visible;
-                    viewer._zoomControl.Visibility = Visibility.Visible;
-                    var transformations = viewer.GetTargetPlanForAlignment().Transformations;
-                    viewer._oldTransformations = transformations == null
-                        ? new TransformGroup()
-                        : transformations.Clone();
-                }
-            })
+            new PropertyMetadata(false, IsAlignModeChanged)
         );
 
         public bool IsAlignMode
         {
             get => (bool)GetValue(IsAlignModeProperty);
             set => SetValue(IsAlignModeProperty, value);
+        }
+
+        private static void IsAlignModeChanged(DependencyObject o, DependencyPropertyChangedEventArgs args)
+        {
+            // Entering align mode snapshots a clone of the target layer's transforms, so later
+            // nudges and scales do not change the snapshot. A layer without transforms saves
+            // an empty group, so cancel then clears all alignment. The snapshot follows
+            // whichever layer is on top at entry time. Flipping while in align mode makes
+            // cancel apply the old snapshot to the other layer.
+            var viewer = (StackedDocumentViewer)o;
+            var isAlignMode = (bool)args.NewValue;
+            // These template parts are only assigned in OnApplyTemplate, which calls this again
+            // when IsAlignMode was set before the template was applied.
+            if (viewer._alignControl == null || viewer._zoomControl == null)
+            {
+                return;
+            }
+            if (!isAlignMode)
+            {
+                viewer._oldTransformations = null;
+                viewer._alignControl.Visibility = Visibility.Collapsed;
+                viewer._zoomControl.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                viewer._alignControl.Visibility = Visibility.Visible;
+                viewer._zoomControl.Visibility = Visibility.Visible;
+                var transformations = viewer.GetTargetPlanForAlignment().Transformations;
+                viewer._oldTransformations = transformations == null
+                    ? new TransformGroup()
+                    : transformations.Clone();
+            }
         }
 
         public static readonly DependencyProperty ForegroundCustomColorProperty = DependencyProperty.Register(
@@ -499,19 +503,14 @@ namespace LannoDor.Controls.ViewerControls
             _foregroundLayer.BackgroundImage = ForegroundBackImage;
             ImageWidthChanged();
             ImageHeightChanged();
-            if (IsFlipped && TileLayer != null)
+            // Their callbacks skipped these two while the layers and parts were missing.
+            if (IsFlipped)
             {
-                Panel.SetZIndex(TileLayer, 2);
-                Panel.SetZIndex(_foregroundLayer, 1);
+                IsFlippedChanged(this, new DependencyPropertyChangedEventArgs(IsFlippedProperty, false, true));
             }
             if (IsAlignMode)
             {
-                _alignControl.Visibility = Visibility.Visible;
-                _zoomControl.Visibility = Visibility.Visible;
-                var transformations = GetTargetPlanForAlignment()?.Transformations;
-                _oldTransformations = transformations == null
-                    ? new TransformGroup()
-                    : transformations.Clone();
+                IsAlignModeChanged(this, new DependencyPropertyChangedEventArgs(IsAlignModeProperty, false, true));
             }
 
             // The subscriptions are created on every Loaded event. They rely on the base class
