@@ -115,13 +115,14 @@ namespace LannoDor.Controls
             // With no fill color the glyph uses the line color so it stays visible.
             _iconContainer.Foreground = fillColor == Color.Transparent ? lineColor.ToBrush() : fillColor.ToBrush();
             
+            // Starts from the unset size, so updating again does not shrink the font twice.
+            _iconContainer.ClearValue(TextBlock.FontSizeProperty);
+
             // Tool 26 gets extra padding, a font one point smaller, and a 2-wide left rule in the
             // line color beside the border.
             if (DrawingToolId == 26)
             {
                 _borderContainer.Padding = new Thickness(2, 4, 2, 4);
-                // Shrinks from the unset size, so updating again does not shrink the font twice.
-                _iconContainer.ClearValue(TextBlock.FontSizeProperty);
                 _iconContainer.FontSize -= 1;
                 _linearWithDropBorderContainer.BorderBrush = lineColor.ToBrush();
                 _linearWithDropBorderContainer.BorderThickness = new Thickness(2, 0, 0, 0);
@@ -130,7 +131,6 @@ namespace LannoDor.Controls
             else
             {
                 _borderContainer.ClearValue(Border.PaddingProperty);
-                _iconContainer.ClearValue(TextBlock.FontSizeProperty);
                 _linearWithDropBorderContainer.ClearValue(Border.BorderBrushProperty);
                 _linearWithDropBorderContainer.ClearValue(Border.BorderThicknessProperty);
                 _linearWithDropBorderContainer.ClearValue(Border.PaddingProperty);
