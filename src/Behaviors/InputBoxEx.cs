@@ -689,7 +689,8 @@ namespace LannoDor.Behaviors
 
         private static void AllowCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = true;
+            // As in a plain TextBox, a read-only box can be copied from but not cut.
+            e.CanExecute = e.Command != ApplicationCommands.Cut || !((TextBox)sender).IsReadOnly;
             e.Handled = true;
         }
 
