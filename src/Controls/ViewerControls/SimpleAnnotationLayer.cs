@@ -162,6 +162,9 @@ public class SimpleAnnotationLayer : Control
             // The manager is resolved before the EnableAnnotationManager check, so Unloaded can
             // always call Reset on it, even when the manager is disabled.
             _annotationManager = Mvx.IoCProvider.Resolve<IAnnotationManager>();
+            // Unloaded releases the containers, so a load without a new template finds them again.
+            _mainContainer ??= this.FindChildControl<Canvas>(MainContainerPart);
+            _editionContainer ??= this.FindChildControl<Canvas>(EditionContainerPart);
 
             if (!EnableAnnotationManager)
             {
