@@ -562,6 +562,7 @@ namespace LannoDor.Controls.ViewerControls
 
         private readonly CompositeDisposable _subscriptions = new CompositeDisposable();
         private readonly SerialDisposable _hyperlinksSubscription = new SerialDisposable();
+        private InputBinding[] _windowInputBindings = Array.Empty<InputBinding>();
 
         static DocumentViewer()
         {
@@ -676,14 +677,19 @@ namespace LannoDor.Controls.ViewerControls
                 Application.Current.MainWindow.InputBindings.Add(selectAllInputBinding);
                 Application.Current.MainWindow.InputBindings.Add(discardMultiSelectInputBinding);
                 Application.Current.MainWindow.InputBindings.AddRange(undoRedoBindings);
+                _windowInputBindings = new[] { pasteInputBinding, copyInputBinding, cutInputBinding, deleteInputBinding,
+                    selectAllInputBinding, discardMultiSelectInputBinding }.Concat(undoRedoBindings).ToArray();
             };
 
-            // The window's input bindings are all cleared here, including any that other code
-            // registered. Loaded adds them back each time the viewer is shown again.
+            // Only the bindings this viewer added are taken off the window; other code keeps its
+            // own. Loaded adds them back each time the viewer is shown again.
             Unloaded += (s, e) =>
             {
                 ContextMenu?.InputBindings.Clear();
-                Application.Current.MainWindow?.InputBindings.Clear();
+                foreach (var binding in _windowInputBindings)
+                {
+                    Application.Current.MainWindow?.InputBindings.Remove(binding);
+                }
 
                 MouseTouchDevice.UnregisterEvents(_root);
                 _tileLayer.Clear(true);
@@ -853,6 +859,13 @@ namespace LannoDor.Controls.ViewerControls
         /// </summary>
         private void CalculateAndSetMinimumScale(ScrollViewer scrollHost, int width, int height)
         {
+            // A zero width or height would divide to infinity. MinimumScale then keeps its
+            // previous value until both sizes are known.
+            if (width == 0 || height == 0)
+            {
+                return;
+            }
+
             var widthCalcScale = scrollHost.ActualHeight / height; //the scale by which width will be scaled
             var heightCalcScale = scrollHost.ActualWidth / width; //the scale by which height will be scaled
             MinimumScale = Math.Min(widthCalcScale, heightCalcScale);
