@@ -669,16 +669,9 @@ namespace LannoDor.Controls.ViewerControls
                 ContextMenu.InputBindings.AddRange(undoRedoBindings);
 
                 // Copy is only registered on the window and not on the context menu.
-                Application.Current.MainWindow.InputBindings.Add(pasteInputBinding);
-                Application.Current.MainWindow.InputBindings.Add(copyInputBinding);
-
-                Application.Current.MainWindow.InputBindings.Add(cutInputBinding);
-                Application.Current.MainWindow.InputBindings.Add(deleteInputBinding);
-                Application.Current.MainWindow.InputBindings.Add(selectAllInputBinding);
-                Application.Current.MainWindow.InputBindings.Add(discardMultiSelectInputBinding);
-                Application.Current.MainWindow.InputBindings.AddRange(undoRedoBindings);
                 _windowInputBindings = new[] { pasteInputBinding, copyInputBinding, cutInputBinding, deleteInputBinding,
                     selectAllInputBinding, discardMultiSelectInputBinding }.Concat(undoRedoBindings).ToArray();
+                Application.Current.MainWindow.InputBindings.AddRange(_windowInputBindings);
             };
 
             // Only the bindings this viewer added are taken off the window; other code keeps its
